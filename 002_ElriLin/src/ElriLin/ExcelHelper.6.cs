@@ -1,0 +1,106 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System;
+using System.Collections.Generic;
+
+namespace ElriLin
+{
+  
+    public partial class ExcelHelper
+    {
+        public List<Policy> FillPolicies()
+        {
+            List<Policy> policy = new List<Policy>();
+            int MAX_PCOUNT = 1000000;
+            int PAGE_SIZE = Globals.ApiBatch;
+
+            if (MAX_PCOUNT < PAGE_SIZE)
+            {
+                PAGE_SIZE = MAX_PCOUNT;
+            }
+
+            string nextPage = "";
+            dynamic body = "";
+            dynamic parsed_body = "";
+            int policyCount = 0;
+            JArray allData = JArray.Parse("[]");
+            string pzUrl = "page_size=" + Globals.ApiBatch;
+            string si = "&start_index=";
+            var nextCall = true;
+            var start_index = 0;
+
+            int responseCount = 0;
+            int total_count = 0;
+            int receivedCount = 0;
+
+            var jsonSerializerSettings = new JsonSerializerSettings
+            {
+                NullValueHandling = NullValueHandling.Include,
+                MissingMemberHandling = MissingMemberHandling.Ignore
+            };
+
+            RestClientInterface endpoint = new RestClientInterface();
+            while (nextCall)
+            {
+
+                nextPage = Globals.CloudServer + "/api/v1/policies?" + pzUrl + si + start_index;
+
+                endpoint.EndPoint = nextPage;
+                endpoint.Method = HttpVerb.GET;
+                string response = endpoint.MakeRequest(Globals.Token).ToString();
+
+                parsed_body = JsonConvert.DeserializeObject(response, jsonSerializerSettings);
+                body = parsed_body.policies;
+                policyCount = body.Count;
+                total_count = (int)parsed_body["total_count"];
+                responseCount = body.Count;
+                allData.Merge(JArray.Parse(body.ToString()));
+
+
+
+                start_index = start_index + PAGE_SIZE;
+                receivedCount = receivedCount + responseCount;
+
+
+
+                if (((responseCount < PAGE_SIZE) || receivedCount >= MAX_PCOUNT))
+                {
+                    nextCall = false;
+                }
+
+                // if there are less policies than payload batch then adjust value to get 
+                // only the policies you need
+                if (MAX_PCOUNT - receivedCount < PAGE_SIZE)
+                {
+                    pzUrl = "page_size=" + (MAX_PCOUNT - receivedCount);
+                }
+
+ 
+            }
+
+
+
+            body = allData;
+            policyCount = receivedCount;
+            for (int i = 0; i < policyCount; i++)
+            {
+
+                var t = new Policy
+                {
+                    Text = body[i].name.ToString(),
+                    Value = body[i].id.ToString()
+                };
+
+                policy.Add(t);
+            }
+            // Sort the data by name.
+            policy.Sort(delegate (Policy x,
+              Policy y)
+            { return string.Compare(x.Text,
+              y.Text); });
+
+            return policy;
+        }
+
+    }
+}

@@ -1,0 +1,10 @@
+using System.Windows.Forms;
+
+namespace ElriLin
+{
+    public enum MaskStyle
+    {
+        All,
+        AlphaNumericOnly
+    }
+}

@@ -1,0 +1,8 @@
+using System.Net.Http;
+
+public enum HttpVerb { 
+    GET,
+    POST,
+    PUT,
+    DELETE
+}

@@ -1,0 +1,9 @@
+namespace NReco.PivotData {
+
+	public class CollapsePivotTableConfiguration {
+
+		public int[][] ExpandedRows { get; set; }
+
+		public int[][] ExpandedColumns { get; set; }
+	}
+}
