@@ -322,7 +322,7 @@ namespace NReco.PivotData {
 				var resolveDimLabel = this.ResolveDimensionLabel ?? defaultDimensionLabelResolver;
 				var resolveAggrLabel = this.ResolveAggregatorLabel ?? defaultAggregatorLabelResolver;
 				
-				if (!License.LicenseChecker.B() && pvtData.Count > 100000) {
+				if (!License.Validator.IsValid() && pvtData.Count > 100000) {
 					throw new Exception(Resources.LazyStringTable.GetString0());
 				}
 

@@ -63,11 +63,11 @@ namespace NReco.PivotData {
 		}
 
 		private DifferencePivotTable(IPivotTable basePivotTable, int measureIndex) {
-			if (!License.LicenseChecker.IsValid()) {
+			if (!License.Validator.IsValid()) {
 				if (basePivotTable.ColumnKeys.Length > 1000)
-					throw License.LicenseChecker.GetRequiredVersionException(Resources.LazyStringTable.GetString1(), 1000);
+					throw License.Validator.CreateException(Resources.LazyStringTable.GetString1(), 1000);
 				if (basePivotTable.RowKeys.Length > 1000)
-					throw License.LicenseChecker.GetRequiredVersionException(Resources.LazyStringTable.GetString2(), 1000);
+					throw License.Validator.CreateException(Resources.LazyStringTable.GetString2(), 1000);
 			}
 
 			_PivotTable = basePivotTable;

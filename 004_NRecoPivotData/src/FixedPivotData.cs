@@ -41,7 +41,7 @@ namespace NReco.PivotData {
 			DimNames = dimensions;
 			if (PvtState.DimCount!=dimensions.Length)
 				throw new ArgumentException(Resources.LazyStringTable.GetString3(), Resources.LazyStringTable.GetString4());
-			if (!License.LicenseChecker.IsValid() && pvtState.Values.Length>100000)
+			if (!License.Validator.IsValid() && pvtState.Values.Length>100000)
 				throw new Exception(Resources.LazyStringTable.GetString5());
 			AggrFactory = aggregator;
 

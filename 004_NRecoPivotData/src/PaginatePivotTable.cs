@@ -70,17 +70,17 @@ namespace NReco.PivotData {
 				this.totalCount = totalCount;
 			}
 
-			public string GetText() {
+			public string GetHtmlCode() {
 				return string.Empty;
 			}
 
-			public IEnumerable<KeyValuePair<string, string>> GetAttributes() {
+			public IEnumerable<KeyValuePair<string, string>> GetHtmlCodeAttributes() {
 				var attrs = new KeyValuePair<string, string>[] {
 					new KeyValuePair<string, string>(Resources.LazyStringTable.GetString134(), body),
 					new KeyValuePair<string, string>(Resources.LazyStringTable.GetString135(), Offset.ToString()),
 					new KeyValuePair<string, string>(Resources.LazyStringTable.GetString136(), totalCount.ToString())
 				};
-				if (!License.LicenseChecker.HasValidLicense()) {
+				if (!License.Validator.IsValid()) {
 					return new KeyValuePair<string, string>[] { attrs[0], attrs[1], attrs[2], new KeyValuePair<string, string>(Resources.LazyStringTable.GetString137(), Resources.LazyStringTable.GetString138()) };
 				} else {
 					return attrs;
@@ -119,16 +119,16 @@ namespace NReco.PivotData {
 				throw new NotSupportedException();
 			}
 
-			string PivotTableHtmlWriter.IHtmlCellAttributes.GetText() {
+			string PivotTableHtmlWriter.IHtmlCellAttributes.GetHtmlCode() {
 				return pivotTable.PrevNextValueText;
 			}
 
-			IEnumerable<KeyValuePair<string, string>> PivotTableHtmlWriter.IHtmlCellAttributes.GetAttributes() {
+			IEnumerable<KeyValuePair<string, string>> PivotTableHtmlWriter.IHtmlCellAttributes.GetHtmlCodeAttributes() {
 				var attrs = new KeyValuePair<string, string>[] {
 					new KeyValuePair<string, string>(Resources.LazyStringTable.GetString91(), Resources.LazyStringTable.GetString139()),
 					new KeyValuePair<string, string>(Resources.LazyStringTable.GetString93(), null)
 				};
-				if (!License.LicenseChecker.HasValidLicense()) {
+				if (!License.Validator.IsValid()) {
 					return new KeyValuePair<string, string>[] { attrs[0], attrs[1], new KeyValuePair<string, string>(Resources.LazyStringTable.GetString137(), Resources.LazyStringTable.GetString138()) };
 				} else {
 					return attrs;

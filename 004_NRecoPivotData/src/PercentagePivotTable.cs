@@ -59,11 +59,11 @@ namespace NReco.PivotData {
 		}
 
 		PercentagePivotTable(IPivotTable pivotTable, int[] measureIndexes) {
-			if (!License.LicenseChecker.HasValidLicense()) {
+			if (!License.Validator.IsValid()) {
 				if (pivotTable.ColumnKeys.Length > 1000)
-					throw License.LicenseChecker.CreateMaxLimitException(Resources.LazyStringTable.GetString1(), 1000);
+					throw License.Validator.CreateException(Resources.LazyStringTable.GetString1(), 1000);
 				if (pivotTable.RowKeys.Length > 1000)
-					throw License.LicenseChecker.CreateMaxLimitException(Resources.LazyStringTable.GetString2(), 1000);
+					throw License.Validator.CreateException(Resources.LazyStringTable.GetString2(), 1000);
 			}
 			this.pivotTable = pivotTable;
 			isComposite = pivotTable.PivotData.AggregatorFactory is CompositeAggregatorFactory;

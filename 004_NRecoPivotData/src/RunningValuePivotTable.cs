@@ -35,11 +35,11 @@ namespace NReco.PivotData {
 		/// <param name="direction">The direction to calculate running total.</param>
 		/// <param name="measureIndex">Index of pivot table measure to calculate running total (in case of multi-measure pivot table).</param>
 		public RunningValuePivotTable(IPivotTable pivotTable, Direction direction, int measureIndex) {
-			if(!License.LicenseChecker.IsLicensed()) {
+			if(!License.Validator.IsValid()) {
 				if (pivotTable.ColumnKeys.Length>1000)
-					throw License.LicenseChecker.CreateLimitException(Resources.LazyStringTable.GetString1(), 1000);
+					throw License.Validator.CreateException(Resources.LazyStringTable.GetString1(), 1000);
 				if(pivotTable.RowKeys.Length>1000)
-					throw License.LicenseChecker.CreateLimitException(Resources.LazyStringTable.GetString2(), 1000);
+					throw License.Validator.CreateException(Resources.LazyStringTable.GetString2(), 1000);
 			}
 			_PivotTable = pivotTable;
 			_MeasureIndex = measureIndex;

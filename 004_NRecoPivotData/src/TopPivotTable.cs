@@ -242,7 +242,7 @@ namespace NReco.PivotData {
 					new KeyValuePair<string,string>(Resources.LazyStringTable.GetString91(), Resources.LazyStringTable.GetString141()),
 					new KeyValuePair<string,string>(Resources.LazyStringTable.GetString93(), null)
 				};
-				if (!License.LicenseChecker.IsLicensed())
+				if (!License.Validator.IsValid())
 					return new[] { rv[0], rv[1], new KeyValuePair<string, string>(Resources.LazyStringTable.GetString137(), Resources.LazyStringTable.GetString138()) };
 				return rv;
 			}
@@ -263,7 +263,7 @@ namespace NReco.PivotData {
 
 			IEnumerable<KeyValuePair<string, string>> Output.PivotTableHtmlWriter.IHtmlCellAttributes.GetHtmlCodeAttributes() {
 				var rv = new[] { new KeyValuePair<string, string>(Resources.LazyStringTable.GetString134(), Resources.LazyStringTable.GetString140()) };
-				if (!License.LicenseChecker.IsLicensed())
+				if (!License.Validator.IsValid())
 					return new[] { rv[0], new KeyValuePair<string, string>(Resources.LazyStringTable.GetString137(), Resources.LazyStringTable.GetString138()) };
 				return rv;
 			}

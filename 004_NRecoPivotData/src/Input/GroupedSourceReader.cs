@@ -276,7 +276,7 @@ namespace NReco.PivotData.Input {
 
             });
 
-            if (!License.Validator.B() && cells.Count > 100000)
+            if (!License.Validator.IsValid() && cells.Count > 100000)
                 throw new System.Exception(Resources.LazyStringTable.GetString5());
 
             return new PivotDataState((uint)dims.Length, keys.ToArray(), cells.ToArray(), values.ToArray());

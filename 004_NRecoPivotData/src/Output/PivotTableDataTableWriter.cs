@@ -110,7 +110,7 @@ namespace NReco.PivotData.Output {
 			for (var d = 0; d < pvtTbl.Rows.Length; d++) {
 				var dimKeyType = GetDimKeyType(pvtTbl.RowKeys, d);
 				var dimColName = pvtTbl.Rows[d];
-				if (!License.LicenseChecker.B())
+				if (!License.Validator.IsValid())
 					dimColName += " [Eval]";
                 addColumn(dimColName, dimKeyType);
 			}

@@ -73,7 +73,7 @@ namespace PivotAggregateWrappers {
 					}
 				}
 			}
-			if (!hasMarkerAttr && !NReco.PivotData.License.LicenseChecker.IsLicensed())
+			if (!hasMarkerAttr && !NReco.PivotData.License.Validator.IsValid())
 			{
 				yield return new KeyValuePair<string, string>(Resources.LazyStringTable.GetString137(), Resources.LazyStringTable.GetString138());
 			}
