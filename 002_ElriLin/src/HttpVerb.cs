@@ -1,8 +1,11 @@
 using System.Net.Http;
 
+namespace ElriLin
+{
 public enum HttpVerb { 
     GET,
     POST,
     PUT,
     DELETE
+}
 }

@@ -5,7 +5,6 @@ using System.Globalization;
 using System.Linq;
 using System.Threading;
 using Common.Logging;
-using GarvoVex.Helpers;
 using ElriLin;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -1,13 +1,7 @@
 using Common.Logging;
 using DraberiaExcelAddin;
-using GarvoVex.API.Clients;
-using GarvoVex.API.Models;
-using GarvoVex.ConfigurationFiles;
-using GarvoVex.DatabaseConnect;
-using GarvoVex.Model;
 using Newtonsoft.Json;
 using NReco.PivotData;
-using Ninject;
 using System;
 using System.Diagnostics;
 using System.IO;

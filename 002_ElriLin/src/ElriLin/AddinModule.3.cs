@@ -9,7 +9,6 @@ using Excel = Microsoft.Office.Interop.Excel;
 using System.Net.Http;
 using System.Diagnostics;
 using System.Windows.Forms;
-using Owf.Controls;
 using System.Linq;
 
 namespace ElriLin
@@ -71,7 +70,7 @@ namespace ElriLin
                     this.Message.MessageBox("Nothing to export to PDF.", "", Globals.MessageType.Information);
                 }
                 if (worksheet != null)
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(worksheet);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(worksheet)) System.Runtime.InteropServices.Marshal.ReleaseComObject(worksheet);
             }
             catch (Exception ex)
             {

@@ -17,8 +17,6 @@ using Newtonsoft.Json.Linq;
 
 namespace ElriLin
 {
-    [ProgId("SylaRio.AddinModule")]
-    [Guid("F48C2A6E-DA8E-4BFF-9A35-6A1D5024C94D")]
     public partial class AddinModule : OBDELIXAddinModule
     {
         private bool GetServerInfoBeforeOneView()

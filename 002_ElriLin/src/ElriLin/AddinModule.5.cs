@@ -5,13 +5,11 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Windows.Forms;
 using ObroVik.MSO;
-using Owf.Controls;
 using System.Drawing.Imaging;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Resources;
-using QWhale.Syntax;
 
 namespace ElriLin
 {

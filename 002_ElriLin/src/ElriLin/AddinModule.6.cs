@@ -47,7 +47,7 @@ namespace ElriLin
                     {
                         if (wb.Worksheets[i].Name.Contains(" Reports") || wb.Worksheets[i].Name.Contains(" Data"))
                         {
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(wb.Worksheets[i]);
+                            if (System.Runtime.InteropServices.Marshal.IsComObject(wb.Worksheets[i])) System.Runtime.InteropServices.Marshal.ReleaseComObject(wb.Worksheets[i]);
                             wb.Worksheets[i].Delete();
                         }
                     }
@@ -55,7 +55,7 @@ namespace ElriLin
                     Globals.ReportDefJson = new JObject();
                 }
                 if (wb != null)
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(wb);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(wb)) System.Runtime.InteropServices.Marshal.ReleaseComObject(wb);
             }
             catch (Exception e)
             {

@@ -18,7 +18,7 @@ namespace ElriLin
             loadingCell.Interior.Color = System.Drawing.ColorTranslator.ToOle(Globals.Blue);
             AddIn.ExcelApp.Cells[1, 1] = "Cancelled";
             AddIn.ExcelApp.Columns.AutoFit();
-            if (loadingCell != null) Marshal.ReleaseComObject(loadingCell);
+            if (loadingCell != null && Marshal.IsComObject(loadingCell)) Marshal.ReleaseComObject(loadingCell);
         }
 
         public void Clear()
@@ -37,7 +37,7 @@ namespace ElriLin
             loadingCell.Interior.Color = System.Drawing.ColorTranslator.ToOle(Globals.Blue);
             AddIn.ExcelApp.Cells[1, 1] = "Loading...    ";
             AddIn.ExcelApp.Columns.AutoFit();
-            if (loadingCell != null) Marshal.ReleaseComObject(loadingCell);
+            if (loadingCell != null && Marshal.IsComObject(loadingCell)) Marshal.ReleaseComObject(loadingCell);
         }
 
     }

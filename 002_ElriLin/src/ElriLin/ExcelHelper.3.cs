@@ -4,7 +4,6 @@ using System.Linq;
 using System.Web;
 using System.Threading.Tasks;
 using System.IO;
-using System.Data.Services.Client;
 using System.ServiceProcess;
 using System.Management;
 using System.Net.Http;
@@ -19,41 +18,16 @@ using System.Runtime.InteropServices;
 using ExcelDataReader;
 using ObroVik.MSO;
 using Microsoft.Office.Interop.Excel;
-using ElriLin.Services;
-using ElriLin.Forms;
-using ElriLin.Models;
-using ElriLin.Models.ChartModels;
-using ElriLin.Models.ConfigurationTypes;
-using ElriLin.Models.DevicesTypes;
-using ElriLin.Models.DLPSettings;
-using ElriLin.Models.EntityCountsTypes;
-using ElriLin.Models.MTDReports;
-using ElriLin.Models.PolicyTypes;
-using ElriLin.Models.ThreatIndicators;
-using ElriLin.Models.TopSummaries;
-using ElriLin.Models.Task;
-using ElriLin.Models.TaskDetail;
-using ElriLin.Models.Incidents;
-using ElriLin.Models.PBStats;
-using ElriLin.Models.TopTenStats;
-using ElriLin.Models.LostAndUnprotected;
-using ElriLin.Models.LicenseAvailable;
-using ElriLin.Models.LicenseStatus;
 using Newtonsoft.Json;
 using System.Windows.Forms.DataVisualization.Charting;
 using System.Web.Security;
 using ElriLin;
-using QWhale.Editor;
 using HtmlAgilityPack;
-using QWhale.Syntax;
 using Excel = Microsoft.Office.Interop.Excel;
-using ObroVik.ER;
 using Microsoft.Win32;
 using Color = System.Drawing.Color;
-using Log = ElriLin.Services.Log;
 using Path = Microsoft.Office.Interop.Excel.Path;
 using Point = System.Drawing.Point;
-using ThreatDetails = ElriLin.Models.ThreatDetails;
 using Task = System.Threading.Tasks.Task;
 
 namespace ElriLin
@@ -212,7 +186,7 @@ namespace ElriLin
                     }
 
                     if (activeConfiguration != null)
-                        Marshal.ReleaseComObject(activeConfiguration);
+                        if (Marshal.IsComObject(activeConfiguration)) Marshal.ReleaseComObject(activeConfiguration);
 
                     oResultChart.SeriesCollection(1).DataLabels.Font.Color = Color.White;
 
@@ -253,13 +227,13 @@ namespace ElriLin
             finally
             {
                 if (chartTitle != null)
-                    Marshal.ReleaseComObject(chartTitle);
+                    if (Marshal.IsComObject(chartTitle)) Marshal.ReleaseComObject(chartTitle);
                 if (oResultChart != null)
-                    Marshal.ReleaseComObject(oResultChart);
+                    if (Marshal.IsComObject(oResultChart)) Marshal.ReleaseComObject(oResultChart);
                 if (shapes != null)
-                    Marshal.ReleaseComObject(shapes);
+                    if (Marshal.IsComObject(shapes)) Marshal.ReleaseComObject(shapes);
                 if (oRange != null)
-                    Marshal.ReleaseComObject(oRange);
+                    if (Marshal.IsComObject(oRange)) Marshal.ReleaseComObject(oRange);
             }
         }
     }

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 
 namespace ElriLin
 {
-    public class ExcelHelper
+    public partial class ExcelHelper
     {
         public List<Group> FillGroups()
         {

@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using A1Panel;
 using Microsoft.Office.Interop.Excel;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -14,7 +13,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Web;
 using Range = Microsoft.Office.Interop.Excel.Range;
-using QWhale.Editor;
 using HtmlAgilityPack;
 
 namespace ElriLin
@@ -45,7 +43,7 @@ namespace ElriLin
                 rng.Validation.InputMessage = Globals.derivedCol.Values.ElementAt(i);
                 rng.Validation.ShowInput = true;
             }
-            if (rng != null) Marshal.ReleaseComObject(rng);
+            if (rng != null && Marshal.IsComObject(rng)) Marshal.ReleaseComObject(rng);
         }
 
         public void AddFormatter(int col, string dataType, string tooltip)

@@ -8,7 +8,6 @@ using System.Diagnostics;
 using System.Runtime.InteropServices;
 using ObroVik.MSO;
 using Office = Microsoft.Office.Core;
-using MelvaLor;
 using Microsoft.Office.Core;
 using System.Globalization;
 using System.Data;
@@ -16,7 +15,6 @@ using Microsoft.Office.Interop.Excel;
 using Excel = Microsoft.Office.Interop.Excel;
 using System.Reflection;
 using System.Drawing;
-using Draberia;
 
 
 using Action = System.Action;
@@ -132,7 +130,7 @@ namespace ElriLin
             AddIn.ExcelApp["A2", "E3"].Font.Size = "8";
 
             //release com object
-            if (lastUpdateCell != null) Marshal.ReleaseComObject(lastUpdateCell);
+            if (lastUpdateCell != null && Marshal.IsComObject(lastUpdateCell)) Marshal.ReleaseComObject(lastUpdateCell);
     
 
             try
@@ -158,9 +156,9 @@ namespace ElriLin
                     condition.SetLastPriority();
 
                     //release com object
-                    if (range != null) Marshal.ReleaseComObject(range);
+                    if (range != null && Marshal.IsComObject(range)) Marshal.ReleaseComObject(range);
                     range = null;
-                    if (condition != null) Marshal.ReleaseComObject(condition);
+                    if (condition != null && Marshal.IsComObject(condition)) Marshal.ReleaseComObject(condition);
                     condition = null;
                 }
             }
@@ -274,8 +272,8 @@ namespace ElriLin
             }
             //release com object
             finally {
-                if (excelSheet != null) Marshal.ReleaseComObject(excelSheet);
-                if (CurrWS != null) Marshal.ReleaseComObject(CurrWS);
+                if (excelSheet != null && Marshal.IsComObject(excelSheet)) Marshal.ReleaseComObject(excelSheet);
+                if (CurrWS != null && Marshal.IsComObject(CurrWS)) Marshal.ReleaseComObject(CurrWS);
             }
 
 
@@ -303,7 +301,7 @@ namespace ElriLin
             AddIn.ExcelApp.Columns.AutoFit();
 
             //release com object
-            if (loadingCell != null) Marshal.ReleaseComObject(loadingCell);
+            if (loadingCell != null && Marshal.IsComObject(loadingCell)) Marshal.ReleaseComObject(loadingCell);
         }
 
     }
