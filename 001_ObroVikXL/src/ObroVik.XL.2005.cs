@@ -402,9 +402,9 @@ namespace ObroVik.XL
 
 		public OBDELIXExcelTaskPanesCollection Copy()
 		{
-			OBDELIXExcelTaskPanesCollection dstCollection = new OBDELIXExcelTaskPanesCollection(this.owner);
+			OBDELIXExcelTaskPanesCollection dstCollection = new OBDELIXExcelTaskPanesCollection();
 			foreach (OBDELIXExcelTaskPanesCollectionItem formsItem in this.List)
-				dstCollection.Add(formsItem);
+				dstCollection.InnerList.Add(formsItem);
 			return dstCollection;
 		}
 

@@ -26,7 +26,6 @@ using HtmlAgilityPack;
 using Excel = Microsoft.Office.Interop.Excel;
 using Microsoft.Win32;
 using Color = System.Drawing.Color;
-using Path = Microsoft.Office.Interop.Excel.Path;
 using Point = System.Drawing.Point;
 using Task = System.Threading.Tasks.Task;
 
