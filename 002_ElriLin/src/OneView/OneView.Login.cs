@@ -92,6 +92,7 @@ namespace OneView
                 HttpWebResponse Res = (HttpWebResponse)req.GetResponse();
                 System.IO.StreamReader sr = new System.IO.StreamReader(Res.GetResponseStream());
                 string jsonAcc = sr.ReadToEnd();
+                Res.Close();
                 //if oneView session gets expired
                 if (jsonAcc.Contains("{\"__meta\":{\"isAuth\":false}}"))
                 {
@@ -117,6 +118,7 @@ namespace OneView
                 HttpWebResponse Res = (HttpWebResponse)req.GetResponse();
                 System.IO.StreamReader sr = new System.IO.StreamReader(Res.GetResponseStream());
                 string jsonCustomer = sr.ReadToEnd();
+                Res.Close();
                 dynamic dynCustomerObj = JsonConvert.DeserializeObject(jsonCustomer);
                 JArray arrCustomer = dynCustomerObj["customers"];
                 Dictionary<string, string> customerMap = new Dictionary<string, string>();
@@ -143,6 +145,7 @@ namespace OneView
                 HttpWebResponse Res = (HttpWebResponse)req.GetResponse();
                 System.IO.StreamReader sr = new System.IO.StreamReader(Res.GetResponseStream());
                 string jsonContact = sr.ReadToEnd();
+                Res.Close();
                 dynamic dynContactObj = JsonConvert.DeserializeObject(jsonContact);
                 JArray roles = dynContactObj["contact"]["roles"];
                 bool AdminEmail = false;
@@ -186,6 +189,7 @@ namespace OneView
                 HttpWebResponse Res = (HttpWebResponse)req.GetResponse();
                 System.IO.StreamReader sr = new System.IO.StreamReader(Res.GetResponseStream());
                 string output = sr.ReadToEnd();
+                Res.Close();
                 return output;
             }
             catch (Exception e)
@@ -230,6 +234,7 @@ namespace OneView
                 System.IO.Stream os = res.GetResponseStream();
                 System.IO.StreamReader sr = new System.IO.StreamReader(os);
                 string output = sr.ReadToEnd();
+                res.Close();
                 if (res.StatusCode != HttpStatusCode.Found)
                 {
                     throw new Exception("Server HTTP status: " + res.StatusDescription);
@@ -269,6 +274,7 @@ namespace OneView
 
                 HttpWebResponse res = (HttpWebResponse)req.GetResponse();
                 string jsonBody = new System.IO.StreamReader(res.GetResponseStream()).ReadToEnd();
+                res.Close();
                 if (res.StatusCode != HttpStatusCode.OK)
                 {
                     throw new Exception("Server HTTP status: " + res.StatusDescription);
