@@ -28,6 +28,7 @@ namespace GarvoVex.Service
                 int r = 0, c = 0, totalSoft = 0, pct = 0;
                 int step = 20;
 
+                globalEHelper.InitiazeExcludedSoftware();
                 // Get all agents to use to request the full agent information
                 string[] machineIDs = Machines.Keys.ToArray();
                 int max = Machines.Count;
@@ -103,7 +104,7 @@ namespace GarvoVex.Service
                     catch { }
                 }
 
-                var softwares = new JValue(machineInfo["asset_info"]);
+                var softwares = new JValue(machineInfo["asset_info"].ToString());
                 if (sb.ToString().EndsWith(",")) sb.Length--;
 
                 x2 = JsonConvert.DeserializeObject(sb.Append("]").ToString(), jsonSettings);

@@ -9,7 +9,6 @@ using Newtonsoft.Json.Linq;
 namespace GarvoVex.Service
 {
     using ElriLin;
-    using GarvoVex.Properties;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
     using System.Data;
@@ -56,8 +55,8 @@ namespace GarvoVex.Service
                 };
                 RestClientInterface rest = new RestClientInterface();
                 int errorcount = 0;
-                Directory.CreateDirectory(UserDocumentFolder + @"\Malwarebytes Reports"); // If folder doesn't exist, create it
-                string DetectionsData = UserDocumentFolder + @"\Malwarebytes Reports\" + AccountName + @"_Detections.json";
+                Directory.CreateDirectory(Path.Combine(UserDocumentFolder, "Malwarebytes Reports")); // If folder doesn't exist, create it
+                string DetectionsData = Path.Combine(UserDocumentFolder, "Malwarebytes Reports", AccountName + @"_Detections.json");
                 if (File.Exists(DetectionsData)) // If Detections.json exists in the reports folder, re-use that data rather than calling the server endpoints
                 {
                     using (StreamReader sr = File.OpenText(DetectionsData))

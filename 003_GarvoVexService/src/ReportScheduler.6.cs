@@ -1,5 +1,6 @@
 using Common.Logging;
 using DraberiaExcelAddin;
+using ElriLin;
 using Newtonsoft.Json;
 using NReco.PivotData;
 using System;
@@ -29,12 +30,12 @@ namespace GarvoVex.Service
 
                 Log.Trace("Report path: " + UserDocumentFolder);
 
-                Directory.CreateDirectory(UserDocumentFolder + @"\Malwarebytes Reports");
+                Directory.CreateDirectory(Path.Combine(UserDocumentFolder, "Malwarebytes Reports"));
                 email_file = basePath + @"/email_schedule.html";
                 string htmlTemplate = basePath + @"/MBExecReport.html";
                
-                string newReport = UserDocumentFolder + @"\Malwarebytes Reports\mwb_" + AccountName + "_" + fileDate + ".html";
-                string newEmailFile = UserDocumentFolder + @"\Malwarebytes Reports\mwb_email_" + AccountName + "_" + fileDate + ".html";
+                string newReport = Path.Combine(UserDocumentFolder, "Malwarebytes Reports", "mwb_" + AccountName + "_" + fileDate + ".html");
+                string newEmailFile = Path.Combine(UserDocumentFolder, "Malwarebytes Reports", "mwb_email_" + AccountName + "_" + fileDate + ".html");
 
                 Log.Trace("User document folder: " + newReport);
 
@@ -654,7 +655,7 @@ namespace GarvoVex.Service
                     Log.Trace("Generating PDF report.");
                     Process webToPDF = new Process();
                     webToPDF.StartInfo.WorkingDirectory = basePathLocalPath;
-                    webToPDF.StartInfo.FileName = basePathLocalPath + @"\wkhtmltopdf.exe";
+                    webToPDF.StartInfo.FileName = "wkhtmltopdf";
                     webToPDF.StartInfo.Arguments = "--lowquality --print-media-type --page-size Letter --footer-spacing 2 --footer-right \"[page] of [toPage]\" --footer-left \"[isodate]    [time]\" --footer-font-size 6 \"" + newHTMLreport + "\" \"" + Path.ChangeExtension(newHTMLreport, ".pdf") + "\"";
                     webToPDF.StartInfo.CreateNoWindow = true;
                     webToPDF.StartInfo.UseShellExecute = false;
@@ -677,7 +678,7 @@ namespace GarvoVex.Service
                 if (SendHTML && SendPDF) methodReport = "HTML+PDF";
                 else if (SendHTML && !SendPDF) methodReport = "HTML";
                 else if (SendPDF && !SendHTML) methodReport = "PDF";
-                var analyticsTask = Globals.Analytics.TrackEvent("Reports", "Schedule", methodReport, null);
+                var analyticsTask = Globals.Analytics.TrackEvent("Reports", "Schedule", methodReport);
                 var result = analyticsTask.Result;
 
             } catch (Exception ex)

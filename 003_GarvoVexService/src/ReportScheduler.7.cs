@@ -4,6 +4,7 @@ using System.Net;
 using System.Text.RegularExpressions;
 
 using PivotTableDemo;
+using Group = ElriLin.Group;
 
 namespace GarvoVex.Service
 {

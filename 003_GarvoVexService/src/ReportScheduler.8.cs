@@ -35,7 +35,7 @@ namespace GarvoVex.Service
             var time = reportJson["schedule"]["start_process_time"].ToString();
             var isPM = time.Contains("PM");
             var hours = Convert.ToInt32(time.Substring(0, 2));
-            hours = isPM ? hours+12 : hours;
+            hours = isPM ? hours % 12 + 12 : hours % 12;
             var ts = new TimeSpan(hours, 0 ,0);
 
             var repeat = reportJson["schedule"]["repeat"].ToString();

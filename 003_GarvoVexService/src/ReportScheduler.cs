@@ -6,6 +6,7 @@ using NReco.PivotData;
 using HtmlAgilityPack;
 using System.Net.Http;
 using System.Linq;
+using ElriLin;
 namespace GarvoVex.Service
 {
     partial class ReportScheduler

@@ -12,6 +12,8 @@ using Microsoft.Win32;
 using System.Security.Principal;
 using System.Linq;
 using System.Net;
+using ElriLin;
+using PivotTableDemo;
 
 namespace GarvoVex.Service
 {

@@ -14,6 +14,7 @@ using System.Text;
 using System.Timers;
 using Common.Logging;
 using log4net;
+using DraberiaExcelAddin;
 
 namespace GarvoVex.Service {
     partial class ReportScheduler {
@@ -32,7 +33,7 @@ namespace GarvoVex.Service {
         public StringBuilder emailFile;
         public string email_file = "";
         public string email_local_file = "";
-        public string ManagementServer = "https://cloud.draberia.com";
+        public string ManagementServer = new Crypto().GetSettings("ExcelAddin", "ConfigCloudServer") ?? "https://cloud.draberia.com";
         public string Token = "";
         public int BatchRecords = 1000;
 
@@ -297,6 +298,17 @@ namespace GarvoVex.Service {
                 Globals.Timezone = "  Coordinated Universal Time (UTC)";
             }
 
+            // OneView's portal as configured for the add-in, its SSO login on the cloud server
+            oneViewLogin.nebulaSsoUrl = ManagementServer + "/api/v1/auth/sso/login";
+            string portal = crypto.GetSettings("ExcelAddin", "ConfigOneViewServer");
+            if (!string.IsNullOrEmpty(portal)) {
+                oneViewLogin.loginUrl = portal + "/authentication/login";
+                oneViewLogin.accountUrl = portal + "/account/";
+                oneViewLogin.customerUrl = portal + "/customer/s/";
+                oneViewLogin.contactUrl = portal + "/contact/";
+                oneViewLogin.samlUrl = portal + "/nebula/signIn/";
+            }
+
 
         }
         #endregion
@@ -320,7 +332,7 @@ namespace GarvoVex.Service {
             to = from.AddHours(1.0);
             try
             {
-                UserDocumentFolder = (string)Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\Software\\Microsoft\\Windows NT\\CurrentVersion\\ProfileList\\" + RegistryUserId, "ProfileImagePath", "Not Found") + "\\My Documents";
+                UserDocumentFolder = System.IO.Path.Combine((string)Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\Software\\Microsoft\\Windows NT\\CurrentVersion\\ProfileList\\" + RegistryUserId, "ProfileImagePath", "Not Found"), "My Documents");
             } catch (Exception e) { Log.Error(e.Message); }
 
             // Check for Analytics

@@ -1,6 +1,7 @@
 // Does Excel's part for the add-in and no more: the Excel stand-in application with a workbook, the add-in module
 // handed that application and initialized, and the ribbon's controls as buttons in a window. A click raises the
 // control's OnClick; after each click the host prints each sheet's name and its used cells.
+// Its argument, when given, is the cloud's address, saved as the add-in's Configuration saves it.
 using System;
 using System.Drawing;
 using System.Linq;
@@ -16,6 +17,12 @@ namespace AddinHost
         [STAThread]
         static void Main(string[] args)
         {
+            // the cloud to use, as the add-in's Configuration would save it
+            if (args.Length > 0)
+            {
+                new Crypto().SetSettings("ExcelAddin", "ConfigCloudServer", args[0]);
+                new Crypto().SetSettings("ExcelAddin", "ConfigEprServer", args[0]);
+            }
             var excel = new Microsoft.Office.Interop.Excel.Application();
             excel.Workbooks.Add();
             var addin = new AddinModule { HostApplication = excel };

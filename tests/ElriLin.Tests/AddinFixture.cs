@@ -21,7 +21,7 @@ namespace ElriLin.Tests
         public static readonly string RepoRoot = FindRepoRoot();
         public readonly Process Server;
         public readonly string ServerUrl;
-        public readonly Application Excel;
+        public readonly Microsoft.Office.Interop.Excel.Application Excel;
         public readonly AddinModule Addin;
 
         public AddinFixture()
@@ -34,7 +34,8 @@ namespace ElriLin.Tests
             string first = Server.StandardOutput.ReadLine();
             ServerUrl = first.Substring(first.IndexOf("http://"));
             new Crypto().SetSettings("ExcelAddin", "ConfigCloudServer", ServerUrl);
-            Excel = new Application();
+            new Crypto().SetSettings("ExcelAddin", "ConfigEprServer", ServerUrl);
+            Excel = new Microsoft.Office.Interop.Excel.Application();
             Excel.Workbooks.Add();
             Addin = new AddinModule { HostApplication = Excel };
             Addin.RaiseAddinInitialize();
@@ -56,7 +57,8 @@ namespace ElriLin.Tests
             string json = new RestClientInterface(ServerUrl + "/api/v1/auth/login?Email=" + Uri.EscapeDataString(email) + "&Password=" + Uri.EscapeDataString(password), HttpVerb.POST, "").MakeRequest();
             crypto.SetSettings("ExcelAddin", "Username", email);
             crypto.SetSettings("ExcelAddin", "Password", crypto.Encrypt(password));
-            crypto.SetSettings("ExcelAddin", "Token", crypto.Encrypt((string)Newtonsoft.Json.Linq.JObject.Parse(json)["tokens"]["auth_token"]["token"]));
+            Globals.Token = (string)Newtonsoft.Json.Linq.JObject.Parse(json)["tokens"]["auth_token"]["token"];
+            crypto.SetSettings("ExcelAddin", "Token", crypto.Encrypt(Globals.Token));
             crypto.SetSettings("ExcelAddin", "UseToken", "False");
         }
 
@@ -74,7 +76,8 @@ namespace ElriLin.Tests
         }
 
         /// <summary>
-        /// Runs an action while a timer hands each window that it opens (a dialog, a form) to the user's part, once.
+        /// Runs an action while a timer hands each window that it opens (a dialog, a form) to the user's part, once;
+        /// the user's part runs after the tick, so that a dialog it opens is handed on too.
         /// </summary>
         public static void WithUser(Action<Form> user, Action action)
         {
@@ -85,7 +88,7 @@ namespace ElriLin.Tests
                 {
                     foreach (Form form in System.Windows.Forms.Application.OpenForms.Cast<Form>().ToArray())
                         if (form.Visible && seen.Add(form))
-                            user(form);
+                            form.BeginInvoke((Action)(() => user(form)));
                 };
                 timer.Start();
                 action();

@@ -80,6 +80,8 @@ namespace ElriLin
         public static string ConfigActiveText = "Active";
         public static string ConfigOfflineText = "Offline";
         public static string ConfigExpiredText = "Expired";
+        public static int ConfigActiveHours = 72;
+        public static int ConfigExpiredHours = 720;
         public static Color Green = Color.FromArgb(112, 173, 71);
         public static Color Blue = Color.FromArgb(68, 114, 196);
         public static Color Red = Color.FromArgb(192, 0, 0);

@@ -1,0 +1,165 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using static GarvoVex.Service.Tests.ServiceFixture;
+
+namespace GarvoVex.Service.Tests
+{
+    public class ReportSchedulerTests : IClassFixture<ServiceFixture>
+    {
+        // a quicker schedule (no agent info, software or PDF) with these fields changed
+        static JObject Quick(string name, params object[] fields)
+        {
+            JObject schedule = Schedule(name);
+            fields = new object[] { "endpoint.agent_info", false, "endpoint.software_installed", false, "preferences.pdf", false }.Concat(fields).ToArray();
+            for (int i = 0; i < fields.Length; i += 2) schedule.SelectToken((string)fields[i]).Replace(JToken.FromObject(fields[i + 1]));
+            return schedule;
+        }
+
+        static JObject Wrong(string name, params object[] fields)
+        {
+            return Quick(name, fields.Concat(new object[] { "credentials.password", new ElriLin.Crypto().Encrypt("wrong") }).ToArray());
+        }
+
+        static string Ran(string log)
+        {
+            return string.Join(" ", Regex.Matches(log, "Run this =================> (\\w+)").Cast<Match>().Select(m => m.Groups[1].Value).OrderBy(n => n));
+        }
+
+        [Fact]
+        public void StartStop_RunsOnTheTimer_SkipsTicksDuringARun()
+        {
+            Run run = new Run { Profile = Save(new[] { Quick("Ticking") }) };
+            int start = ReadLog().Length;
+            ReportScheduler scheduler = new ReportScheduler(Logger);
+            scheduler.Start(100);
+            for (int i = 0; i < 600 && !ReadLog().Substring(start).Contains("Error sending email"); i++) Thread.Sleep(100);
+            Thread.Sleep(300);
+            scheduler.Stop();
+            string log = ReadLog().Substring(start);
+            Thread.Sleep(300);
+
+            Assert.Equal("Ticking", Ran(log));
+            Assert.Contains("TRACE A report is still running, this check is skipped.", log);
+            Assert.EndsWith("INFO  Report scheduler stopped." + Environment.NewLine, ReadLog());
+            Assert.Single(run.Files("mwb_Contoso*.html"));
+        }
+
+        [Fact]
+        public void DueSchedules_ThisHourEarlierAndImmediate_NotLaterDisabledOrExpired()
+        {
+            string later = Day(7) + " 08:00:00", log = Check(new[] { Wrong("due"), Wrong("earlier", "schedule.next_run", Day(-1) + " 08:00:00"),
+                Wrong("immediate", "schedule.next_run", later, "schedule.run_immediately", true), Wrong("later", "schedule.next_run", later),
+                Wrong("disabled", "enabled", false), Wrong("expired", "schedule.next_run", "Expired") }).Log;
+            Assert.Equal("due earlier immediate", Ran(log));
+        }
+
+        [Fact]
+        public void Login_WithPasswordOrOneView_AWrongPasswordIsLoggedAndNothingElseRuns()
+        {
+            Run run = Check(new[] { Quick("OneView", "credentials", new { email = "tech@oneview.example", password = new ElriLin.Crypto().Encrypt("OneView#2"), oneview = true, oneview_siteid = "ov-site-contoso" }) });
+            Assert.Contains(run.Calls, c => c.EndsWith("/api/v1/account"));
+            Assert.Contains("<td>Endpoint Protection and Response (EPR)</td>", run.Report);   // the licence the cloud gives
+
+            run = Check(new[] { Wrong("Wrong") });
+            Assert.Contains("ERROR Invalid email or password", run.Log);
+            Assert.DoesNotContain(run.Calls, c => !c.Contains("/auth/login"));
+            Assert.Empty(run.Files("*"));
+            Assert.Null(Saved("Wrong")["last_run"]);
+        }
+
+        [Fact]
+        public void Collection_PagedEndpoints_AgentInfoAndSoftwareWhenAsked_DetectionsReusedWhenSaved()
+        {
+            Run run = Check(new[] { Quick("Collect", "endpoint.agent_info", true, "endpoint.software_installed", true, "detection.save_to_disk", true) }, null, s => s.BatchRecords = 1);
+            Assert.Equal("0 1 2", string.Join(" ", run.Calls.Where(c => c.EndsWith("group_id=g-eu-it")).Select(c => Regex.Match(c, "start_index=(\\d+)").Groups[1].Value)));
+            Assert.Equal(8, run.Calls.Count(c => c.StartsWith("POST") && c.EndsWith("/agent_info")));
+            Assert.Contains(run.Calls, c => c.Contains("/threats?") && c.Contains("&since=" + DateTime.Today.AddDays(-30).ToUniversalTime().ToString("yyyy-MM-ddTHH")));
+            Assert.Contains("Installed endpoints</td><td>8 (8)", run.Report);
+            Assert.Contains(">Google Chrome<", run.Report);
+            Assert.DoesNotContain("Acrobat Update Helper", run.Report);   // software the add-in leaves out
+
+            // the saved detections are read again, not fetched; no agent info or software unless asked
+            string saved = run.Files("Contoso_Ltd_Detections.json").Single();
+            File.WriteAllText(saved, new JArray(JArray.Parse(File.ReadAllText(saved)).Where(t => (string)t["threat_name"] == "Trojan.Agent")).ToString());
+            foreach (string file in run.Files("mwb_*")) File.Delete(file);
+            run = Check(new[] { Quick("Collect") }, run.Profile);
+            Assert.DoesNotContain(run.Calls, c => c.Contains("/threats") || c.Contains("/agent_info") || c.Contains("/asset_info"));
+            Assert.Contains("<td>Detections</td><td>1</td>", run.Report);
+        }
+
+        [Fact]
+        public void Report_HtmlEmailFileAndPdf_KpisAgainstTheSchedulesThresholds_TopListsTrends()
+        {
+            JObject schedule = Schedule("Executive");
+            schedule["kpis"]["KPISNRed"] = 30;   // 3 of 8 endpoints need a scan
+            Run run = Check(new[] { schedule });
+
+            string report = run.Report, email = File.ReadAllText(run.Files("mwb_email_*.html").Single());
+            Assert.Contains("<td>Contoso_Ltd</td></tr>\n<tr><td>Group:</td><td>Default Group, Europe,", report);
+            Assert.Contains("Last 30 Days (from " + Day(-30) + " to " + Day(0) + ")", report);
+            Assert.Contains("<th class=\"Red\">Scan needed endpoints over 30%</th>", report);
+            Assert.Contains(">Trojan.Agent<", report);
+            Assert.Matches("<tr><td>[0-9-]+ [0-9:]+</td><td>8</td><td>75%</td>", report);   // this run in the trends
+            Assert.Contains("<p>Report Name:</p></td><td width=\"75%\"><p>Executive</p>", email);
+            Assert.DoesNotMatch("\\$[A-Za-z0-9#-]+\\$", report + email);
+            Assert.StartsWith("%PDF", File.ReadAllText(run.Files("mwb_Contoso*.pdf").Single()));
+        }
+
+        [Fact]
+        public void Mail_ReachesTheSmtpServer_FromToCcBccSubjectBodyAndAttachments()
+        {
+            SmtpReceiver smtp = new SmtpReceiver();
+            JObject schedule = Schedule("Mailed", smtp.Port);
+            schedule["email"]["email_cc"] = "it@contoso.example";
+            schedule["email"]["email_bcc"] = "audit@contoso.example";
+            Run run = Check(new[] { schedule });
+
+            Assert.Contains("INFO  Report \"Mailed\" mailed to ciso@contoso.example", run.Log);
+            Assert.Equal("FROM:<reports@contoso.example> TO:<ciso@contoso.example> TO:<it@contoso.example> TO:<audit@contoso.example>", string.Join(" ", smtp.Envelope));
+            Assert.Contains("Subject: Draberia Cloud Report - Mailed (Contoso_Ltd)", smtp.Message);
+            string body = Regex.Match(smtp.Message, "text/html; charset=utf-8\r\ncontent-transfer-encoding: base64\r\n\r\n([^-]+)", RegexOptions.IgnoreCase).Groups[1].Value;
+            Assert.Contains("<h2>Scheduled report for Contoso_Ltd</h2>", Encoding.UTF8.GetString(Convert.FromBase64String(body)));
+            Assert.Equal(2, run.Files("mwb_Contoso*").Count(file => smtp.Message.Contains("attachment; filename=" + Path.GetFileName(file))));
+        }
+
+        [Fact]
+        public void UpdateSchedule_LastRunItsDurationAndNextRun_OrExpiredAfterTheEndDate()
+        {
+            Check(new[] { Quick("Daily", "schedule.repeat", "Daily", "schedule.start_process_time", "12 PM"),
+                Quick("Ended", "schedule.start_date", Day(-30), "schedule.end_date", Day(-1), "schedule.run_immediately", true) });
+
+            JToken daily = Saved("Daily");
+            Assert.Equal(Day(1) + " 12:00:00", (string)daily["next_run"]);
+            Assert.StartsWith(Day(0), (string)daily["last_run"]);
+            Assert.Matches("^\\d\\d:\\d\\d:\\d\\d$", (string)daily["last_run_duration"]);
+            Assert.Equal("Expired", (string)Saved("Ended")["next_run"]);
+            Assert.False((bool)Saved("Ended")["run_immediately"]);
+        }
+
+        [Fact]
+        public void OldLogFiles_OlderThan30DaysAreDeleted()
+        {
+            string old = Path.Combine(Bin, "logs", "2000-01-01.log"), recent = Path.Combine(Bin, "logs", Day(-10) + ".log");
+            File.WriteAllText(old, "");
+            File.WriteAllText(recent, "");
+            Check(new[] { Wrong("Logs") });
+            Assert.False(File.Exists(old));
+            Assert.True(File.Exists(recent));
+            File.Delete(recent);
+        }
+
+        [Fact]
+        public void ReportPeriod_WithoutQuickSet_IsTheSchedulesOwnDates()
+        {
+            Run run = Check(new[] { Quick("Custom", "detection.quick_set", "- Quick Set -", "detection.start_date", "2020-01-01", "detection.end_date", "2020-01-31") });
+            Assert.Contains("<td>Custom (from 2020-01-01 to 2020-01-31)</td>", run.Report);
+            Assert.Contains("<td>Detections</td><td>0</td>", run.Report);
+        }
+    }
+}
