@@ -165,7 +165,8 @@ namespace ElriLin.Tests
             }
         }
 
-        // clicks a ribbon control; its window goes to user, each message is read and closed; the messages shown
+        // clicks a ribbon control; its window goes to user (posted, so that the timer sees the dialogs its steps open),
+        // each message is read and closed; the messages shown
         private List<string> Run(string control, Action<Form> user = null)
         {
             List<string> messages = new List<string>();
@@ -179,7 +180,7 @@ namespace ElriLin.Tests
                 }
                 else if (user != null)
                 {
-                    user(form);
+                    form.BeginInvoke(user, form);
                 }
             }, () => fixture.Click(control));
             return messages;

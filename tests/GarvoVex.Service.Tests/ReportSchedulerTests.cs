@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -37,7 +38,12 @@ namespace GarvoVex.Service.Tests
             Run run = new Run { Profile = Save(new[] { Quick("Ticking") }) };
             int start = ReadLog().Length;
             ReportScheduler scheduler = new ReportScheduler(Logger);
-            scheduler.Start(100);
+            FieldInfo locked = typeof(ReportScheduler).GetField("Locked", BindingFlags.NonPublic | BindingFlags.Instance);
+            locked.SetValue(scheduler, true); // a run is still on
+            scheduler.Start(1000);
+            for (int i = 0; i < 300 && !ReadLog().Substring(start).Contains("this check is skipped"); i++) Thread.Sleep(100);
+            Assert.Equal("", Ran(ReadLog().Substring(start)));
+            locked.SetValue(scheduler, false);
             for (int i = 0; i < 600 && !ReadLog().Substring(start).Contains("Error sending email"); i++) Thread.Sleep(100);
             Thread.Sleep(300);
             scheduler.Stop();

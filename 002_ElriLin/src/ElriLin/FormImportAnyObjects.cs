@@ -71,7 +71,7 @@ namespace ElriLin
             {
                 string route = kind.ToLower();
                 List<JObject> objects = FormImportEndpoints.GetList("/api/v1/" + route, "", route).Children<JObject>().ToList();
-                headers = objects.SelectMany(o => o.Properties()).Select(p => p.Name).Distinct().ToList();
+                headers = objects.SelectMany(o => o.Properties()).Select(p => p.Name).Distinct().DefaultIfEmpty("name").ToList();
                 rows = objects.Select(o => headers.Select(h => CellValue(o[h])).ToArray()).ToList();
             }
             watch.Stop();
