@@ -90,7 +90,7 @@ namespace ElriLin
         /// Writes a table into a new sheet: headers on row 4, rows below, the title and meta data above, then the margins.
         /// dateCols are the 0-based columns holding dates (as ExcelHelper.ParseDateTime gives them).
         /// </summary>
-        public static void WriteSheet(string sheetName, List<string> headers, List<object[]> rows, int[] dateCols, Stopwatch watch)
+        public static void WriteSheet(string sheetName, IList<string> headers, List<object[]> rows, int[] dateCols, Stopwatch watch)
         {
             AddinModule AddIn = ObroVik.MSO.OBDELIXAddinModule.CurrentInstance as AddinModule;
             ExcelHelper helper = new ExcelHelper();

@@ -13,8 +13,8 @@ namespace ElriLin
 {
     /// <summary>
     /// Imports the detections of a period and of the chosen groups into "Detection Data" and, for reports,
-    /// summarizes them on "Detection Reports" with a chart each. Also holds the paging, group and sheet
-    /// code that the quarantine and suspicious activity forms share.
+    /// summarizes them on "Detection Reports" with a chart each. Also holds the group list code that the
+    /// quarantine form shares.
     /// </summary>
     public partial class FormImportDetections : Form
     {
@@ -66,11 +66,9 @@ namespace ElriLin
                 HttpResponseMessage response = Globals.Analytics.TrackEvent("Detections", "Import", checkBoxReports.Checked ? "Reports" : "Data").Result;
 
                 // the period goes to the cloud in UTC
-                string url = Globals.CloudServer + "/api/v1/threats";
-                if (!allTime)
-                    url += "?start_date=" + ToUtc(dateTimePickerStart.Value) + "&end_date=" + ToUtc(dateTimePickerEnd.Value);
+                string period = allTime ? "" : "&start_date=" + ToUtc(dateTimePickerStart.Value) + "&end_date=" + ToUtc(dateTimePickerEnd.Value);
                 Stopwatch api = Stopwatch.StartNew();
-                List<JToken> threats = GetAll(url, "threats", Globals.ApiBatch);
+                List<JToken> threats = FormImportEndpoints.GetList("/api/v1/threats", period, "threats").ToList();
                 api.Stop();
 
                 // detections of one scan are combined into one row with their count of items, unless NoCombine;
@@ -94,7 +92,7 @@ namespace ElriLin
                     })
                     .ToList();
 
-                WriteSheet("Detection Data", Headers, rows, 6, api);
+                FormImportAnyObjects.WriteSheet("Detection Data", Headers, rows, new[] { 6 }, api);
                 Globals.NoDetections = rows.Count == 0;
                 if (Globals.NoDetections)
                     Message.MessageBox("No detections were found in the selected period and groups.", "Detections", Globals.MessageType.Information);
@@ -141,20 +139,6 @@ namespace ElriLin
             return (Globals.UTC ? value : value.ToUniversalTime()).ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture);
         }
 
-        // all items of a cloud list, page by page until a page comes back short
-        internal static List<JToken> GetAll(string url, string listName, int batch)
-        {
-            List<JToken> all = new List<JToken>();
-            string separator = url.Contains("?") ? "&" : "?";
-            for (int start = 0; ; start += batch)
-            {
-                string json = new RestClientInterface(url + separator + "page_size=" + batch + "&start_index=" + start, HttpVerb.GET).MakeRequest(Globals.Token);
-                JArray page = (JArray)JObject.Parse(json)[listName];
-                all.AddRange(page);
-                if (page.Count < batch) return all;
-            }
-        }
-
         // the account's groups, all checked
         internal static void FillGroups(CheckedListBox list)
         {
@@ -177,29 +161,6 @@ namespace ElriLin
             foreach (Group group in list.CheckedItems)
                 ids.UnionWith((group.ChildrenIds ?? group.Value).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries));
             return ids;
-        }
-
-        // a data sheet: the title and figures, the headers in row 5 from column B, the rows below; dates in dateColumn (0-based)
-        internal static void WriteSheet(string sheetName, string[] headers, List<object[]> rows, int dateColumn, Stopwatch api)
-        {
-            AddinModule addIn = OBDELIXAddinModule.CurrentInstance as AddinModule;
-            ExcelHelper helper = new ExcelHelper();
-            helper.CreateWorksheet(sheetName);
-            helper.ClearAndLoad();
-
-            object[,] values = new object[rows.Count + 1, headers.Length];
-            for (int c = 0; c < headers.Length; c++)
-                values[0, c] = headers[c];
-            for (int r = 0; r < rows.Count; r++)
-                for (int c = 0; c < headers.Length; c++)
-                    values[r + 1, c] = rows[r][c];
-            addIn.ExcelApp.get_Range("A4", Type.Missing).get_Resize(rows.Count + 1, headers.Length).Value2 = values;
-            if (rows.Count > 0)
-                addIn.ExcelApp.get_Range("A5", Type.Missing).get_Offset(0, dateColumn).get_Resize(rows.Count, 1).NumberFormat = "yyyy/mm/dd hh:mm AM/PM;@";
-
-            addIn.ExcelApp.Columns.AutoFit();
-            helper.WriteHeaders(sheetName, headers.Length, rows.Count, api, false);
-            helper.CreateTopAndLeftMargins();
         }
     }
 }

@@ -170,15 +170,16 @@ namespace ElriLin
         /// <summary>
         /// Gets a list from the cloud (path, then query starting with &amp;), page by page of Globals.ApiBatch until a page comes back short.
         /// </summary>
-        internal static JArray GetList(string path, string query, string listName)
+        internal static JArray GetList(string path, string query, string listName, string server = null, int batch = 0)
         {
             JArray all = new JArray();
-            for (int start = 0; ; start += Globals.ApiBatch)
+            batch = batch > 0 ? batch : Globals.ApiBatch;
+            for (int start = 0; ; start += batch)
             {
-                string url = Globals.CloudServer + path + "?page_size=" + Globals.ApiBatch + "&start_index=" + start + query;
+                string url = (server ?? Globals.CloudServer) + path + "?page_size=" + batch + "&start_index=" + start + query;
                 JArray page = (JArray)Parse(new RestClientInterface(url, HttpVerb.GET).MakeRequest(Globals.Token))[listName];
                 all.Merge(page);
-                if (page.Count < Globals.ApiBatch) return all;
+                if (page.Count < batch) return all;
             }
         }
 

@@ -25,7 +25,7 @@ namespace ElriLin
         // the items of the account still in quarantine
         internal static List<JToken> GetQuarantine()
         {
-            return FormImportDetections.GetAll(Globals.CloudServer + "/api/v1/quarantine", "quarantine", Globals.ApiBatch)
+            return FormImportEndpoints.GetList("/api/v1/quarantine", "", "quarantine")
                 .Where(q => (string)q["status"] == "quarantined").ToList();
         }
 
@@ -49,7 +49,7 @@ namespace ElriLin
                         (string)q["path"], helper.ParseDateTime((string)q["quarantined_at"])
                     })
                     .ToList();
-                FormImportDetections.WriteSheet("Quarantine Data", Headers, rows, 5, api);
+                FormImportAnyObjects.WriteSheet("Quarantine Data", Headers, rows, new[] { 5 }, api);
                 Close();
             }
             catch (Exception ex)

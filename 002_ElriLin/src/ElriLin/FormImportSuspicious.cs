@@ -24,7 +24,7 @@ namespace ElriLin
         // all suspicious activity incidents of the account, from the EPR server
         internal static List<JToken> GetSuspicious()
         {
-            return FormImportDetections.GetAll(Globals.EprServer + "/api/v1/suspicious_activity", "suspicious_activity", Globals.ApiBatchSuspicious);
+            return FormImportEndpoints.GetList("/api/v1/suspicious_activity", "", "suspicious_activity", Globals.EprServer, Globals.ApiBatchSuspicious).ToList();
         }
 
         private void buttonImport_Click(object sender, EventArgs e)
@@ -45,7 +45,7 @@ namespace ElriLin
                         (int)s["score"], (string)s["status"], helper.ParseDateTime((string)s["detected_at"])
                     })
                     .ToList();
-                FormImportDetections.WriteSheet("Suspicious Activity Data", Headers, rows, 6, api);
+                FormImportAnyObjects.WriteSheet("Suspicious Activity Data", Headers, rows, new[] { 6 }, api);
                 Close();
             }
             catch (Exception ex)
