@@ -7,6 +7,11 @@ namespace Microsoft.Office.Interop.Excel {
 		xlRight = -4152
 	}
 
+	public enum XlSortOrder {
+		xlAscending = 1,
+		xlDescending = 2
+	}
+
 	public enum XlWindowView {
 		xlNormalView = 1,
 		xlPageBreakPreview = 2,

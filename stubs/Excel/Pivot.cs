@@ -138,6 +138,9 @@ namespace Microsoft.Office.Interop.Excel {
 					.OrderBy(g => g.Key == "(blank)" ? 2 : g.First()[row.column] is double ? 0 : 1)
 					.ThenBy(g => g.First()[row.column] is double ? (double)g.First()[row.column] : 0)
 					.ThenBy(g => g.Key, StringComparer.CurrentCultureIgnoreCase).ToList();
+			PivotField sortBy = row == null ? null : dataFields.FirstOrDefault(d => d.Caption == row.sortField);
+			if (sortBy != null)
+				groups = (row.sortOrder == XlSortOrder.xlDescending ? groups.OrderByDescending(g => sortBy.Aggregate(g)) : groups.OrderBy(g => sortBy.Aggregate(g))).ToList();
 			items = groups.Select(g => g.Key).ToArray();
 			return dataFields.Select(d => new KeyValuePair<string, double[]>(d.Caption,
 				(row == null ? new List<IEnumerable<object[]>> { records } : groups.Cast<IEnumerable<object[]>>().ToList()).Select(g => d.Aggregate(g)).ToArray())).ToList();
@@ -187,6 +190,8 @@ namespace Microsoft.Office.Interop.Excel {
 		internal XlPivotFieldOrientation orientation = XlPivotFieldOrientation.xlHidden;
 		internal int position;
 		internal string caption;
+		internal XlSortOrder sortOrder;
+		internal string sortField;
 		readonly XlConsolidationFunction function;
 		string numberFormat;
 
@@ -219,6 +224,13 @@ namespace Microsoft.Office.Interop.Excel {
 		}
 
 		public XlConsolidationFunction Function => function;
+
+		// sorts the field's items by the values of a data field (its caption)
+		public void AutoSort(int Order, string Field) {
+			sortOrder = (XlSortOrder)Order;
+			sortField = Field;
+			table.Lay();
+		}
 
 		public string Caption {
 			get { return caption ?? (function == XlConsolidationFunction.xlSum ? "Sum of " : function == XlConsolidationFunction.xlAverage ? "Average of "

@@ -108,6 +108,8 @@ namespace ElriLin.Tests
             Worksheet reports = fixture.Sheet("Detection Reports");
             Assert.Equal(3, (int)reports.PivotTables().Count);
             Assert.Equal(3, (int)reports.ChartObjects().Count);
+            // Top Detections: the most frequent detection first
+            Assert.Equal(Enumerable.Range(6, rows).GroupBy(r => Text(data, r, 4)).Max(g => g.Count()).ToString(), Text(reports, 6, 13));
         }
 
         [Fact]

@@ -129,6 +129,7 @@ namespace ElriLin
                 Excel.PivotField field = (Excel.PivotField)table.PivotFields(Reports[i, 1]);
                 field.Orientation = Excel.XlPivotFieldOrientation.xlRowField;
                 table.AddDataField(table.PivotFields(Reports[i, 1]), "Detections", Excel.XlConsolidationFunction.xlCount);
+                field.AutoSort((int)Excel.XlSortOrder.xlDescending, "Detections");
                 helper.CreateChart(Reports[i, 0], chartTop, Reports[i, 2], i == 1);
                 chartTop = Globals.ChartBottom;
             }
