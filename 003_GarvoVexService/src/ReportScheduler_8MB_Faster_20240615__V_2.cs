@@ -299,16 +299,7 @@ namespace GarvoVex.Service {
             }
 
             // OneView's portal as configured for the add-in, its SSO login on the cloud server
-            oneViewLogin.nebulaSsoUrl = ManagementServer + "/api/v1/auth/sso/login";
-            string portal = crypto.GetSettings("ExcelAddin", "ConfigOneViewServer");
-            if (!string.IsNullOrEmpty(portal)) {
-                oneViewLogin.loginUrl = portal + "/authentication/login";
-                oneViewLogin.accountUrl = portal + "/account/";
-                oneViewLogin.customerUrl = portal + "/customer/s/";
-                oneViewLogin.contactUrl = portal + "/contact/";
-                oneViewLogin.samlUrl = portal + "/nebula/signIn/";
-            }
-
+            oneViewLogin = FormLogin.NewOneViewLogin(ManagementServer);
 
         }
         #endregion

@@ -68,7 +68,7 @@ namespace ElriLin
         {
             if (oneView == null)
             {
-                oneView = NewOneViewLogin();
+                oneView = NewOneViewLogin(Globals.CloudServer);
                 foreach (KeyValuePair<string, string> site in oneView.Login(textBoxEmail.Text, textBoxPassword.Text))
                 {
                     siteIds.Add(site.Key);
@@ -91,11 +91,12 @@ namespace ElriLin
         }
 
         /// <summary>
-        /// A OneViewLogin pointed at the configured portal (ConfigOneViewServer) and at the cloud's SSO login.
+        /// A OneViewLogin pointed at the configured portal (ConfigOneViewServer) and at the cloud's SSO login;
+        /// the report service makes its own the same way.
         /// </summary>
-        private static OneViewLogin NewOneViewLogin()
+        public static OneViewLogin NewOneViewLogin(string cloudServer)
         {
-            OneViewLogin login = new OneViewLogin { nebulaSsoUrl = Globals.CloudServer + "/api/v1/auth/sso/login" };
+            OneViewLogin login = new OneViewLogin { nebulaSsoUrl = cloudServer + "/api/v1/auth/sso/login" };
             string portal = new Crypto().GetSettings("ExcelAddin", "ConfigOneViewServer");
             if (!string.IsNullOrEmpty(portal))
             {
