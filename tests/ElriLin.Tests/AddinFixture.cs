@@ -24,6 +24,12 @@ namespace ElriLin.Tests
         public readonly Microsoft.Office.Interop.Excel.Application Excel;
         public readonly AddinModule Addin;
 
+        /// <summary>
+        /// A user of the cloud stand-in's data, with its password.
+        /// </summary>
+        public static readonly Newtonsoft.Json.Linq.JObject User = Newtonsoft.Json.Linq.JToken.Parse(File.ReadAllText(Path.Combine(RepoRoot, "stubs", "DraberiaCloud", "data.json")))
+            .SelectTokens("$..*").OfType<Newtonsoft.Json.Linq.JObject>().First(o => o["email"] != null && o["password"] != null);
+
         public AddinFixture()
         {
             Registry.CurrentUser.DeleteSubKeyTree("Software\\Draberia", false);
@@ -93,6 +99,29 @@ namespace ElriLin.Tests
                 timer.Start();
                 action();
             }
+        }
+
+        /// <summary>
+        /// Clicks a ribbon control; the window it opens goes to the user's part, each message is read and closed.
+        /// Returns the messages shown.
+        /// </summary>
+        public List<string> Run(string control, Action<Form> user = null)
+        {
+            List<string> messages = new List<string>();
+            WithUser(form =>
+            {
+                RichTextBox text = form.Controls.OfType<RichTextBox>().FirstOrDefault();
+                if (text != null)
+                {
+                    messages.Add(text.Text);
+                    form.Close();
+                }
+                else if (user != null)
+                {
+                    form.BeginInvoke(user, form);
+                }
+            }, () => Click(control));
+            return messages;
         }
 
         /// <summary>

@@ -11,18 +11,14 @@ namespace ElriLin.Tests
     [Collection("Addin")]
     public class EndpointActionTests
     {
-        private static readonly JObject User = JToken.Parse(File.ReadAllText(Path.Combine(AddinFixture.RepoRoot, "stubs", "DraberiaCloud", "data.json")))
-            .SelectTokens("$..*").OfType<JObject>().First(o => o["email"] != null && o["password"] != null);
-
         private readonly AddinFixture fixture;
 
         public EndpointActionTests(AddinFixture fixture)
         {
             this.fixture = fixture;
-            fixture.Login((string)User["email"], (string)User["password"]);
+            fixture.Login((string)AddinFixture.User["email"], (string)AddinFixture.User["password"]);
             // the login that a ribbon click would take, so that the store can be read before the first click
             Globals.CloudServer = fixture.ServerUrl;
-            Globals.Token = new Crypto().Decrypt(new Crypto().GetSettings("ExcelAddin", "Token"));
         }
 
         [Fact]

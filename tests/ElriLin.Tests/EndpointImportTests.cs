@@ -12,17 +12,12 @@ namespace ElriLin.Tests
     [Collection("Addin")]
     public class EndpointImportTests
     {
-        private static readonly JObject User = JToken.Parse(File.ReadAllText(Path.Combine(AddinFixture.RepoRoot, "stubs", "DraberiaCloud", "data.json")))
-            .SelectTokens("$..*").OfType<JObject>().First(o => o["email"] != null && o["password"] != null);
-
         private readonly AddinFixture fixture;
 
         public EndpointImportTests(AddinFixture fixture)
         {
             this.fixture = fixture;
-            fixture.Login((string)User["email"], (string)User["password"]);
-            // the token in use, as FormLogin leaves it (CheckIfLoggedIn checks it before reading the stored one)
-            Globals.Token = new Crypto().Decrypt(new Crypto().GetSettings("ExcelAddin", "Token"));
+            fixture.Login((string)AddinFixture.User["email"], (string)AddinFixture.User["password"]);
         }
 
         [Fact]
@@ -49,7 +44,7 @@ namespace ElriLin.Tests
         public void EndpointComputersRefusesNoGroupAndCancelImportsNothing()
         {
             Delete("Endpoint Data");
-            List<string> messages = Run("obdelixRibbonButtonEndpoints", form =>
+            List<string> messages = fixture.Run("obdelixRibbonButtonEndpoints", form =>
             {
                 CheckedListBox groups = AddinFixture.Control<CheckedListBox>(form, "checkedListBoxGroups");
                 for (int i = 0; i < groups.Items.Count; i++)
@@ -68,7 +63,7 @@ namespace ElriLin.Tests
             Assert.Empty(ImportEndpoints(false));
             Globals.Machines["no-longer-in-the-cloud"] = new List<string> { "GONE-PC", "Windows", "Gone" };
 
-            Assert.Empty(Run("obdelixRibbonButtonAgentInfo"));
+            Assert.Empty(fixture.Run("obdelixRibbonButtonAgentInfo"));
             Worksheet sheet = fixture.Sheet("Agent Info Data");
             List<string> names = Column(sheet, "computer_name");
             Assert.NotEmpty(names);
@@ -81,7 +76,7 @@ namespace ElriLin.Tests
         public void AssetInformationImportsARowForEachEndpointWithAssets()
         {
             Assert.Empty(ImportEndpoints(false));
-            Assert.Empty(Run("obdelixRibbonButtonAssetInfo"));
+            Assert.Empty(fixture.Run("obdelixRibbonButtonAssetInfo"));
             Worksheet sheet = fixture.Sheet("Asset Info Data");
             Assert.Equal(Assets().Count + " rows", Text(sheet, 4, 3));
             Assert.DoesNotContain("software_installed", Headers(sheet));
@@ -91,7 +86,7 @@ namespace ElriLin.Tests
         public void SoftwareInstalledLeavesOutTheExcludedSoftware()
         {
             Assert.Empty(ImportEndpoints(false));
-            Assert.Empty(Run("obdelixRibbonButtonApplications"));
+            Assert.Empty(fixture.Run("obdelixRibbonButtonApplications"));
             ExcelHelper helper = new ExcelHelper();
             helper.InitiazeExcludedSoftware();
             int expected = Assets().Sum(a => a["software_installed"].Count(s => !helper.ExcludeSoftware((string)s["product"])));
@@ -104,7 +99,7 @@ namespace ElriLin.Tests
         public void UpdatesInstalledImportsARowForEachUpdate()
         {
             Assert.Empty(ImportEndpoints(false));
-            Assert.Empty(Run("obdelixRibbonButtonUpdates"));
+            Assert.Empty(fixture.Run("obdelixRibbonButtonUpdates"));
             Assert.Equal(Assets().Sum(a => a["updates_installed"].Count()) + " rows", Text(fixture.Sheet("Updates Installed Data"), 4, 3));
         }
 
@@ -112,7 +107,7 @@ namespace ElriLin.Tests
         public void ScanResultsImportsARowForEachScan()
         {
             Assert.Empty(ImportEndpoints(false));
-            Assert.Empty(Run("obdelixRibbonButtonScanResults"));
+            Assert.Empty(fixture.Run("obdelixRibbonButtonScanResults"));
             int expected = Globals.Machines.Keys.Sum(id => Get("/api/v1/machines/" + id + "/scan_results?page_size=100000&start_index=0")["scan_results"].Count());
             Assert.Equal(expected + " rows", Text(fixture.Sheet("Scan Results Data"), 4, 3));
         }
@@ -122,39 +117,18 @@ namespace ElriLin.Tests
         {
             Delete("Endpoint Data");
             Delete("Agent Info Data");
-            Assert.Contains("Please run \"Endpoint Computers", Assert.Single(Run("obdelixRibbonButtonAgentInfo")));
+            Assert.Contains("Please run \"Endpoint Computers", Assert.Single(fixture.Run("obdelixRibbonButtonAgentInfo")));
             Assert.Null(fixture.Sheet("Agent Info Data"));
         }
 
         // imports the endpoints of all groups as the user does; the messages shown
         private List<string> ImportEndpoints(bool reports)
         {
-            return Run("obdelixRibbonButtonEndpoints", form =>
+            return fixture.Run("obdelixRibbonButtonEndpoints", form =>
             {
                 AddinFixture.Control<RadioButton>(form, reports ? "radioButtonReports" : "radioButtonData").Checked = true;
                 AddinFixture.Control<Button>(form, "buttonImport").PerformClick();
             });
-        }
-
-        // clicks a ribbon control; the import's window goes to user (after the timer's tick, so that the
-        // messages its buttons show reach the timer too), a message is read and closed
-        private List<string> Run(string control, Action<Form> user = null)
-        {
-            List<string> messages = new List<string>();
-            AddinFixture.WithUser(form =>
-            {
-                RichTextBox text = form.Controls.OfType<RichTextBox>().FirstOrDefault();
-                if (text != null)
-                {
-                    messages.Add(text.Text);
-                    form.Close();
-                }
-                else if (user != null)
-                {
-                    form.BeginInvoke(user, form);
-                }
-            }, () => fixture.Click(control));
-            return messages;
         }
 
         // the asset information of the machines that the cloud has

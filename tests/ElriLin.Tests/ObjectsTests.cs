@@ -16,34 +16,31 @@ namespace ElriLin.Tests
     [Collection("Addin")]
     public class ObjectsTests
     {
-        private static readonly JObject User = JToken.Parse(File.ReadAllText(Path.Combine(AddinFixture.RepoRoot, "stubs", "DraberiaCloud", "data.json")))
-            .SelectTokens("$..*").OfType<JObject>().First(o => o["email"] != null && o["password"] != null);
-
         private readonly AddinFixture fixture;
 
         public ObjectsTests(AddinFixture fixture)
         {
             this.fixture = fixture;
-            fixture.Login((string)User["email"], (string)User["password"]);
+            fixture.Login((string)AddinFixture.User["email"], (string)AddinFixture.User["password"]);
         }
 
         [Fact]
         public void EventsAndTasksImportThoseOfThePeriod()
         {
-            Assert.Empty(Run("obdelixRibbonButtonEvents", form => Pick(form, "comboBoxPeriod", "Last 7 Days", "buttonImport")));
+            Assert.Empty(fixture.Run("obdelixRibbonButtonEvents", form => Pick(form, "comboBoxPeriod", "Last 7 Days", "buttonImport")));
             List<Dictionary<string, string>> events = Table("Event Data");
             JArray cloudEvents = Cloud("events", "&start_date=" + DateTime.UtcNow.AddDays(-7).ToString("yyyy-MM-ddTHH:mm:ssZ"));
             Assert.Equal(cloudEvents.Select(e => (string)e["message"]).OrderBy(m => m), events.Select(e => e["Message"]).OrderBy(m => m));
             Assert.True(cloudEvents.Count < Cloud("events", "").Count);
 
-            Assert.Empty(Run("obdelixRibbonButtonTask", form => Pick(form, "comboBoxPeriod", "Last 90 Days", "buttonImport")));
+            Assert.Empty(fixture.Run("obdelixRibbonButtonTask", form => Pick(form, "comboBoxPeriod", "Last 90 Days", "buttonImport")));
             Assert.Equal(Cloud("jobs", "").Select(j => (string)j["status"]).OrderBy(s => s), Table("Task Data").Select(t => t["Status"]).OrderBy(s => s));
         }
 
         [Fact]
         public void GroupsImportWithoutADialogTheFullNamesMachinesAndPolicies()
         {
-            Assert.Empty(Run("obdelixRibbonSplitButtonGroups"));
+            Assert.Empty(fixture.Run("obdelixRibbonSplitButtonGroups"));
             List<Dictionary<string, string>> groups = Table("Group Data");
             JArray cloud = Cloud("groups", "");
             Assert.Equal(cloud.Count, groups.Count);
@@ -60,11 +57,11 @@ namespace ElriLin.Tests
         {
             Worksheet old = fixture.Sheet("Policy Data");
             if (old != null) old.Delete();
-            List<string> messages = Run("obdelixRibbonButtonObjects", form => Press(form, "buttonImport", "buttonCancel"));
+            List<string> messages = fixture.Run("obdelixRibbonButtonObjects", form => Press(form, "buttonImport", "buttonCancel"));
             Assert.Contains("select the kind", Assert.Single(messages));
             Assert.Null(fixture.Sheet("Policy Data"));
 
-            Assert.Empty(Run("obdelixRibbonButtonObjects", form => Pick(form, "comboBoxObjects", "Policies", "buttonImport")));
+            Assert.Empty(fixture.Run("obdelixRibbonButtonObjects", form => Pick(form, "comboBoxObjects", "Policies", "buttonImport")));
             List<Dictionary<string, string>> policies = Table("Policy Data");
             Assert.Equal(Cloud("policies", "").Select(p => (string)p["name"]).OrderBy(n => n), policies.Select(p => p["name"]).OrderBy(n => n));
             Assert.Contains("description", policies[0].Keys);
@@ -73,7 +70,7 @@ namespace ElriLin.Tests
         [Fact]
         public void ChangeGroupPolicyRefusesNothingPickedAndSetsThePolicyOnTheTickedGroup()
         {
-            List<string> messages = Run("obdelixRibbonButtonChangeGroupPolicy", form =>
+            List<string> messages = fixture.Run("obdelixRibbonButtonChangeGroupPolicy", form =>
             {
                 Press(form, "buttonChange");
                 CheckedListBox groups = AddinFixture.Control<CheckedListBox>(form, "checkedListBoxGroups");
@@ -84,7 +81,7 @@ namespace ElriLin.Tests
             Assert.Contains("Servers is now set on 1 group(s)", messages[1]);
 
             // a later import shows it
-            Assert.Empty(Run("ObdelixRibbonButtonImportGroup"));
+            Assert.Empty(fixture.Run("ObdelixRibbonButtonImportGroup"));
             Assert.Equal("Servers", Table("Group Data").Single(g => g["Group"] == "Europe >> Sales")["Policy"]);
         }
 
@@ -92,7 +89,7 @@ namespace ElriLin.Tests
         public void BulkLoadExclusionsRefusesAnEmptyListAddsTheGoodLinesAndReportsTheBadOnes()
         {
             string folder = @"C:\Tools\" + Guid.NewGuid().ToString("N");
-            List<string> messages = Run("obdelixRibbonButtonBulkLoadExclusions", form =>
+            List<string> messages = fixture.Run("obdelixRibbonButtonBulkLoadExclusions", form =>
             {
                 Press(form, "buttonAdd");
                 AddinFixture.Control<TextBox>(form, "textBoxExclusions").Text =
@@ -114,7 +111,7 @@ namespace ElriLin.Tests
         public void EditGroupsScheduleShowsTheScheduleGroupsRefusesNoneAndSavesTheTickedOnes()
         {
             List<string> ticked = null;
-            List<string> messages = Run("ObdelixRibbonButtonEditGroupsSchedule", form =>
+            List<string> messages = fixture.Run("ObdelixRibbonButtonEditGroupsSchedule", form =>
             {
                 CheckedListBox groups = AddinFixture.Control<CheckedListBox>(form, "checkedListBoxGroups");
                 Pick(form, "comboBoxSchedules", "Weekly Threat Scan");
@@ -132,19 +129,19 @@ namespace ElriLin.Tests
         [Fact]
         public void ExecutiveSummaryChartsTheReportsAndColoursEachKpiByItsThresholds()
         {
-            Assert.Empty(Run("obdelixRibbonButtonEndpoints", form =>
+            Assert.Empty(fixture.Run("obdelixRibbonButtonEndpoints", form =>
             {
                 AddinFixture.Control<RadioButton>(form, "radioButtonReports").Checked = true;
                 Press(form, "buttonImport");
             }));
-            Assert.Empty(Run("obdelixRibbonButtonThreats", form =>
+            Assert.Empty(fixture.Run("obdelixRibbonButtonThreats", form =>
             {
                 AddinFixture.Control<ComboBox>(form, "comboBoxPeriod").SelectedIndex = 4;
                 AddinFixture.Control<CheckBox>(form, "checkBoxReports").Checked = true;
                 Press(form, "buttonImport");
             }));
 
-            Assert.Empty(Run("obdelixRibbonButtonReport", form =>
+            Assert.Empty(fixture.Run("obdelixRibbonButtonReport", form =>
             {
                 AddinFixture.Control<TextBox>(form, "textBoxTitle").Text = "Contoso Security";
                 Press(form, "buttonCreate");
@@ -163,27 +160,6 @@ namespace ElriLin.Tests
                 Assert.Equal(status, Text(summary, rows[kpi], 3));
                 Assert.Equal(ColorTranslator.ToOle(colour), Convert.ToInt32(summary.Cells[rows[kpi], 3].Interior.Color));
             }
-        }
-
-        // clicks a ribbon control; its window goes to user (posted, so that the timer sees the dialogs its steps open),
-        // each message is read and closed; the messages shown
-        private List<string> Run(string control, Action<Form> user = null)
-        {
-            List<string> messages = new List<string>();
-            AddinFixture.WithUser(form =>
-            {
-                RichTextBox text = form.Controls.OfType<RichTextBox>().FirstOrDefault();
-                if (text != null)
-                {
-                    messages.Add(text.Text);
-                    form.Close();
-                }
-                else if (user != null)
-                {
-                    form.BeginInvoke(user, form);
-                }
-            }, () => fixture.Click(control));
-            return messages;
         }
 
         private static void Press(Form form, params string[] buttons)
