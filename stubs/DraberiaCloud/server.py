@@ -28,7 +28,7 @@ Cloud API
   PUT  /api/v1/machines/{id} {"group_id"}    moves;  PUT /api/v1/groups/{id} {"policy_id"} sets the policy (and its machines')
   POST /api/v1/jobs {"command", "machine_ids"} (or /api/v1/jobs/{command}): scan, scan_and_remediate, reboot,
        isolate, restore_from_isolation, ... a job each, and the endpoint status changes
-  POST /api/v1/quarantine/{restore|delete} {"ids"}   POST /api/v1/suspicious_activity/close {"ids"}
+  POST /api/v1/quarantine/{restore|delete} {"ids"}   POST /api/v1/suspicious_activity/{remediate|close} {"ids"}
 OneView portal (same server; cookies mbsid, then sso_assertion)
   POST /authentication/login {email,password}   GET /account/{email}   GET /contact/{email}   GET /customer/s/{account}
   GET  /nebula/signIn/{customer}  {"requestInfo": {"endpoint"}, "requestBody": {"SAMLResponse"}} or {}
@@ -314,13 +314,13 @@ def h_action(h, m, q, body):
     if name == "quarantine" and act in ("restore", "delete"):
         done, missing = remove("quarantine", ids_of(body, "quarantine_ids"))
         return 200, {("restored" if act == "restore" else "deleted"): done, "not_found": missing}
-    if name == "suspicious_activity" and act == "close":
+    if name == "suspicious_activity" and act in ("remediate", "close"):
         ids = ids_of(body, "incident_ids")
-        closed = [s for s in STORE[name] if s["id"] in ids]
-        for s in closed:
-            s["status"] = "closed"
-        done = [s["id"] for s in closed]
-        return 200, {"closed": done, "not_found": [i for i in ids if i not in done]}
+        found = [s for s in STORE[name] if s["id"] in ids]
+        for s in found:
+            s["status"] = act + "d"
+        done = [s["id"] for s in found]
+        return 200, {act + "d": done, "not_found": [i for i in ids if i not in done]}
     raise Error(404, "Not found: POST /api/v1/%s/%s" % (m["coll"], act))
 
 
@@ -464,7 +464,7 @@ ROUTES = [(method, re.compile(pattern + "$"), handler, auth) for method, pattern
     ("GET", r"/api/v1/machines/" + ID + "/asset_info", h_asset_info, True),
     ("GET", r"/api/v1/machines/" + ID + "/(?P<sub>\w+)", h_machine_list, True),
     ("POST", r"/api/v1/jobs", h_jobs, True),
-    ("POST", r"/api/v1/(?P<coll>\w+)/(?P<act>delete|move|restore|close)", h_action, True),
+    ("POST", r"/api/v1/(?P<coll>\w+)/(?P<act>delete|move|restore|remediate|close)", h_action, True),
     ("POST", r"/api/v1/jobs/(?P<cmd>\w+)", h_jobs, True),
     ("POST", r"/api/v1/(?P<coll>\w+)/(?P<sub>[^/]+)/(?P<act>delete|restore|close)", lambda h, m, q, b: h_action(
         h, {"coll": m["coll"], "act": m["act"]}, q, [m["sub"]]), True),

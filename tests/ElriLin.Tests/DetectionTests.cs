@@ -210,20 +210,31 @@ namespace ElriLin.Tests
         }
 
         [Fact]
-        public void CloseIncidentsRefusesNothingPickedAndClosesThePickedIncident()
+        public void RemediateOrCloseIncidentsRefusesNothingPickedAndRemediatesOrClosesThePickedIncident()
         {
-            string id = null;
+            string remediated = null, closed = null;
             List<string> messages = Run("obdelixRibbonButtonCloseIncidents", form =>
             {
                 Click(form, "buttonClose");
+                AddinFixture.Control<RadioButton>(form, "radioButtonRemediate").Checked = true;
                 ListViewItem item = AddinFixture.Control<ListView>(form, "listViewIncidents").Items[0];
                 item.Checked = true;
-                id = (string)item.Tag;
+                remediated = (string)item.Tag;
                 Click(form, "buttonClose");
             });
+            // a remediated incident is no longer open: the next pick is another one
+            messages.AddRange(Run("obdelixRibbonButtonCloseIncidents", form =>
+            {
+                ListViewItem item = AddinFixture.Control<ListView>(form, "listViewIncidents").Items[0];
+                item.Checked = true;
+                closed = (string)item.Tag;
+                Click(form, "buttonClose");
+            }));
 
-            Assert.Equal(new[] { "Please check the incidents to close.", "1 incident(s) closed." }, messages);
-            Assert.Equal("closed", (string)Cloud(Globals.EprServer + "/api/v1/suspicious_activity", "suspicious_activity").Single(s => (string)s["id"] == id)["status"]);
+            Assert.Equal(new[] { "Please check the incidents to close.", "1 incident(s) remediated.", "1 incident(s) closed." }, messages);
+            JArray incidents = Cloud(Globals.EprServer + "/api/v1/suspicious_activity", "suspicious_activity");
+            Assert.Equal("remediated", (string)incidents.Single(s => (string)s["id"] == remediated)["status"]);
+            Assert.Equal("closed", (string)incidents.Single(s => (string)s["id"] == closed)["status"]);
         }
     }
 }

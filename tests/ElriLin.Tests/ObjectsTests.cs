@@ -149,6 +149,9 @@ namespace ElriLin.Tests
             Worksheet summary = fixture.Sheet("Summary Reports");
             Assert.Equal("Contoso Security", Text(summary, 1, 1).Trim());
             Assert.Equal(8, (int)summary.ChartObjects().Count);
+            // Top Detections in the order of "Detection Reports": the most frequent detection first
+            dynamic top = summary.PivotTables().Item("PivotTableDetectionName").TableRange1;
+            Assert.Equal(Text(fixture.Sheet("Detection Reports"), 6, 13), Text(summary, top.Row + 1, top.Column + 1));
             Dictionary<string, int> rows = Enumerable.Range(5, 9).Where(r => Text(summary, r, 1) != "").ToDictionary(r => Text(summary, r, 1));
             Assert.Equal(Globals.ActiveAgents + "%", Text(summary, rows["Active endpoints"], 2));
             foreach (string kpi in new[] { "Active endpoints", "Protected endpoints", "Scan needed", "Reboot required" })

@@ -161,11 +161,17 @@ namespace ElriLin.Tests
                 {
                     AddinFixture.Control<RadioButton>(login, "radioButtonOneView").Checked = true;
                     Set(login, "textBoxEmail", "tech@oneview.example");
+                    Set(login, "textBoxPassword", "wrong");
+                    Press(login, "buttonLogin");
+                    // a failed portal login is tried again with the right password
                     Set(login, "textBoxPassword", "OneView#2");
                     Press(login, "buttonLogin");
                     Press(login, "buttonLogin");
+                    // still open when the site's login failed
+                    if (login.DialogResult != DialogResult.OK) login.Close();
                 });
-                Assert.Equal("OneView: Please choose the site and log in again.", messages[0]);
+                Assert.StartsWith("Login failed: ", messages[0]);
+                Assert.Equal("OneView: Please choose the site and log in again.", messages[1]);
                 Assert.Equal("ov-site-contoso", crypto.GetSettings("ExcelAddin\\OneView", "SiteId"));
                 Assert.Equal("Email: admin@contoso.example", Caption("obdelixRibbonLabel3"));
             }

@@ -7,7 +7,7 @@ using Newtonsoft.Json.Linq;
 namespace ElriLin
 {
     /// <summary>
-    /// Closes the open suspicious activity incidents that the user checks.
+    /// Remediates or closes the open suspicious activity incidents that the user checks.
     /// </summary>
     public partial class FormBulkCloseIncidents : Form
     {
@@ -29,19 +29,25 @@ namespace ElriLin
                 item.Checked = checkBoxAll.Checked;
         }
 
+        private void radioButtonAction_CheckedChanged(object sender, EventArgs e)
+        {
+            buttonClose.Text = (radioButtonRemediate.Checked ? "Remediate" : "Close") + " Incidents";
+        }
+
         private void buttonClose_Click(object sender, EventArgs e)
         {
+            string action = radioButtonRemediate.Checked ? "remediate" : "close";
             List<string> ids = listViewIncidents.CheckedItems.Cast<ListViewItem>().Select(item => (string)item.Tag).ToList();
             if (ids.Count == 0)
             {
-                Message.MessageBox("Please check the incidents to close.", Text, Globals.MessageType.Information);
+                Message.MessageBox("Please check the incidents to " + action + ".", Text, Globals.MessageType.Information);
                 return;
             }
             try
             {
-                new RestClientInterface(Globals.EprServer + "/api/v1/suspicious_activity/close", HttpVerb.POST, new JObject(new JProperty("ids", new JArray(ids))).ToString())
+                new RestClientInterface(Globals.EprServer + "/api/v1/suspicious_activity/" + action, HttpVerb.POST, new JObject(new JProperty("ids", new JArray(ids))).ToString())
                     .MakeRequest(Globals.Token);
-                Message.MessageBox(ids.Count + " incident(s) closed.", Text, Globals.MessageType.Information);
+                Message.MessageBox(ids.Count + " incident(s) " + action + "d.", Text, Globals.MessageType.Information);
                 Close();
             }
             catch (Exception ex)

@@ -129,6 +129,7 @@ namespace ElriLin
             Excel.PivotField rowField = (Excel.PivotField)copy.PivotFields(field);
             rowField.Orientation = Excel.XlPivotFieldOrientation.xlRowField;
             copy.AddDataField(rowField, caption, Excel.XlConsolidationFunction.xlCount);
+            if (caption == "Detections") rowField.AutoSort((int)Excel.XlSortOrder.xlDescending, caption);
             return true;
         }
     }

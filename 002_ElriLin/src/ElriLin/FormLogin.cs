@@ -68,8 +68,11 @@ namespace ElriLin
         {
             if (oneView == null)
             {
-                oneView = NewOneViewLogin(Globals.CloudServer);
-                foreach (KeyValuePair<string, string> site in oneView.Login(textBoxEmail.Text, textBoxPassword.Text))
+                OneViewLogin login = NewOneViewLogin(Globals.CloudServer);
+                // kept only once the portal has answered, so that a failed login is tried again on the next click
+                Dictionary<string, string> sites = login.Login(textBoxEmail.Text, textBoxPassword.Text);
+                oneView = login;
+                foreach (KeyValuePair<string, string> site in sites)
                 {
                     siteIds.Add(site.Key);
                     comboBoxSites.Items.Add(site.Value);
