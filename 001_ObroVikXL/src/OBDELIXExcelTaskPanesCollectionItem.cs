@@ -308,6 +308,7 @@ namespace ObroVik.XL {
     /// </summary>
     public OBDELIXExcelTaskPanesCollectionItem() {
       taskPaneInstances = new OBDELIXExcelCachedTaskPanesCollection();
+      taskPaneInstancesCollection = new OBDELIXExcelTaskPaneInstancesCollection(taskPaneInstances.Instances);
     }
     /// <summary>
     /// Initializes a new instance of the <see cref="OBDELIXExcelTaskPanesCollectionItem"/> class.

@@ -62,6 +62,10 @@ namespace ObroVik.XL.Tests {
 			manager.Items.Remove(extra);
 			Assert.False(manager.Items.Contains(extra));
 			Assert.True(pane.IsDisposed);
+			OBDELIXExcelTaskPanesCollectionItem plain = new OBDELIXExcelTaskPanesCollectionItem();
+			plain.TaskPaneClassName = "ExamplePane";
+			manager.Items.Add(plain);
+			Assert.Same(plain.CreateTaskPaneInstance(), plain.TaskPaneInstances[0]);
 		}
 
 		[Fact]
