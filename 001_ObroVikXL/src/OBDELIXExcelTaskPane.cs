@@ -82,6 +82,7 @@ namespace ObroVik.XL {
                 Log.AddIndent();
                 if (!this.Visible) {
                     Log.AddWarning("form is hidden");
+                    Log.RemoveIndent();
                     return;
                 }
                 if (this.Item != null) {
@@ -116,14 +117,17 @@ namespace ObroVik.XL {
                 Log.AddIndent();
                 if (this.ExcelTaskPanesManager == null) {
                     Log.AddWarning("ExcelTaskPanesManager == null");
+                    Log.RemoveIndent();
                     return;
                 }
                 if (this.manager.AutomationMode) {
                     Log.AddWarning("Excel in automation mode.");
+                    Log.RemoveIndent();
                     return;
                 }
                 if (this.Item == null) {
                     Log.AddWarning("Item == null");
+                    Log.RemoveIndent();
                     return;
                 }
                 this.UpdateObdelixLayoutKey((ObdelixItemType)appWindowProperty.ItemType);
