@@ -408,7 +408,7 @@ namespace ObroVik.XL {
 
 			Microsoft.Win32.RegistryKey ExcelCurrVersionKey = null;
 			try {
-				ExcelCurrVersionKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey("Excel.Application", false).OpenSubKey("CurVer", false);
+				ExcelCurrVersionKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(@"Excel.Application\CurVer", false);
 			}
 			catch (System.Exception ex) {
 				Log.AddException("Could not open the ClassesRoot.[Excel.Application].CurrVer key" + ex.Message, ex.StackTrace);
@@ -603,9 +603,9 @@ namespace ObroVik.XL {
 			Microsoft.Win32.RegistryKey PositionSubKey = ObdelixRegistryKey();
 			if (PositionSubKey != null) {
 				result = PositionSubKey.GetValue(Position.ToString() + OBDELIXForm.SizeKeyValue, 0);
+				PositionSubKey.Close();
 				if ((result != null) && (result is int))
 					return (int)result;
-				PositionSubKey.Close();
 			}
 			return 0;
 		}
@@ -615,12 +615,7 @@ namespace ObroVik.XL {
 		internal static Microsoft.Win32.RegistryKey ObdelixRegistryKey() {
 			Microsoft.Win32.RegistryKey key =
 				Microsoft.Win32.Registry.CurrentUser
-				.CreateSubKey("Software")
-				.CreateSubKey("Microsoft")
-				.CreateSubKey("Office")
-				.CreateSubKey("Excel")
-				.CreateSubKey("AddIns")
-				.CreateSubKey(ObroVik.XL.Globals.ADXXLForm);
+				.CreateSubKey(@"Software\Microsoft\Office\Excel\AddIns\" + ObroVik.XL.Globals.ADXXLForm);
 			return key;
 		}
 

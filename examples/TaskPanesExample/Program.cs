@@ -83,7 +83,8 @@ namespace TaskPanesExample {
 				+ "; allowed " + item.AllowedDropPositions + ": drop on Left " + manager.CheckAllowedDropPosition(item, OBDELIXWindowLayout.Left)
 				+ ", on Top " + manager.CheckAllowedDropPosition(item, OBDELIXWindowLayout.Top) + "; layout Left is position " + manager.GetPosition(ObdelixItemType.XLMain, OBDELIXWindowLayout.Left));
 			item.Position = OBDELIXExcelTaskPanePosition.Left;
-			OBDELIXExcelTaskPanesManager.ObdelixRegistryKey().SetValue("Left" + OBDELIXForm.SizeKeyValue, 250);
+			using (RegistryKey key = OBDELIXExcelTaskPanesManager.ObdelixRegistryKey())
+				key.SetValue("Left" + OBDELIXForm.SizeKeyValue, 250);
 			using (RegistryKey key = item.ItemRegistryKey())
 				Console.WriteLine("   position saved " + (OBDELIXExcelTaskPanePosition)key.GetValue("Position") + ", layout " + manager.GetObdelixLayout(item, ObdelixItemType.XLMain) + ", Left's size " + manager.GetPositionSize(OBDELIXExcelTaskPanePosition.Left));
 
