@@ -625,6 +625,12 @@ namespace ObroVik.XL {
           if (!isHiddenStateAllowed && defaultRegionState == OBDELIXRegionState.Hidden) {
             defaultRegionState = OBDELIXRegionState.Minimized;
           }
+          if (!isMinimizedStateAllowed && defaultRegionState == OBDELIXRegionState.Minimized) {
+            defaultRegionState = OBDELIXRegionState.Normal;
+          }
+          if (!isNormalStateAllowed && defaultRegionState == OBDELIXRegionState.Normal) {
+            defaultRegionState = OBDELIXRegionState.Minimized;
+          }
           if (defaultRegionState == OBDELIXRegionState.Minimized) {
             AlwaysShowHeader = true;
           }
