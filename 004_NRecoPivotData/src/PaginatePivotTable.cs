@@ -151,7 +151,7 @@ namespace NReco.PivotData {
 			// add 'prev' and 'next' groups
 			if (keys.Length <= limit && offset==0)
 				return keys;
-			int nextOffsetLimit = offset+limit;
+			long nextOffsetLimit = (long)offset+limit;
 			bool isPrev = offset > 0;
 			bool isNext = nextOffsetLimit < keys.Length;
 

@@ -70,6 +70,8 @@ namespace NReco.PivotData.Tests {
 			Assert.Contains(new KeyValuePair<string, string>("data-offset", "2"), HtmlAttributes(page.ColumnKeys[2].DimKeys[0]));
 			Assert.Equal("...", page.GetValue(page.RowKeys[1], page.ColumnKeys[1]).Value);
 			Assert.Equal(2u, page.GetValue(page.RowKeys[0], null).Value);
+			var rest = new PaginatePivotTable(Table(), new PaginatePivotTable.Page { Offset = 1 }, new PaginatePivotTable.Page());
+			Assert.Equal(new object[] { "...", "Sales" }, rest.RowKeys.Select(k => k.DimKeys[0] as string ?? "..."));
 		}
 
 		[Fact]
