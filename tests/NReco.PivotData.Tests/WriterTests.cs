@@ -32,6 +32,8 @@ namespace NReco.PivotData.Tests {
 			Assert.Equal("Totals", sorted[0][0]);
 			Assert.Equal("WINDOWS", sorted[1][0]);
 			Assert.Equal(3u, sorted[1][1]);
+			var empty = new PivotTable(new[] { "group", "os" }, null, new PivotData(new[] { "group", "os" }, new CountAggregatorFactory()));
+			Assert.Single(new PivotTableDataTableWriter("os") { SubtotalRows = true }.Write(empty).Rows);
 		}
 
 		[Fact]

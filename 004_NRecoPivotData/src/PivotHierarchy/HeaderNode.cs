@@ -130,7 +130,7 @@ namespace PivotHierarchy {
 							&& !isDataHeaderCell);
 						HeaderNode hc;
 						
-						hc = new HeaderNode(i, SliceKey(rk, i), ri, isDataHeaderCell ? -1 : levelAggIndexes[lastDimIndex]);
+						hc = new HeaderNode(i, SliceKey(rk, i), ri, isDataHeaderCell ? -1 : levelAggIndexes[i]);
 						if (isEmptyNonLeaf) {
 							hc.IsMerged = true;
 							hc.ShowLabel = false;
@@ -211,6 +211,8 @@ namespace PivotHierarchy {
 			}
 			for (int level=length-1; level>=0; level--) {
 				var prevKey = lastKeys[level];
+				if (prevKey==null)
+					continue;
 				var dimKeys = new object[prevKey.DimKeys.Length];
 				for (int i=0; i<dimKeys.Length; i++) {
 					dimKeys[i] = i>level ? NReco.PivotData.Key.Empty : prevKey.DimKeys[i];
