@@ -208,6 +208,7 @@ namespace NReco.PivotData {
 						var yVal = getAggregatorValue(getSortMeasure(y), m);
 						var r = useKeyComparer.Compare(xVal, yVal);
 						if (r!=0)  return r;
+						return NaturalSortKeyComparer.Instance.Compare(((object[])a.DimKeys)[i], ((object[])b.DimKeys)[i]);
 					}
 				}
 				// otherwise compare simple keys

@@ -122,6 +122,10 @@ namespace NReco.PivotData.Tests {
 			cfg.SortByValue.Direction = ListSortDirection.Ascending;
 			table = new PivotTableFactory().Create(pvtData, cfg);
 			Assert.Equal(new[] { "Sales/MAC", "Sales/WINDOWS", "Dev/WINDOWS", "Dev/LINUX" }, table.RowKeys.Select(k => k.DimKeys[0] + "/" + k.DimKeys[1]));
+			var tied = new PivotData(new[] { "group", "os" }, new SumAggregatorFactory("score"), new[] {
+				new { group = "A", os = "x", score = 1 }, new { group = "A", os = "y", score = 3 }, new { group = "B", os = "x", score = 2 }, new { group = "B", os = "y", score = 2 } });
+			table = new PivotTableFactory().Create(tied, cfg);
+			Assert.Equal(new[] { "A/x", "A/y", "B/x", "B/y" }, table.RowKeys.Select(k => k.DimKeys[0] + "/" + k.DimKeys[1]));
 
 			cfg.SortByValue = null;
 			cfg.OrderKeys = new[] { new PivotTableConfiguration.AxisKeysOrder(PivotTableConfiguration.TableAxis.Rows, 0, ListSortDirection.Descending) };
