@@ -79,7 +79,7 @@ namespace NReco.PivotData {
 				case TypeCode.Double:
 				case TypeCode.Decimal:
 				case TypeCode.DateTime:
-				case TypeCode.Object:
+				case TypeCode.Object when arr != null:
 					break;
 				default:
 					code = TypeCode.String;

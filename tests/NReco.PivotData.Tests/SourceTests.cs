@@ -26,7 +26,7 @@ namespace NReco.PivotData.Tests {
 
 		static void GroupedRows(Action<IEnumerable, Func<object, string, object>> handler) {
 			var rows = new[] {
-				new Hashtable { { "os", "MAC" }, { "cnt", 2 }, { "score_sum", 5 }, { "score_average", 2.5 } },
+				new Hashtable { { "os", "MAC" }, { "cnt", 2 }, { "score_sum", 5 }, { "score_average", 2.5 }, { "score_variance", 0.25 } },
 				new Hashtable { { "os", "MAC" }, { "cnt", 1 }, { "score_sum", 4 }, { "score_average", 4 } },
 				new Hashtable { { "os", "LINUX" }, { "cnt", 3 }, { "score_sum", 9 }, { "score_average", 3 } }
 			};
@@ -41,6 +41,8 @@ namespace NReco.PivotData.Tests {
 			var pvtData = reader.Read(cfg, new PivotDataFactory());
 			Assert.Equal(new object[] { 3u, 9M, 3M }, (object[])pvtData["MAC"].Value);
 			Assert.Equal(new object[] { 6u, 18M, 3M }, (object[])pvtData[Key.Empty].Value);
+			var variance = reader.Read(Config(new AggregatorFactoryConfiguration("Variance", new object[] { "score", "Variance" })), new PivotDataFactory());
+			Assert.Equal(2.0 / 3, (double)variance["MAC"].Value, 6);
 			var ex = Assert.Throws<NotSupportedException>(() => reader.Read(Config(new AggregatorFactoryConfiguration("Mode", new object[] { "score" })), new PivotDataFactory()));
 			Assert.Equal("Aggregator Mode is not supported by grouped source.", ex.Message);
 		}
@@ -68,6 +70,9 @@ namespace NReco.PivotData.Tests {
 			var merged = new PivotData(new[] { "group", "os" }, new CountAggregatorFactory());
 			merged.SetState(new PivotDataState(2, state.KeyValues, new[] { state.ValueKeys[0], state.ValueKeys[0] }, new object[] { 2u, 3u }));
 			Assert.Equal(5u, merged[Key.Empty, Key.Empty].Value);
+			var output = new MemoryStream();
+			new PivotDataState(new PivotData(new[] { "id" }, new CountAggregatorFactory(), new[] { new { id = Guid.Empty } })).Serialize(output);
+			Assert.Contains(Guid.Empty.ToString(), System.Text.Encoding.UTF8.GetString(output.ToArray()));
 		}
 	}
 }

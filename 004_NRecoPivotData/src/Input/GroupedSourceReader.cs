@@ -171,10 +171,13 @@ namespace NReco.PivotData.Input {
             public object GetAggregatorState(AggregatorFactoryConfiguration aggrCfg, object row, Func<object, string, object> getValue)
             {
                 var pivotState = genericComposer.GetAggregatorState(aggrCfg, row, getValue) as object[];
-                uint n = (uint)pivotState[0];
-                double xAvg = (double)pivotState[1];
-                double yAvg = (double)pivotState[2];
-                pivotState[2] = yAvg * n;
+                if (pivotState[0] != null && pivotState[2] != null)
+                {
+                    uint n = (uint)pivotState[0];
+                    double xAvg = System.Convert.ToDouble(pivotState[1]);
+                    double yAvg = (double)pivotState[2];
+                    pivotState[2] = yAvg * n;
+                }
                 return pivotState;
             }
         }
