@@ -41,7 +41,7 @@ namespace NReco.PivotData {
 				return false;
 			if (this.Params != null) {
 				if (o.Params == null)
-					return false;
+					return Params.Length == 0;
 				if (Params.Length != o.Params.Length)
 					return false;
 				for (int i = 0; i < Params.Length; i++)

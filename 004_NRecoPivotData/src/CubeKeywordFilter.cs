@@ -300,6 +300,7 @@ namespace NReco.PivotData {
 					if (andKeywords.Length == 0)
 						continue;
 					searchQ = andKeywords[0];
+					searchF.ParseText(searchQ);
 					if (andKeywords.Length > 1) {
 						searchF.AndTerms = new KeywordTerm[andKeywords.Length - 1];
 						for (int j = 1; j < andKeywords.Length; j++) {
@@ -308,7 +309,6 @@ namespace NReco.PivotData {
 							searchRootFilters.Add(searchF.AndTerms[j-1]);
 						}
 					}
-					searchF.ParseText(searchQ);
 				} else {
 					searchF.ParseText(searchQ);
 				}

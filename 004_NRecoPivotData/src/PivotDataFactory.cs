@@ -80,6 +80,8 @@ namespace NReco.PivotData {
 							if (quantileVal<0.0M || quantileVal>1.0M) {
 								quantileVal = 0.5M;
 							}
+						} else {
+							quantileVal = 0.5M;
 						}
 						return new QuantileAggregatorFactory( mandatoryField(f, prms), quantileVal );
 					},

@@ -57,7 +57,7 @@ namespace NReco.PivotData.Input {
                 yield break;
             if (jsonReader.TokenType != JsonToken.StartArray)
                 throw new JsonException( Resources.LazyStringTable.GetString122());
-            while (MoveToNextToken(jsonReader))
+            while (rowIx < rowLimit && MoveToNextToken(jsonReader))
             {
                 JsonRow dataRow = null;
                 switch (jsonReader.TokenType)

@@ -112,7 +112,7 @@ namespace NReco.PivotData.Output {
                 ds.Tables.Add(dstDimTable);
                 FillDimTable(dstDimTable, dimType, dimKeyMaps[dim]);
 				// create relation
-				ds.Relations.Add(String.Format("FK_{0}",dimKeyColumn),factDimKeyColumn,dstDimTable.PrimaryKey[0],false);
+				ds.Relations.Add(String.Format("FK_{0}",dimKeyColumn),dstDimTable.PrimaryKey[0],factDimKeyColumn,false);
 			}
 
 			WriteAggregatorColumns(pvtData, dstFactsTable);
