@@ -124,6 +124,7 @@ namespace ElriLin.Tests
         public void PasswordLoginShowsTheAccountAndATokenLoginWorksToo()
         {
             LogOut();
+            RestClientInterface.History.Clear();
             Run("obdelixRibbonButtonLogin", login =>
             {
                 Set(login, "textBoxEmail", Email);
@@ -135,6 +136,9 @@ namespace ElriLin.Tests
             Assert.StartsWith("Name: ", Caption("obdelixRibbonLabel2"));
             Assert.Equal(Globals.EPREnabled, Label("obdelixRibbonSplitButtonSuspiciousActivity").Enabled);
             Assert.Equal(Password, crypto.Decrypt(crypto.GetSettings("ExcelAddin", "Password")));
+            // the password goes in the request's body, not in its address (that the API window and logs show)
+            Assert.True((bool)typeof(AddinModule).GetMethod("GetServerInfoBeforeOneView", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(fixture.Addin, null));
+            Assert.DoesNotContain(RestClientInterface.History, call => call.Contains(Uri.EscapeDataString(Password)));
 
             string token = crypto.Decrypt(crypto.GetSettings("ExcelAddin", "Token"));
             LogOut();

@@ -41,10 +41,10 @@ namespace ElriLin
                 {
                     // Check for valid email and password
                     string url =
-                        server + "/api/v1/auth/login?Email=" + Uri.EscapeDataString(username) + "&Password=" + Uri.EscapeDataString(password);
+                        server + "/api/v1/auth/login";
                     RestClientInterface client = new RestClientInterface(url);
                     client.Method = HttpVerb.POST;
-                    client.PostData = "";
+                    client.PostData = JsonConvert.SerializeObject(new { email = username, password = password });
                     var json = client.MakeRequest();
                     
                     dynamic responseData = JsonConvert.DeserializeObject(json);

@@ -44,8 +44,8 @@ namespace ElriLin
                 }
                 else
                 {
-                    string json = new RestClientInterface(Globals.CloudServer + "/api/v1/auth/login?Email=" + Uri.EscapeDataString(textBoxEmail.Text)
-                        + "&Password=" + Uri.EscapeDataString(textBoxPassword.Text), HttpVerb.POST, "").MakeRequest();
+                    string json = new RestClientInterface(Globals.CloudServer + "/api/v1/auth/login", HttpVerb.POST,
+                        JsonConvert.SerializeObject(new { email = textBoxEmail.Text, password = textBoxPassword.Text })).MakeRequest();
                     dynamic response = JsonConvert.DeserializeObject(json);
                     crypto.SetSettings("ExcelAddin", "Username", textBoxEmail.Text);
                     crypto.SetSettings("ExcelAddin", "Password", crypto.Encrypt(textBoxPassword.Text));
