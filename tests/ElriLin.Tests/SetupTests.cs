@@ -154,6 +154,29 @@ namespace ElriLin.Tests
         }
 
         [Fact]
+        public void SameUserLoggingInAgainWithMaskingOnIsNoUserSwitch()
+        {
+            fixture.Excel.ActiveWorkbook.Worksheets.Add().Name = "Mask Data";
+            Globals.Mask = true;
+            try
+            {
+                LogIn();
+                Run("obdelixRibbonButtonLogin", login =>
+                {
+                    Set(login, "textBoxPassword", Password);
+                    Press(login, "buttonLogin");
+                });
+                // no offer to delete the sheets of the previous credentials
+                Assert.Empty(messages);
+            }
+            finally
+            {
+                Globals.Mask = false;
+                fixture.Sheet("Mask Data").Delete();
+            }
+        }
+
+        [Fact]
         public void OneViewLoginPicksASiteAndLogsInToIt()
         {
             LogOut();

@@ -201,7 +201,7 @@ namespace ElriLin
 
                 PreviousUser = obdelixRibbonLabel1.Caption;
 
-                if (obdelixRibbonLabel3.Caption != "Email: " + username || obdelixRibbonLabel1.Caption != "Account: " + Globals.LicenseName)
+                if (obdelixRibbonLabel3.Caption != "Email: " + ((Globals.Mask) ? username.Mask() : username) || obdelixRibbonLabel1.Caption != "Account: " + ((Globals.Mask) ? Globals.LicenseName.Mask() : Globals.LicenseName))
                 {
 
                     obdelixRibbonLabel1.Caption = "Account: " + ((Globals.Mask) ? Globals.LicenseName.Mask() : Globals.LicenseName);

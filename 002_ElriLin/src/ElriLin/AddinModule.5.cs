@@ -178,7 +178,7 @@ namespace ElriLin
                 }
 
             PreviousUser = obdelixRibbonLabel1.Caption;
-            if (obdelixRibbonLabel3.Caption != "Email: " + username || obdelixRibbonLabel1.Caption != "Account: " + Globals.LicenseName)
+            if (obdelixRibbonLabel3.Caption != "Email: " + (Globals.Mask == true ? username.Mask() : username) || obdelixRibbonLabel1.Caption != "Account: " + (Globals.Mask == true ? Globals.LicenseName.Mask() : Globals.LicenseName))
             {
                 obdelixRibbonLabel1.Caption = "Account: " + (Globals.Mask == true ? Globals.LicenseName.Mask() : Globals.LicenseName);
                 obdelixRibbonLabel2.Caption = "Name: " + (Globals.Mask == true ? displayName.Mask() : displayName);
