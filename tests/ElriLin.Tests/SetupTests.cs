@@ -313,7 +313,7 @@ namespace ElriLin.Tests
             Assert.False((bool)json["schedule"]["run_immediately"]);
             Assert.Equal("Weekly", (string)json["schedule"]["repeat"]);
             Assert.True((bool)json["schedule"]["day_of_week"][(int)DateTime.Today.DayOfWeek]);
-            Assert.Equal(DateTime.Today.AddHours(8).ToString("yyyy-MM-dd HH:mm:ss"), (string)json["schedule"]["next_run"]);
+            Assert.Equal(DateTime.Today.AddDays(DateTime.Now.Hour < 8 ? 0 : 7).AddHours(8).ToString("yyyy-MM-dd HH:mm:ss"), (string)json["schedule"]["next_run"]);
             Assert.Equal("boss@example.com", (string)json["email"]["email_mail_to"]);
             Assert.Equal(Email, (string)json["credentials"]["email"]);
             Assert.Equal(Password, crypto.Decrypt((string)json["credentials"]["password"]));
@@ -335,6 +335,27 @@ namespace ElriLin.Tests
             Assert.Equal(new[] { "Schedule not saved: The end date is before the start date.", "Schedule not saved: Please enter at least one recipient." }, messages);
             Assert.Null(StoredSchedule("Backwards"));
             Assert.Null(StoredSchedule("Nobody"));
+        }
+
+        [Fact]
+        public void ScheduleOfAnothersNameIsRefusedAndAnEditedOneRunsNextOnItsWeekday()
+        {
+            LogIn();
+            Run("obdelixRibbonButtonSchedules", form =>
+            {
+                AddSchedule(form, "Weekly team", "boss@example.com", DateTime.Today.AddYears(1));
+                AddSchedule(form, "Weekly team", "other@example.com", DateTime.Today.AddYears(1));
+                AddinFixture.Control<ListView>(form, "listViewSchedules").Items.Cast<ListViewItem>().Single(i => i.Text == "Weekly team").Selected = true;
+                AddinFixture.Control<DateTimePicker>(form, "dateTimePickerStart").Value = DateTime.Today.AddDays(-3);
+                Press(form, "buttonSave");
+                Press(form, "buttonClose");
+            });
+            JObject json = StoredSchedule("Weekly team");
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey("Software\\Draberia\\ExcelAddin\\Schedules"))
+                key.DeleteValue("Weekly team", false);
+            Assert.Equal("Schedule not saved: A schedule named \"Weekly team\" exists already: please give this one another name.", Assert.Single(messages));
+            Assert.Equal("boss@example.com", (string)json["email"]["email_mail_to"]);
+            Assert.Equal(DateTime.Today.AddDays(4).AddHours(8).ToString("yyyy-MM-dd HH:mm:ss"), (string)json["schedule"]["next_run"]);
         }
 
         [Fact]

@@ -117,6 +117,8 @@ namespace ElriLin
                 refused = "Please enter at least one recipient.";
             else if (checkedListBoxGroups.CheckedItems.Count == 0)
                 refused = "Please select at least one group.";
+            else if ((Selected == null || !string.Equals(Selected["name"].ToString(), textBoxName.Text.Trim(), StringComparison.OrdinalIgnoreCase)) && crypto.GetSettings("ExcelAddin\\Schedules", textBoxName.Text.Trim()) != null)
+                refused = "A schedule named \"" + textBoxName.Text.Trim() + "\" exists already: please give this one another name.";
             else if (Credentials()["email"].ToString() == "")
                 refused = "The report service logs in with an email and password: please log in with them first.";
             if (refused != null)
@@ -147,7 +149,7 @@ namespace ElriLin
                 {
                     start_date = start.ToString("yyyy-MM-dd"),
                     end_date = dateTimePickerEnd.Value.ToString("yyyy-MM-dd"),
-                    next_run = (start > today ? start : today).AddHours(hour).ToString("yyyy-MM-dd HH:mm:ss"),
+                    next_run = NextRun(start, hour).ToString("yyyy-MM-dd HH:mm:ss"),
                     start_process_time = dateTimePickerTime.Value.ToString("hh tt", CultureInfo.InvariantCulture),
                     repeat = comboBoxRepeat.Text,
                     every = 1,
@@ -174,6 +176,16 @@ namespace ElriLin
                 },
                 endpoint = new { groups = groups.Select(g => g.Value).ToArray(), agent_info = checkBoxAgentInfo.Checked, software_installed = checkBoxSoftware.Checked }
             });
+        }
+
+        // the first run not in the past: the start date, then each day, the same weekday or the day of the month from it
+        private DateTime NextRun(DateTime start, int hour)
+        {
+            DateTime next = start.AddHours(hour);
+            for (int i = 1; next < DateTime.Now; i++)
+                next = (comboBoxRepeat.Text == "Weekly" ? start.AddDays(7 * i) : comboBoxRepeat.Text == "Monthly"
+                    ? start.AddDays(1 - start.Day).AddMonths(i).AddDays(Math.Min(start.Day, 28) - 1) : start.AddDays(i)).AddHours(hour);
+            return next;
         }
 
         // the service logs in as the add-in does: with the login FormLogin saved, its password as saved there (Crypto.Encrypt)
