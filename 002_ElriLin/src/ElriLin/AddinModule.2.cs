@@ -23,8 +23,8 @@ namespace ElriLin
         {
             try
             {
-                FormImportDetections form = new FormImportDetections();
-                form.ShowDialog();
+                using (FormImportDetections form = new FormImportDetections())
+                    form.ShowDialog();
             }
             catch (Exception ex)
             {

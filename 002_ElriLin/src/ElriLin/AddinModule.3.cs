@@ -35,6 +35,11 @@ namespace ElriLin
                 string currentPath = System.IO.Directory.GetCurrentDirectory();
                 string pdfPath = currentPath + "\\" + pdfName;
                 Excel.Worksheet worksheet = ExcelApp.ActiveSheet;
+                if (worksheet == null)
+                {
+                    this.Message.MessageBox("Nothing to export to PDF.", "", Globals.MessageType.Information);
+                    return;
+                }
 
 
                 if (worksheet.Name.Contains("Data"))
@@ -109,8 +114,8 @@ namespace ElriLin
         private void ObdelixRibbonButtonConfig_OnClick(object sender, IRibbonControl control, bool pressed)
         {
             var response = Globals.Analytics.TrackEvent("Configurations", "Action", "Edit").Result;
-            FormConfiguration formw = new FormConfiguration();
-            formw.ShowDialog();
+            using (FormConfiguration formw = new FormConfiguration())
+                formw.ShowDialog();
         }
 
         /// <summary>
@@ -130,8 +135,8 @@ namespace ElriLin
         {
             try
             {
-                FormLogin login = new FormLogin();
-                login.ShowDialog();
+                using (FormLogin login = new FormLogin())
+                    login.ShowDialog();
 
                 SwitchedUser = false;
                 bool resultFromServer = GetServerInfo();

@@ -55,6 +55,9 @@ namespace ElriLin
                     crypto.SetSettings("ExcelAddin", "Token", crypto.Encrypt(Globals.Token));
 
                     JArray ja = (JArray)responseData.feature_flags;
+                    Globals.EPREnabled = false;
+                    obdelixRibbonSplitButtonSuspiciousActivity.Enabled = false;
+                    obdelixRibbonSplitButtonSuspiciousActivity.ScreenTip = "Endpoint Protection and Response (EPR) feature not enabled";
 
                     for (int i = 0; i < ja.Count; i++)
                     {
@@ -86,6 +89,9 @@ namespace ElriLin
                     username = responseData.email.ToString();
                     displayName = responseData.display_name.ToString();
                     JArray ja = (JArray)responseData.feature_flags;
+                    Globals.EPREnabled = false;
+                    obdelixRibbonSplitButtonSuspiciousActivity.Enabled = false;
+                    obdelixRibbonSplitButtonSuspiciousActivity.ScreenTip = "Endpoint Protection and Response (EPR) feature not enabled";
 
                     for (int i = 0; i < ja.Count; i++)
                     {

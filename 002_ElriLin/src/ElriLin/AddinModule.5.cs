@@ -60,6 +60,9 @@ namespace ElriLin
                     dynamic respObject = JsonConvert.DeserializeObject(result);
                     displayName = respObject.display_name;
                     JArray accessTokens = (JArray)respObject.feature_flags;
+                    Globals.EPREnabled = false;
+                    obdelixRibbonSplitButtonSuspiciousActivity.Enabled = false;
+                    obdelixRibbonSplitButtonSuspiciousActivity.ScreenTip = "Endpoint Protection and Response (EPR) feature not enabled";
                     for (int i = 0; i < accessTokens.Count; i++)
                     {
                         if (accessTokens[i].ToString().ToLower() == "edr")
@@ -84,6 +87,9 @@ namespace ElriLin
                     username = respObject.email.ToString();
                     displayName = respObject.display_name.ToString();
                     JArray accessTokens = (JArray)respObject.feature_flags;
+                    Globals.EPREnabled = false;
+                    obdelixRibbonSplitButtonSuspiciousActivity.Enabled = false;
+                    obdelixRibbonSplitButtonSuspiciousActivity.ScreenTip = "Endpoint Protection and Response (EPR) feature not enabled";
                     for (int i = 0; i < accessTokens.Count; i++)
                     {
                         if (accessTokens[i].ToString().ToLower() == "edr")

@@ -26,7 +26,14 @@ namespace ElriLin
             using (OpenFileDialog dialog = new OpenFileDialog { Filter = "Text and CSV files (*.txt;*.csv)|*.txt;*.csv|All files (*.*)|*.*" })
             {
                 if (dialog.ShowDialog() == DialogResult.OK)
-                    textBoxExclusions.Text = File.ReadAllText(dialog.FileName);
+                    try
+                    {
+                        textBoxExclusions.Text = File.ReadAllText(dialog.FileName);
+                    }
+                    catch (Exception ex)
+                    {
+                        Message.MessageBox(ex.Message, "Error", Globals.MessageType.Error);
+                    }
             }
         }
 

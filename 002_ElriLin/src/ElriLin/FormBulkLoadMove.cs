@@ -25,7 +25,14 @@ namespace ElriLin
             using (OpenFileDialog dialog = new OpenFileDialog { Filter = "Text or CSV files (*.txt;*.csv)|*.txt;*.csv|All files (*.*)|*.*" })
             {
                 if (dialog.ShowDialog() == DialogResult.OK)
-                    textBoxList.Text = File.ReadAllText(dialog.FileName);
+                    try
+                    {
+                        textBoxList.Text = File.ReadAllText(dialog.FileName);
+                    }
+                    catch (Exception ex)
+                    {
+                        Message.MessageBox(ex.Message, "Error", Globals.MessageType.Error);
+                    }
             }
         }
 

@@ -29,7 +29,7 @@ namespace OneView
                 "\"password\":" + "\"" + password.Replace(@"\", @"\\").Replace("\"", "\\\"") + "\"" + "," +
                 "\"isRemovePreviousSession\":" + "true" + "}";
 
-                byte[] data = System.Text.Encoding.ASCII.GetBytes(jsonString);
+                byte[] data = System.Text.Encoding.UTF8.GetBytes(jsonString);
                 HttpWebRequest req = (HttpWebRequest)WebRequest.Create(loginUrl);
 
                 req.Method = "POST";
