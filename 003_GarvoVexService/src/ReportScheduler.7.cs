@@ -72,15 +72,17 @@ namespace GarvoVex.Service
                 {
                     if (parent != "")
                     {
+                        string next = "";
                         for (int ii = 0; ii < resultCount; ii++)
                         {
                             if (groupsToScan[ii].Value == parent)
                             {
                                 tmpName = groupsToScan[ii].Text + " >> " + tmpName;
-                                parent = groupsToScan[ii].ParentId;
+                                next = groupsToScan[ii].ParentId;
                                 break;
                             }
                         }
+                        parent = next;
                     }
                     else
                     {
@@ -121,7 +123,7 @@ namespace GarvoVex.Service
 
                                     for (int t = 0; t < groupsToScan.Count; t++)
                                     {
-                                        if (groupsToScan[t].ParentId == groupsToScan[tm].Value)
+                                        if (IsBelow(groupsToScan[t].ParentId, groupsToScan[tm].Value))
                                         {
                                             groups[j].CountChildren += groupsToScan[t].Count;
 
@@ -144,6 +146,13 @@ namespace GarvoVex.Service
             }
 
             return groups;
+
+            // a group whose parent is the id or lies below it, at any depth
+            bool IsBelow(string parentId, string id)
+            {
+                Group up = groupsToScan.Find(x => x.Value == parentId);
+                return parentId == id || up != null && IsBelow(up.ParentId, id);
+            }
         }
     }
 }

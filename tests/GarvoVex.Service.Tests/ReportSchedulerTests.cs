@@ -1,10 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
+using System.Threading.Tasks;
+using ElriLin;
+using Group = ElriLin.Group;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using static GarvoVex.Service.Tests.ServiceFixture;
@@ -97,6 +101,33 @@ namespace GarvoVex.Service.Tests
             run = Check(new[] { Quick("Collect") }, run.Profile);
             Assert.DoesNotContain(run.Calls, c => c.Contains("/threats") || c.Contains("/agent_info") || c.Contains("/asset_info"));
             Assert.Contains("<td>Detections</td><td>1</td>", run.Report);
+        }
+
+        [Fact]
+        public void FillGroups_PathsEndAtAnUnknownParent_DeepGroupsCountInEachAncestor()
+        {
+            JToken machine7 = Cloud(HttpVerb.GET, "/api/v1/machines/m-0007"), machine8 = Cloud(HttpVerb.GET, "/api/v1/machines/m-0008");
+            string[] deep = { "g-lab", "g-d1", "g-d2", "g-d3", "g-d4" };
+            try
+            {
+                for (int i = 1; i < deep.Length; i++) Cloud(HttpVerb.POST, "/api/v1/groups", new { id = deep[i], name = "D" + i, parent_id = deep[i - 1] });
+                Cloud(HttpVerb.POST, "/api/v1/groups", new { id = "g-orphan", name = "Orphan", parent_id = "0" });
+                Cloud(HttpVerb.PUT, "/api/v1/machines/m-0007", new { group_id = "g-orphan" });
+                Cloud(HttpVerb.PUT, "/api/v1/machines/m-0008", new { group_id = "g-d4" });
+                Task<List<Group>> fill = Task.Run(() => new ReportScheduler(Logger) { Token = AdminToken }.FillGroups());
+                Assert.True(fill.Wait(10000));
+                Assert.Equal("Orphan", fill.Result.Single(g => g.Value == "g-orphan").Text);
+                Assert.Equal("Lab >> D1 >> D2 >> D3 >> D4", fill.Result.Single(g => g.Value == "g-d4").Text);
+                Group lab = fill.Result.Single(g => g.Value == "g-lab");
+                Assert.Equal(1, lab.CountChildren);
+                Assert.Equal("g-lab;g-d4;", lab.ChildrenIds);
+            }
+            finally
+            {
+                Cloud(HttpVerb.PUT, "/api/v1/machines/m-0007", machine7);
+                Cloud(HttpVerb.PUT, "/api/v1/machines/m-0008", machine8);
+                foreach (string id in deep.Skip(1).Concat(new[] { "g-orphan" })) Cloud(HttpVerb.DELETE, "/api/v1/groups/" + id);
+            }
         }
 
         [Fact]

@@ -19,6 +19,8 @@ namespace GarvoVex.Service.Tests
         public const string Sid = "S-1-5-21-1000-1001", Schedules = Sid + "\\Software\\Draberia\\ExcelAddin\\Schedules";
         public static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
         internal static readonly Log4NetLogger Logger = new Log4NetLogger(Bin);
+        public const string AdminToken = "tok-admin-5f1c";
+        static string url;
         readonly Process cloud;
 
         public ServiceFixture()
@@ -28,7 +30,7 @@ namespace GarvoVex.Service.Tests
             cloud = Process.Start(new ProcessStartInfo("python3", "stubs/DraberiaCloud/server.py --port 0 --data stubs/DraberiaCloud/data.json")
                 { WorkingDirectory = root, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
             cloud.BeginErrorReadLine();
-            string url = cloud.StandardOutput.ReadLine().Split(' ').Last();
+            url = cloud.StandardOutput.ReadLine().Split(' ').Last();
             foreach (string[] setting in new[] { new[] { "ConfigCloudServer", url }, new[] { "ConfigOneViewServer", url }, new[] { "ProcessTrends", "True" } })
                 new Crypto().SetSettings("ExcelAddin", setting[0], setting[1]);
         }
@@ -53,6 +55,12 @@ namespace GarvoVex.Service.Tests
             json["email"]["email_password"] = new Crypto().Encrypt("");
             json["credentials"]["password"] = new Crypto().Encrypt("Passw0rd!");
             return json;
+        }
+
+        // Calls the cloud stand-in as the admin: a test changes its data (POST, PUT) and puts it back (PUT, DELETE)
+        public static JToken Cloud(HttpVerb method, string path, object body = null)
+        {
+            return JToken.Parse(new RestClientInterface(url + path, method, body == null ? "" : JToken.FromObject(body).ToString()).MakeRequest(AdminToken));
         }
 
         public static string Day(int days) { return DateTime.Today.AddDays(days).ToString("yyyy-MM-dd"); }
