@@ -158,7 +158,7 @@ namespace GarvoVex.Service
                         {
                             if (WorkingModifiedAgentInfo[x]["product_name"].ToString().ToLower() == "incident response")
                             {
-                                ProtectionStatus = new JProperty("Protection Status", @"Scan Only");
+                                ProtectionStatus = new JProperty("Protection Status", EndpointProtection.Value.ToString() == "Installed" ? @"Protected" : @"Scan Only");
 
                                 EnterpriseIncidentResponse = new JProperty("Incident Response", @"Installed");
                                 IRVersion = new JProperty("IR Version", WorkingModifiedAgentInfo[x]["plugin_version"] == null ? "" : WorkingModifiedAgentInfo[x]["plugin_version"].ToString());
@@ -268,8 +268,8 @@ namespace GarvoVex.Service
                             .TrimStart('[')
                             .TrimEnd(']','\r','\n')).Append(",");
 
-                        // Sets the total number of machines to the machine count.
-                        TotalRecords = MachinesCount;
+                        // Sets the total number of records to the records collected so far.
+                        TotalRecords = ModifiedTotalAgentInfo.Count;
 
                         // Updates when agent info has been collected for x mod LoopMod machines.
                         if (MachineID % LoopMod == 0)
@@ -285,7 +285,7 @@ namespace GarvoVex.Service
                 }
 
                 // Reads the agent_info value of the last response as a JSON value.
-                JValue AgentInfoValue = new JValue(ReturnObject["agent_info"].ToString());
+                JValue AgentInfoValue = new JValue((ReturnObject as JObject)?["agent_info"]?.ToString());
 
                 // Removes the trailing comma from the Total Agent Info string, and closes the string with a "]".
                 TotalAgentInfo.Length--; TotalAgentInfo.Append("]");

@@ -49,7 +49,7 @@ namespace GarvoVex.Service
                     try
                     {
                         // Get the computer name for this machine to add to the JSON report
-                        curCompID = Machines.Values.ElementAt(i)[0].ToString();
+                        curCompID = Machines.Values.ElementAt(i)?[0].ToString();
 
                         // Execute API call to retrieve agent software installed
                         rest.EndPoint = ManagementServer + "/api/v1/machines/" + Machines.Keys.ElementAt(i) + "/asset_info";
@@ -104,7 +104,7 @@ namespace GarvoVex.Service
                     catch { }
                 }
 
-                var softwares = new JValue(machineInfo["asset_info"].ToString());
+                var softwares = new JValue((machineInfo as JObject)?["asset_info"]?.ToString());
                 if (sb.ToString().EndsWith(",")) sb.Length--;
 
                 x2 = JsonConvert.DeserializeObject(sb.Append("]").ToString(), jsonSettings);

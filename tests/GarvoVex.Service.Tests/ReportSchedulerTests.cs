@@ -131,6 +131,30 @@ namespace GarvoVex.Service.Tests
         }
 
         [Fact]
+        public void AgentInfo_AMachineThatFailsIsLeftOut_ProtectionWhateverThePluginOrder_NoMachinesNoError()
+        {
+            JToken machine2 = Cloud(HttpVerb.GET, "/api/v1/machines/m-0002"), machine6 = Cloud(HttpVerb.GET, "/api/v1/machines/m-0006");
+            JToken[] plugins = machine6["plugins"].ToArray();   // EP, AM
+            Run run;
+            try
+            {
+                Cloud(HttpVerb.PUT, "/api/v1/machines/m-0002", new { plugins = new[] { new { plugin_version = "1.0" } } });   // a plugin without a name
+                Cloud(HttpVerb.PUT, "/api/v1/machines/m-0006", new { plugins = new[] { Cloud(HttpVerb.GET, "/api/v1/machines/m-0005")["plugins"][0], plugins[0] } });   // IR, EP
+                run = Check(new[] { Quick("Agents", "endpoint.agent_info", true) });
+            }
+            finally
+            {
+                Cloud(HttpVerb.PUT, "/api/v1/machines/m-0002", machine2);
+                Cloud(HttpVerb.PUT, "/api/v1/machines/m-0006", machine6);
+            }
+            Assert.Contains("Computer Name: EU-IT-WS02", run.Log);
+            Assert.Contains("<td>Protected (71%)</td><td  style=\"text-align:right;\">5</td>", run.Report);   // of the 7 machines left, m-0006 among them
+
+            run = Check(new[] { Quick("NoMachines", "endpoint.groups", new[] { "g-lab" }, "endpoint.agent_info", true, "endpoint.software_installed", true) });
+            Assert.DoesNotContain("Error in GetAgentInfo", run.Log);
+        }
+
+        [Fact]
         public void Report_HtmlEmailFileAndPdf_KpisAgainstTheSchedulesThresholds_TopListsTrends()
         {
             JObject schedule = Schedule("Executive");
