@@ -48,6 +48,7 @@ namespace GarvoVex.Service
                 string endpoint_id = "";
                 string group_id = "";
                 double hours_from_last_checkin = 999;
+                DateTime last_seen_at;
 
                 var id = JArray.Parse("[]");
                 var settings = new JsonSerializerSettings
@@ -296,9 +297,9 @@ namespace GarvoVex.Service
                         day = count_subkeys > 3 ? subkeys[3] : "";
 
                         if (subkeys.Length == 1) tmp = id[j][key] == null ? "null" : id[j][key].ToString();
-                        else if (subkeys.Length == 2) tmp = id[j][key][year] == null ? "null" : id[j][key][year].ToString();
-                        else if (subkeys.Length == 3) tmp = id[j][key][year][month] == null ? "null" : id[j][key][year][month].ToString();
-                        else if (subkeys.Length == 4) tmp = id[j][key][year][month][day] == null ? "null" : id[j][key][year][month][day].ToString();
+                        else if (subkeys.Length == 2) tmp = id[j].SelectToken(pair[i].Key) == null ? "null" : id[j].SelectToken(pair[i].Key).ToString();
+                        else if (subkeys.Length == 3) tmp = id[j].SelectToken(pair[i].Key) == null ? "null" : id[j].SelectToken(pair[i].Key).ToString();
+                        else if (subkeys.Length == 4) tmp = id[j].SelectToken(pair[i].Key) == null ? "null" : id[j].SelectToken(pair[i].Key).ToString();
 
                         // Transforms some values to human readable format
                         switch (key)
@@ -367,12 +368,12 @@ namespace GarvoVex.Service
                                 // The last time the endpoint has checked in with Management Service
                                 // this is used to determine the status of the endpoint 
                                 group_parent_path = tmp.ToString();
-                                tmp = eHelper.ParseDateTime(tmp);
+                                tmp = DateTime.TryParse(group_parent_path, out last_seen_at) ? eHelper.ParseDateTime(tmp) : "";
 
                                 break;
                             case "last_seen_hours":
                                 // Calculates the time between the last time the endpoint checked in and the current UTC time
-                                hours_from_last_checkin = Math.Floor((DateTime.UtcNow - DateTime.Parse(group_parent_path)).TotalHours);
+                                hours_from_last_checkin = DateTime.TryParse(group_parent_path, CultureInfo.CurrentCulture, DateTimeStyles.AdjustToUniversal, out last_seen_at) ? Math.Floor((DateTime.UtcNow - last_seen_at).TotalHours) : 999;
                                 tmp = hours_from_last_checkin.ToString();
                                 break;
                             case "endpoint_status":

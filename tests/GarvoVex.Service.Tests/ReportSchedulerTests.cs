@@ -131,6 +131,24 @@ namespace GarvoVex.Service.Tests
         }
 
         [Fact]
+        public void Endpoints_ALaterEndpointWithoutStatusOrLastSeen_IsReportedAsExpired()
+        {
+            JToken machine3 = Cloud(HttpVerb.GET, "/api/v1/machines/m-0003");
+            Run run;
+            try
+            {
+                Cloud(HttpVerb.PUT, "/api/v1/machines/m-0003", new { status = (object)null, last_seen_at = (object)null });
+                run = Check(new[] { Quick("NoStatus") });
+            }
+            finally
+            {
+                Cloud(HttpVerb.PUT, "/api/v1/machines/m-0003", machine3);
+            }
+            Assert.DoesNotContain("Error in GetEndpoints", run.Log);
+            Assert.Contains("<td>Expired (25%)</td><td  style=\"text-align:right;\">2</td>", run.Report);   // and 45 days ago
+        }
+
+        [Fact]
         public void AgentInfo_AMachineThatFailsIsLeftOut_ProtectionWhateverThePluginOrder_NoMachinesNoError()
         {
             JToken machine2 = Cloud(HttpVerb.GET, "/api/v1/machines/m-0002"), machine6 = Cloud(HttpVerb.GET, "/api/v1/machines/m-0006");
