@@ -52,7 +52,7 @@ namespace GarvoVex.Service
             else if (repeat == "Weekly")
             {
                 List<Boolean> arrTemp = new List<Boolean>(arr);
-                var tempDayOfWeek = (int) DateTime.Today.DayOfWeek;
+                var tempDayOfWeek = (int) date.DayOfWeek;
                 for(var i = 1; i < 8; i++)
                 {
                     tempDayOfWeek++;
@@ -69,13 +69,13 @@ namespace GarvoVex.Service
             }
             else if (repeat == "Monthly")
             {
-                int tempDay = monthDay;
+                int tempDay = Math.Min(monthDay, DateTime.DaysInMonth(date.Year, date.Month));
                 int day = date.Day;
                 runDate = date;
                 if(day >= tempDay)
                 {
                     var nextMonth = runDate.AddMonths(1);
-                    runDate = new DateTime(nextMonth.Year, nextMonth.Month, tempDay);
+                    runDate = new DateTime(nextMonth.Year, nextMonth.Month, Math.Min(monthDay, DateTime.DaysInMonth(nextMonth.Year, nextMonth.Month)));
                     runDate = runDate.Add(ts);
                 }
                 else

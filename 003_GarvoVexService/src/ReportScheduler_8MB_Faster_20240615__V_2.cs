@@ -379,6 +379,7 @@ namespace GarvoVex.Service {
                 ScheduleJson = schedule.Value;
                 ReportName = schedule.Key;
                 if (!InitializeVariables()){
+                    Locked = false;
                     continue;
                 }
 

@@ -210,8 +210,13 @@ namespace GarvoVex.Service.Tests
         [Fact]
         public void UpdateSchedule_LastRunItsDurationAndNextRun_OrExpiredAfterTheEndDate()
         {
+            int year = DateTime.Today.Year + 1;
             Check(new[] { Quick("Daily", "schedule.repeat", "Daily", "schedule.start_process_time", "12 PM"),
-                Quick("Ended", "schedule.start_date", Day(-30), "schedule.end_date", Day(-1), "schedule.run_immediately", true) });
+                Quick("Ended", "schedule.start_date", Day(-30), "schedule.end_date", Day(-1), "schedule.run_immediately", true),
+                Quick("Weekly", "schedule.start_date", Day(3), "schedule.start_process_time", "12 PM", "schedule.run_immediately", true,
+                    "schedule.day_of_week", Enumerable.Range(0, 7).Select(d => d == (int)DateTime.Today.AddDays(5).DayOfWeek)),
+                Quick("Monthly", "schedule.repeat", "Monthly", "schedule.day_of_month", 31, "schedule.start_date", year + "-01-31", "schedule.end_date", Day(800),
+                    "schedule.start_process_time", "12 PM", "schedule.run_immediately", true) });
 
             JToken daily = Saved("Daily");
             Assert.Equal(Day(1) + " 12:00:00", (string)daily["next_run"]);
@@ -219,6 +224,12 @@ namespace GarvoVex.Service.Tests
             Assert.Matches("^\\d\\d:\\d\\d:\\d\\d$", (string)daily["last_run_duration"]);
             Assert.Equal("Expired", (string)Saved("Ended")["next_run"]);
             Assert.False((bool)Saved("Ended")["run_immediately"]);
+            Assert.Equal(Day(5) + " 12:00:00", (string)Saved("Weekly")["next_run"]);   // the day chosen after the start date
+            Assert.Equal(new DateTime(year, 2, DateTime.DaysInMonth(year, 2), 12, 0, 0).ToString("yyyy-MM-dd HH:mm:ss"), (string)Saved("Monthly")["next_run"]);
+
+            ReportScheduler scheduler = null;
+            Check(new[] { Quick("Broken", "detection.start_date", "") }, null, s => scheduler = s);
+            Assert.False((bool)typeof(ReportScheduler).GetField("Locked", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(scheduler));
         }
 
         [Fact]
