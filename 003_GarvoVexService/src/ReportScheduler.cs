@@ -24,9 +24,9 @@ namespace GarvoVex.Service
                 }
                 else
                 {
-                    string param = "Email=" + Uri.EscapeDataString(this.UserName) + "&Password=" + Uri.EscapeDataString(this.Laluan);
-                    String uri = this.ManagementServer + "/api/v1/auth/login?" + param;
-                    var login = new ElriLin.RestClientInterface(uri, HttpVerb.POST, "");
+                    string param = new JObject(new JProperty("email", this.UserName), new JProperty("password", this.Laluan)).ToString();
+                    String uri = this.ManagementServer + "/api/v1/auth/login";
+                    var login = new ElriLin.RestClientInterface(uri, HttpVerb.POST, param);
                     var rcResponse = login.MakeRequest();
                     dynamic oReportData = JsonConvert.DeserializeObject(rcResponse);
                     this.Token = oReportData.tokens.auth_token.token.ToString();

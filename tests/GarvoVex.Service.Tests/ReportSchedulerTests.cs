@@ -79,6 +79,7 @@ namespace GarvoVex.Service.Tests
             run = Check(new[] { Wrong("Wrong") });
             Assert.Contains("ERROR Invalid email or password", run.Log);
             Assert.DoesNotContain(run.Calls, c => !c.Contains("/auth/login"));
+            Assert.DoesNotContain(run.Calls, c => c.Contains("Password"));   // sent in the body, not the URL
             Assert.Empty(run.Files("*"));
             Assert.Null(Saved("Wrong")["last_run"]);
         }
