@@ -277,6 +277,7 @@ namespace GarvoVex.Service
                             detData[IteratorCount, iDetectionId] = "Aggregated (" + aggregateCount.ToString() + ")";
                         }
                         detData[IteratorCount, 0] = aggregateCount.ToString();
+                        dt.Rows[IteratorCount - 1]["countx"] = aggregateCount;
                     }
                     else
                     {
@@ -292,6 +293,7 @@ namespace GarvoVex.Service
                                 detData[IteratorCount, iDetectionId] = "Aggregated (" + aggregateCount2.ToString() + ")";
                             }
                             detData[IteratorCount, 0] = aggregateCount2.ToString();
+                            dt.Rows[IteratorCount - 1]["countx"] = aggregateCount2;
                         }
                         else
                         {

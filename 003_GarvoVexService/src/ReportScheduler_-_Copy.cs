@@ -27,11 +27,11 @@ namespace GarvoVex.Service
                 PivotData pivotData;
                 if (query != null)
                 {
-                    pivotData = new PivotData(new[] { pivot_column, "operating_system" }, new CountAggregatorFactory(), new DataTableReader(dt));
+                    pivotData = new PivotData(new[] { pivot_column, "operating_system" }, new SumAggregatorFactory("countx"), new DataTableReader(dt));
                 }
                 else
                 {
-                    pivotData = new PivotData(new[] { pivot_column }, new CountAggregatorFactory(), new DataTableReader(dt));
+                    pivotData = new PivotData(new[] { pivot_column }, new SumAggregatorFactory("countx"), new DataTableReader(dt));
                 }
 
                 if (query != null)
@@ -67,10 +67,10 @@ namespace GarvoVex.Service
                     if (values.ItemArray.GetValue(0).ToString() == "Totals")
                     {
                         totalsRow = values;
+                        count_count = Convert.ToInt32(values.ItemArray.GetValue(1));
                     }
                     else
                     {
-                        count_count += Convert.ToInt32(values.ItemArray.GetValue(1));
                         if (values.ItemArray.GetValue(0).ToString() == "" || values.ItemArray.GetValue(0).ToString() == null)
                             values[0] = "(blank)";
 

@@ -150,6 +150,32 @@ namespace GarvoVex.Service.Tests
         }
 
         [Fact]
+        public void Detections_RepeatsCountInTheTables_GrandTotalOfAllNamesPastTheTopTen()
+        {
+            JToken threat = Cloud(HttpVerb.GET, "/api/v1/threats/t-001");
+            string[] added = { "Worm.One", "Worm.Two", "Worm.Three", "Worm.Four" };
+            Run run;
+            try
+            {
+                foreach (string name in added)
+                {
+                    threat["id"] = "t-" + name;
+                    threat["scan_id"] = "sc-" + name;
+                    threat["threat_name"] = name;
+                    Cloud(HttpVerb.POST, "/api/v1/threats", threat);
+                }
+                run = Check(new[] { Quick("Names") });
+            }
+            finally
+            {
+                foreach (string name in added) Cloud(HttpVerb.DELETE, "/api/v1/threats/t-" + name);
+            }
+            string names = Regex.Match(run.Report, "Threat Name</th>.*?</table>").Value;
+            Assert.Contains("<td>Trojan.Agent</td><td  style=\"text-align:right;\">3</td>", names);   // one scan's three, combined
+            Assert.EndsWith("<td>Grand Total</td><td  style=\"text-align:right;\">14</td></tr></tfoot></table>", names);   // 11 names shown 10
+        }
+
+        [Fact]
         public void AgentInfo_AMachineThatFailsIsLeftOut_ProtectionWhateverThePluginOrder_NoMachinesNoError()
         {
             JToken machine2 = Cloud(HttpVerb.GET, "/api/v1/machines/m-0002"), machine6 = Cloud(HttpVerb.GET, "/api/v1/machines/m-0006");
