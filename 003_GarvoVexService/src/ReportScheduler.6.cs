@@ -662,6 +662,7 @@ namespace GarvoVex.Service
                     webToPDF.StartInfo.RedirectStandardOutput = true;
                     webToPDF.StartInfo.RedirectStandardError = true;
                     webToPDF.Start();
+                    webToPDF.BeginOutputReadLine();
                     string errorsToPDF = webToPDF.StandardError.ReadToEnd();
                     webToPDF.WaitForExit();
                     webToPDF.Close();
