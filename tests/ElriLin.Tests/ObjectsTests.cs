@@ -53,6 +53,29 @@ namespace ElriLin.Tests
         }
 
         [Fact]
+        public void GroupsOfAParentNotFetchedOrOfAParentLoopAreNamedWithoutHanging()
+        {
+            Globals.CloudServer = fixture.ServerUrl;
+            foreach (string group in new[] { "{id:'g-orphan',name:'Orphan',parent_id:'g-gone',policy_name:'Default'}",
+                "{id:'g-loop-a',name:'Loop A',parent_id:'g-loop-b',policy_name:'Default'}", "{id:'g-loop-b',name:'Loop B',parent_id:'g-loop-a',policy_name:'Default'}" })
+                new RestClientInterface(Globals.CloudServer + "/api/v1/groups", HttpVerb.POST, JObject.Parse(group).ToString()).MakeRequest(Globals.Token);
+            try
+            {
+                foreach (Func<List<Group>> fill in new Func<List<Group>>[] { () => new ExcelHelper().FillGroups(), () => new ExcelHelper().FillGroupsOlder() })
+                {
+                    Assert.True(System.Threading.Tasks.Task.Run(fill).Wait(30000));
+                    Assert.Contains(Globals.GroupsAll, g => g.Value == "g-orphan" && g.Text == "Orphan");
+                    Assert.Contains(Globals.GroupsAll, g => g.Value == "g-loop-a" && g.Text == "Loop B >> Loop A");
+                }
+            }
+            finally
+            {
+                foreach (string id in new[] { "g-orphan", "g-loop-a", "g-loop-b" })
+                    new RestClientInterface(Globals.CloudServer + "/api/v1/groups/" + id, HttpVerb.DELETE).MakeRequest(Globals.Token);
+            }
+        }
+
+        [Fact]
         public void ImportObjectsRefusesNothingPickedCancelImportsNothingAndImportsThePickedKind()
         {
             Worksheet old = fixture.Sheet("Policy Data");

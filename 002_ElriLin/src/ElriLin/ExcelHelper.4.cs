@@ -72,9 +72,10 @@ namespace ElriLin
                 group = helpGroups2[index];
                 helpName = group.Text;
                 helpParentId = group.ParentId;
+                HashSet<string> seen = new HashSet<string> { group.Value };
                 while (leave == false)
                 {
-                    if(helpParentId != "")
+                    if(helpParentId != "" && seen.Add(helpParentId))
                     {
                         for (int l = 0; l < countArr; l ++)
                         {

@@ -127,9 +127,10 @@ namespace ElriLin
                 tempGroup = groupsNamed[ctGroups];
                 GroupName = tempGroup.Text;
                 parentID = tempGroup.ParentId;
+                var seen = new HashSet<string> { tempGroup.Value };
                 while (!done2)
                 {
-                    if (parentID != "")
+                    if (parentID != "" && seen.Add(parentID))
                     {
                         // We aren't at the root of the tree. Find group one level up, prepend the name and reset loop.
                         for (int i = 0; i < x; i++)
@@ -144,7 +145,7 @@ namespace ElriLin
                     }
                     else
                     {
-                        //We've reached the root of the tree and have a full Parent >> Child >> Grandchild entry. Save/update it and move to next group.
+                        //We've reached the root of the tree (or a parent not fetched or already seen) and have a full Parent >> Child >> Grandchild entry. Save/update it and move to next group.
                         tempGroup.Text = GroupName;
                         done2 = true;
                     }
