@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -27,13 +29,23 @@ namespace ElriLin.Tests
         [Fact]
         public void EventsAndTasksImportThoseOfThePeriod()
         {
-            Assert.Empty(fixture.Run("obdelixRibbonButtonEvents", form => Pick(form, "comboBoxPeriod", "Last 7 Days", "buttonImport")));
+            // regional settings with another time separator
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US") { DateTimeFormat = { TimeSeparator = "." } };
+            try
+            {
+                Assert.Empty(fixture.Run("obdelixRibbonButtonEvents", form => Pick(form, "comboBoxPeriod", "Last 7 Days", "buttonImport", "buttonCancel")));
+                Assert.Empty(fixture.Run("obdelixRibbonButtonTask", form => Pick(form, "comboBoxPeriod", "Last 90 Days", "buttonImport", "buttonCancel")));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
             List<Dictionary<string, string>> events = Table("Event Data");
             JArray cloudEvents = Cloud("events", "&start_date=" + DateTime.UtcNow.AddDays(-7).ToString("yyyy-MM-ddTHH:mm:ssZ"));
             Assert.Equal(cloudEvents.Select(e => (string)e["message"]).OrderBy(m => m), events.Select(e => e["Message"]).OrderBy(m => m));
             Assert.True(cloudEvents.Count < Cloud("events", "").Count);
 
-            Assert.Empty(fixture.Run("obdelixRibbonButtonTask", form => Pick(form, "comboBoxPeriod", "Last 90 Days", "buttonImport")));
             Assert.Equal(Cloud("jobs", "").Select(j => (string)j["status"]).OrderBy(s => s), Table("Task Data").Select(t => t["Status"]).OrderBy(s => s));
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
@@ -28,7 +29,7 @@ namespace ElriLin
                 DateTime end = DateTime.UtcNow;
                 DateTime start = end.AddDays(-PeriodDays[comboBoxPeriod.SelectedIndex]);
                 JArray events = FormImportEndpoints.GetList("/api/v1/events",
-                    "&start_date=" + start.ToString("yyyy-MM-ddTHH:mm:ssZ") + "&end_date=" + end.ToString("yyyy-MM-ddTHH:mm:ssZ"), "events");
+                    "&start_date=" + start.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture) + "&end_date=" + end.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture), "events");
                 watch.Stop();
 
                 ExcelHelper helper = new ExcelHelper();
