@@ -89,6 +89,13 @@ namespace ElriLin.Tests
         }
 
         [Fact]
+        public void WebDetectionTimesKeepTheirHourAndMinute()
+        {
+            ExcelHelper helper = new ExcelHelper();
+            Assert.NotEqual(helper.ParseDateTimeWebDetection("2026-03-02T09:10:00Z"), helper.ParseDateTimeWebDetection("2026-03-02T09:40:00Z"));
+        }
+
+        [Fact]
         public void DetectionsOfAllTimeFillTheDataSheetAndTheReports()
         {
             List<string> messages = Run("obdelixRibbonButtonThreats", form =>

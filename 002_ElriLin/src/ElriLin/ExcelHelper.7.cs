@@ -165,9 +165,9 @@ namespace ElriLin
 		public string ParseDateTimeWebDetection(string dt)
 		{
 			if (Globals.UTC)
-				return DateTime.Parse(dt).ToString("yyyy-MM-dd tt");
+				return DateTime.Parse(dt).ToString("yyyy-MM-dd hh:mm tt");
 			else
-				return DateTime.Parse(dt).ToLocalTime().ToString("yyyy-MM-dd tt");
+				return DateTime.Parse(dt).ToLocalTime().ToString("yyyy-MM-dd hh:mm tt");
 		}
 
 	}
