@@ -216,7 +216,7 @@ namespace ElriLin
                 Globals.ChartBottom = (int)oResultChart.ChartArea.Top + (int)oResultChart.ChartArea.Height + 15;
 
 
-                AddIn.ExcelApp["A2", "A2"].Select();
+                AddIn.ExcelApp.get_Range("A2", "A2").Select();
             }
             catch (Exception fin)
             {

@@ -33,7 +33,7 @@ namespace ElriLin
         { 
            
             /* Add title and meta data */
-            AddIn.ExcelApp["A4", "A4"].EntireRow.Font.Bold = true;
+            AddIn.ExcelApp.get_Range("A4", "A4").EntireRow.Font.Bold = true;
             userName = Globals.LoginUser;
             mgmtServer = Globals.CloudServer;
 
@@ -127,7 +127,7 @@ namespace ElriLin
 
             AddIn.ExcelApp.Cells[2, 4] = "API Time: " + ToReadableString(hrtApi.Elapsed);
             AddIn.ExcelApp.Cells[2, 4].HorizontalAlignment = Excel.Constants.xlRight;
-            AddIn.ExcelApp["A2", "E3"].Font.Size = "8";
+            AddIn.ExcelApp.get_Range("A2", "E3").Font.Size = "8";
 
             //release com object
             if (lastUpdateCell != null && Marshal.IsComObject(lastUpdateCell)) Marshal.ReleaseComObject(lastUpdateCell);
@@ -171,11 +171,11 @@ namespace ElriLin
 
         public void CreateTopAndLeftMargins() {
 
-            AddIn.ExcelApp["A:A", Type.Missing].Insert(XlInsertShiftDirection.xlShiftToRight);
-            AddIn.ExcelApp["1:1", Type.Missing].Insert(XlInsertShiftDirection.xlShiftDown);
-            AddIn.ExcelApp["A:A", Type.Missing].ColumnWidth = 2.14;
-            AddIn.ExcelApp["1:1", Type.Missing].RowHeight = 15.75;
-            AddIn.ExcelApp["A1","A1"].Select();
+            AddIn.ExcelApp.get_Range("A:A", Type.Missing).Insert(XlInsertShiftDirection.xlShiftToRight);
+            AddIn.ExcelApp.get_Range("1:1", Type.Missing).Insert(XlInsertShiftDirection.xlShiftDown);
+            AddIn.ExcelApp.get_Range("A:A", Type.Missing).ColumnWidth = 2.14;
+            AddIn.ExcelApp.get_Range("1:1", Type.Missing).RowHeight = 15.75;
+            AddIn.ExcelApp.get_Range("A1", "A1").Select();
 
         }
 
