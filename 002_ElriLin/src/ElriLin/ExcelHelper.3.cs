@@ -233,6 +233,8 @@ namespace ElriLin
                     if (Marshal.IsComObject(shapes)) Marshal.ReleaseComObject(shapes);
                 if (oRange != null)
                     if (Marshal.IsComObject(oRange)) Marshal.ReleaseComObject(oRange);
+                if (oWorkSheet != null)
+                    if (Marshal.IsComObject(oWorkSheet)) Marshal.ReleaseComObject(oWorkSheet);
             }
         }
     }

@@ -33,6 +33,7 @@ namespace ElriLin
             Range rng = null;
             for (int i = 0; i < Globals.derivedCol.Count; i++)
             {
+                if (rng != null && Marshal.IsComObject(rng)) Marshal.ReleaseComObject(rng);
                 rng = AddIn.ExcelApp.Range[(ExcelColumnLetter(Globals.derivedCol.Keys.ElementAt(i)) + "4"), Type.Missing];
                 rng.Interior.Color = ColorTranslator.ToOle(Globals.Derived);
                 rng.Validation.Delete();
@@ -94,6 +95,10 @@ namespace ElriLin
                 {
                     value = SortPropertiesAlphabetically(value);
                     result.Add(property.Name, value);
+                }
+                else if (property.Value is JArray)
+                {
+                    result.Add(property.Name, new JArray(((JArray)property.Value).Select(item => item is JObject ? SortPropertiesAlphabetically((JObject)item) : item)));
                 }
                 else
                 {
