@@ -40,10 +40,6 @@ namespace Microsoft.Office.Interop.Excel {
 		public Range get_Range(object Cell1, object Cell2 = null) {
 			return Active.get_Range(Cell1, Cell2);
 		}
-		public dynamic this[object Cell1, object Cell2 = null] {
-			get { return Active.Cells[Cell1, Cell2]; }
-			set { Active.Cells[Cell1, Cell2] = value; }
-		}
 
 		Worksheet Active {
 			get {
