@@ -297,9 +297,7 @@ namespace GarvoVex.Service
                         day = count_subkeys > 3 ? subkeys[3] : "";
 
                         if (subkeys.Length == 1) tmp = id[j][key] == null ? "null" : id[j][key].ToString();
-                        else if (subkeys.Length == 2) tmp = id[j].SelectToken(pair[i].Key) == null ? "null" : id[j].SelectToken(pair[i].Key).ToString();
-                        else if (subkeys.Length == 3) tmp = id[j].SelectToken(pair[i].Key) == null ? "null" : id[j].SelectToken(pair[i].Key).ToString();
-                        else if (subkeys.Length == 4) tmp = id[j].SelectToken(pair[i].Key) == null ? "null" : id[j].SelectToken(pair[i].Key).ToString();
+                        else if (subkeys.Length <= 4) tmp = id[j].SelectToken(pair[i].Key) == null ? "null" : id[j].SelectToken(pair[i].Key).ToString();
 
                         // Transforms some values to human readable format
                         switch (key)
