@@ -848,8 +848,8 @@ namespace ObroVik.XL {
             }
         }
         #endregion
-        #region OBDELIXAfrerCellEdit
-        internal void OnOBDELIXAfrerCellEdit(OBDELIXAfterCellEditEventArgs e) {
+        #region OBDELIXAfterCellEdit
+        internal void OnOBDELIXAfterCellEdit(OBDELIXAfterCellEditEventArgs e) {
             if (this.OBDELIXAfterCellEdit != null) {
                 try {
                     using (new OBDELIXEventRaising("OBDELIXAfterCellEdit", EventOptions.Unknown)) {

@@ -693,7 +693,7 @@ namespace ObroVik.XL {
 					foreach (OBDELIXExcelTaskPane form in this.Items[i].taskPaneInstances) {
 						if ((form != null) && (this.cellEditForAllInstances || (form.HostHandle == this.ceHostHandle))) {
 							using (OBDELIXAfterCellEditEventArgs args = new OBDELIXAfterCellEditEventArgs()) {
-								form.OnOBDELIXAfrerCellEdit(args);
+								form.OnOBDELIXAfterCellEdit(args);
 							}
 						}
 					}
