@@ -220,7 +220,7 @@ namespace ObroVik.XL {
 
         internal override Color GetBackColor() {
             WindowColor c = fContainerPane.Painter.WndColor;
-            if (HostVersion <= 14)
+            if (HostVersion <= (int)OBDELIXExcelVersion.v2010)
                 return Utils.DarkerColor(c.Background, 5);
             return c.Background;
         }
@@ -239,7 +239,7 @@ namespace ObroVik.XL {
         }
 
         internal override bool ObdelixLockWindowUpdate(IntPtr HwndLock) {
-            if (this.HostVersion < 14)
+            if (this.HostVersion < (int)OBDELIXExcelVersion.v2010)
                 return WindowsAPI.APILockWindowUpdate(HwndLock);
             return true;
         }
@@ -390,7 +390,7 @@ namespace ObroVik.XL {
 
             #region FormRegion, RegionState (behaviors)
         internal override void OffsetFormPosition(OBDELIXWindowLayout layout) {
-            if (HostVersion == 12) {
+            if (HostVersion == (int)OBDELIXExcelVersion.v2007) {
                 switch (layout) {
                     case OBDELIXWindowLayout.Left:
                         ScreenPos.x += 1;
@@ -414,7 +414,7 @@ namespace ObroVik.XL {
                         break;
                 }
             }
-            else if (HostVersion == 14) {
+            else if (HostVersion == (int)OBDELIXExcelVersion.v2010) {
                 switch (layout) {
                     case OBDELIXWindowLayout.Left:
                         ScreenPos.x -= 1;

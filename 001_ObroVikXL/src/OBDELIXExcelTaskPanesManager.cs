@@ -323,7 +323,7 @@ namespace ObroVik.XL {
 		}
 
 		bool CheckSheetWindow(IntPtr appWindow) {
-			if ((int)this.ExcelVersion >= 15) {
+			if (this.ExcelVersion >= OBDELIXExcelVersion.v2013) {
 				IntPtr excelWindow = IntPtr.Zero;
 
 				if (WindowsAPI.GetClassName(appWindow) == "EXCEL7")
@@ -499,7 +499,7 @@ namespace ObroVik.XL {
 
 		#region DockingAndDraggingRules
 		internal ObdelixItemType GetObdelixItemType(OBDELIXExcelTaskPanesCollectionItem Item) {
-            return (this.useExcel7Window && ((int)this.ExcelVersion >= 15))? ObdelixItemType.XLExcel7 : ObdelixItemType.XLMain;
+            return (this.useExcel7Window && (this.ExcelVersion >= OBDELIXExcelVersion.v2013))? ObdelixItemType.XLExcel7 : ObdelixItemType.XLMain;
         }
 
 		#region ConvertPositionToAllowedDropPosition
@@ -800,7 +800,7 @@ namespace ObroVik.XL {
 						OnOBDELIXInitialize(args);
 					}
 
-					this.isMDI = ((int)this._excelVersion >= 15) && ((int)this._excelVersion < 112);
+					this.isMDI = (this._excelVersion >= OBDELIXExcelVersion.v2013) && (this._excelVersion < OBDELIXExcelVersion.v2007WPS);
 
 					this._receiverWindow.AddMessage(SubclassMessages.msgObdelixCloseButtonClick.GetReceiver(new MessageHandler(this.OnRegionCloseButtonClick)));
 					this._receiverWindow.AddMessage(SubclassMessages.msgHostVisibleChanging.GetReceiver(new MessageHandler(this.OnHostVisibleChanged)));
@@ -834,7 +834,7 @@ namespace ObroVik.XL {
 				this._excelHook.ExitSizeMove = new ExitSizeMoveHandler(this.OnHostExitSizeMove);
 				this._excelHook.DPIChanged += new ObroVik.Extensions.DPIChangedEventHandler(this.OnHookDPIChanged);
 
-                if ((int)this.ExcelVersion >= 15)
+                if (this.ExcelVersion >= OBDELIXExcelVersion.v2013)
 					this._excelHook.HostEraseBackground += OnHookHostEraseBackground;
 
 				if (installUnmanagedListeners) {
@@ -1136,7 +1136,7 @@ namespace ObroVik.XL {
 
 		#region ObdelixLockWindowUpdate
 		private bool ObdelixLockWindowUpdate(IntPtr handle) {
-			if ((int)_excelVersion < 14)
+			if (_excelVersion < OBDELIXExcelVersion.v2010)
 				return WindowsAPI.APILockWindowUpdate(handle);
 			else
 				return true;
