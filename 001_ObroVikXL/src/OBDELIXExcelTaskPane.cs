@@ -259,7 +259,7 @@ namespace ObroVik.XL {
                 ADragItemParams.Disabled = false;
                 ADragItemParams.DragLayout = dragWindowLayouts;
                 ADragItemParams.ItemType = itemType;
-                ADragItemParams.ItemHandle = (IntPtr)hwnd;
+                ADragItemParams.ItemHandle = hwnd;
                 ADragItemParams.Reserved = IntPtr.Zero;
                 ADragItems.Add(ADragItemParams);
             }
@@ -339,8 +339,7 @@ namespace ObroVik.XL {
         internal override ObdelixInternalRegionState DefaultRegionState {
             get {
                 if (Item != null) {
-                    int enumValue = (int)Item.DefaultRegionState;
-                    return (ObdelixInternalRegionState)enumValue;
+                    return (ObdelixInternalRegionState)Item.DefaultRegionState;
                 }
                 else
                     return base.DefaultRegionState;
@@ -923,8 +922,7 @@ namespace ObroVik.XL {
             if (this.OBDELIXSplitterMove != null) {
                 bool result = true;
                 try {
-                    bool newCancel = false;
-                    using (OBDELIXSplitterMoveEventArgs args = new OBDELIXSplitterMoveEventArgs(newSize, newCancel)) {
+                    using (OBDELIXSplitterMoveEventArgs args = new OBDELIXSplitterMoveEventArgs(newSize, false)) {
                         using (new OBDELIXEventRaising("OBDELIXSplitterMove", EventOptions.LockRegionState)) {
                             this.OBDELIXSplitterMove(this, args);
                         }

@@ -243,12 +243,11 @@ namespace ObroVik.XL {
 
     ///<exclude/>
     internal OBDELIXExcelTaskPane FindForm(ExcelContextArgs args) {
-      OBDELIXExcelTaskPane foundForm = null;
       if (taskPaneInstances != null && taskPaneInstances.Count > 0)
         foreach (OBDELIXExcelTaskPane form in taskPaneInstances) {
           if (form.HostHandle == args.HostHandle) return form;
         }
-      return foundForm;
+      return null;
     }
 
     ///<exclude/>
@@ -347,8 +346,7 @@ namespace ObroVik.XL {
       try {
         if(!this.FormsManager.IsMDI && taskPaneInstances.Count > 0)
           throw(new Exception("An instance of OBDELIXExcelTaskPane already exists."));
-        OBDELIXExcelTaskPane form = this.FormsManager.CreateTaskPaneInstance(this);
-        return form;
+        return this.FormsManager.CreateTaskPaneInstance(this);
       }
       catch(Exception ex) {
         ExceptionManager.ProcessError(ex, this, this.GetType().Name + "." + System.Reflection.MethodBase.GetCurrentMethod().Name);
@@ -664,12 +662,11 @@ namespace ObroVik.XL {
           windowHandle = this.FormsManager.GetExcelActiveWindowHandle();
         else
           windowHandle = this.FormsManager.HostHandle;
-        OBDELIXExcelTaskPane currentForm = null;
         foreach (OBDELIXExcelTaskPane taskPane in taskPaneInstances) {
           if (taskPane.HostHandle == windowHandle)
             return taskPane;
         }
-        return currentForm;
+        return null;
       }
     }
     /// <summary>

@@ -49,7 +49,7 @@ namespace ObroVik.XL {
 
 		public OBDELIXExcelTaskPanesManager(System.ComponentModel.IContainer container) {
 			if (container != null)
-				container.Add((System.ComponentModel.IComponent)this);
+				container.Add(this);
 
 			this.InitializeClass();
 		}
@@ -361,7 +361,6 @@ namespace ObroVik.XL {
 
 		#region FindFormByHandle
 		internal OBDELIXExcelTaskPane FindFormByHandle(IntPtr formHandle) {
-			OBDELIXExcelTaskPane result = null;
 			for (int i = 0; i < this.Items.Count; i++) {
 				if (this.Items[i].taskPaneInstances != null) {
 					foreach (OBDELIXExcelTaskPane form in this.Items[i].taskPaneInstances) {
@@ -371,7 +370,7 @@ namespace ObroVik.XL {
 					}
 				}
 			}	
-			return result;
+			return null;
 		}
 		#endregion
 
@@ -549,8 +548,7 @@ namespace ObroVik.XL {
 		#region CompareAllowedDropPositionsAndWindowLayout
 		internal bool CompareAllowedDropPositionsAndWindowLayout(OBDELIXExcelTaskPanesCollectionItem Item, OBDELIXWindowLayout WindowLayout, OBDELIXExcelAllowedDropPositions AllowedDropPosition) {
 			if ((Item.AllowedDropPositions & AllowedDropPosition) == AllowedDropPosition) {
-				OBDELIXWindowLayout temp = GetOBDELIXWindowLayout(AllowedDropPosition);
-				if (temp == WindowLayout)
+				if (GetOBDELIXWindowLayout(AllowedDropPosition) == WindowLayout)
 					return true;
 			}
 			
@@ -613,18 +611,15 @@ namespace ObroVik.XL {
 
 		#region ObdelixRegistryKey
 		internal static Microsoft.Win32.RegistryKey ObdelixRegistryKey() {
-			Microsoft.Win32.RegistryKey key =
-				Microsoft.Win32.Registry.CurrentUser
+			return Microsoft.Win32.Registry.CurrentUser
 				.CreateSubKey(@"Software\Microsoft\Office\Excel\AddIns\" + ObroVik.XL.Globals.ADXXLForm);
-			return key;
 		}
 
 		internal Microsoft.Win32.RegistryKey ObdelixLocalRegistryKey() {
 			if (this.AddinModule != null) {
 				Microsoft.Win32.RegistryKey moduleRegistryKey = ObroVik.Extensions.AddinModuleWrapper.GetRegistryKey(this.AddinModule);
 				if (moduleRegistryKey != null) {
-					Microsoft.Win32.RegistryKey key = moduleRegistryKey.CreateSubKey(ObroVik.XL.Globals.ADXXLForm);
-					return key;
+					return moduleRegistryKey.CreateSubKey(ObroVik.XL.Globals.ADXXLForm);
 				}
 			}
 			return null;
