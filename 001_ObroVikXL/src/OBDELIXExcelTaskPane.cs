@@ -294,14 +294,14 @@ namespace ObroVik.XL {
                 return;
             lParams.Disabled = !this.ExcelTaskPanesManager.CheckAllowedDropPosition(
                 this.Item, lParams.Layout);
-            OBDELIXExcelTaskPanePosition v =
+            OBDELIXExcelTaskPanePosition position =
                 this.ExcelTaskPanesManager.GetPosition(lParams.ItemType, lParams.Layout);
             int sz = Utils.GetSize(lParams.AppHandle, lParams.Layout);
             if (sz > 0)
                 lParams.LayoutSize = sz;
             else
                 lParams.LayoutSize =
-                    Utils.ToPixels(this.ExcelTaskPanesManager.GetPositionSize(v), this.DPI) / 
+                    Utils.ToPixels(this.ExcelTaskPanesManager.GetPositionSize(position), this.DPI) / 
                     100;
         }
         #region Events
@@ -317,9 +317,9 @@ namespace ObroVik.XL {
                 this.OnOBDELIXBeforeDrag();
                 WindowsAPI.APILockWindowUpdate(this.ExcelTaskPanesManager.HostHandle);
                 try {
-                    OBDELIXExcelTaskPanePosition v = this.ExcelTaskPanesManager.GetPosition(AItemType, ALayout);
-                    if (this.Item.Position != v) {
-                        this.Item.Position = v;
+                    OBDELIXExcelTaskPanePosition position = this.ExcelTaskPanesManager.GetPosition(AItemType, ALayout);
+                    if (this.Item.Position != position) {
+                        this.Item.Position = position;
                         this.Activate();
                     }
                 } finally {

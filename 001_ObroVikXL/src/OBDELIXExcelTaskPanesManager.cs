@@ -273,22 +273,22 @@ namespace ObroVik.XL {
 		#region CreateTaskPaneInstance
 		internal OBDELIXExcelTaskPane CreateTaskPaneInstance(OBDELIXExcelTaskPanesCollectionItem Item) {
 			
-			OBDELIXExcelTaskPane tmpInstance = null;
+			OBDELIXExcelTaskPane taskPane = null;
 
 			using (OBDELIXBeforeTaskPaneInstanceCreateEventArgs beforeInstanceCreateArgs = new OBDELIXBeforeTaskPaneInstanceCreateEventArgs(Item)) {
 				this.OnOBDELIXBeforeFormInstanceCreate(beforeInstanceCreateArgs);
 				
 				if (!beforeInstanceCreateArgs.Cancel) {
-					tmpInstance = Item.CreateTaskPane(beforeInstanceCreateArgs.TaskPaneClassType);
+					taskPane = Item.CreateTaskPane(beforeInstanceCreateArgs.TaskPaneClassType);
 
-					if (tmpInstance == null) {
+					if (taskPane == null) {
 						Log.AddWarning(String.Format("A {0} task pane has not been created.", Item.AssemblyTaskPaneClassName));
 						throw new System.Exception(String.Format("A {0} task pane has not been created.", Item.TaskPaneClassName)); 
 					}
 				}
 			}
 
-			return tmpInstance;
+			return taskPane;
 		}
 		#endregion
 
@@ -1063,9 +1063,7 @@ namespace ObroVik.XL {
 
 				if (rcSizeW.Width != rcSizeP.Width || rcSizeW.Height != rcSizeP.Height) {
 					if (WindowsAPI.IsWindowVisible(lParam) && rcSizeW.Width > 0 && rcSizeW.Height > 0) {
-						var clbs = System.Windows.Forms.Control.MouseButtons;
-
-						if(clbs == System.Windows.Forms.MouseButtons.None)
+						if(System.Windows.Forms.Control.MouseButtons == System.Windows.Forms.MouseButtons.None)
 							WindowsAPI.RefreshWindowThroughDistortion(WindowsAPI.GetMainHandle(lParam));
 					}
 				}
