@@ -374,7 +374,7 @@ namespace ObroVik.XL {
 		}
 		#endregion
 
-		#region OnClickCloseCross
+		#region OnRegionCloseButtonClick
 		internal IntPtr OnRegionCloseButtonClick(IntPtr formHandle, IntPtr param) {
 			OBDELIXExcelTaskPane form = FindFormByHandle(formHandle);
 			DoRegionCloseButtonClick(form);
@@ -382,7 +382,7 @@ namespace ObroVik.XL {
 		}
 		#endregion
 
-		#region DoClickCloseCross
+		#region DoRegionCloseButtonClick
 		internal void DoRegionCloseButtonClick(OBDELIXExcelTaskPane form) {
 			try {
 				using (OBDELIXCloseButtonClickEventArgs args = new OBDELIXCloseButtonClickEventArgs()) {
@@ -1035,7 +1035,7 @@ namespace ObroVik.XL {
 		}
 		#endregion
 
-		#region OnClickListManagerListBox
+		#region Receiver window messages
 		internal IntPtr OnCustomCommand(IntPtr wParam, IntPtr lParam){
 			IntPtr result = IntPtr.Zero;
 

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 
 namespace ObroVik.XL
 {
-	#region OBDELIXBeforeShowTaskPaneEventArgs
+	#region OBDELIXBeforeTaskPaneShowEventArgs
 	//-----------------------------------------------------------------------------
 	public class OBDELIXBeforeTaskPaneShowEventArgs : EventArgs, IDisposable
 	{
@@ -23,7 +23,7 @@ namespace ObroVik.XL
 
 		#endregion
 	}
-	#endregion OBDELIXBeforeShowTaskPaneEventArgs
+	#endregion OBDELIXBeforeTaskPaneShowEventArgs
 
 	#region OBDELIXAfterTaskPaneShowEventArgs
 	//-----------------------------------------------------------------------------
