@@ -250,10 +250,8 @@ namespace ObroVik.XL {
             if ((this.Item.AllowedDropPositions & AllowedDropPosition) != AllowedDropPosition)
                 return;
 
-            ObdelixItemType itemType;
-            IntPtr hwnd;
-            itemType = ObdelixItemType.XLMain;
-            hwnd = this.fAppWindowProperty.WindowHandle;
+            ObdelixItemType itemType = ObdelixItemType.XLMain;
+            IntPtr hwnd = this.fAppWindowProperty.WindowHandle;
             if (hwnd != IntPtr.Zero) {
                 ObdelixDragItemParams ADragItemParams = new ObdelixDragItemParams();
                 ADragItemParams.Disabled = false;
