@@ -18,7 +18,7 @@ namespace ElriLin
             // set the batchsize to equal the max count.
             if (maxCount <= batch) batch = maxCount;
 
-            List<Group> tList = new List<Group>();
+            List<Group> groups = new List<Group>();
 
             string uri = "";
             dynamic response = "";
@@ -27,13 +27,13 @@ namespace ElriLin
             //Create empty json array for mergeing arrays of incremental responses.
             Newtonsoft.Json.Linq.JArray responseAllJSArray = Newtonsoft.Json.Linq.JArray.Parse("[]");
 
-            string getCountString = "page_size=" + Globals.ApiBatch.ToString();
-            string getOffeString = "&start_index=";
-            bool done = true;
+            string pageSizeString = "page_size=" + Globals.ApiBatch.ToString();
+            string startIndexString = "&start_index=";
+            bool fetch = true;
             int offset = 0;
             int countPage = 0;
             int countPageTemp = 0;
-            int countID = 0;
+            int fetchedCount = 0;
 
             //deserialize inconming JSON
             Newtonsoft.Json.JsonSerializerSettings settings = new Newtonsoft.Json.JsonSerializerSettings
@@ -45,16 +45,15 @@ namespace ElriLin
             // Create instance of RestClient interface for pulling data off the cloud API.
             RestClientInterface RestCli = new RestClientInterface();
 
-            while (done)
+            while (fetch)
             {
                 //Set URI for API pull
                 //Apply count and offset options to the uri.
                 //Set response to resulting API pull.                
-                uri = Globals.CloudServer + "/api/v1/groups?" + getCountString + getOffeString + offset.ToString();
+                uri = Globals.CloudServer + "/api/v1/groups?" + pageSizeString + startIndexString + offset.ToString();
                 RestCli.EndPoint = uri;
                 RestCli.Method = HttpVerb.GET;
-                string responseTmp = RestCli.MakeRequest(Globals.Token).ToString();
-                response = Newtonsoft.Json.JsonConvert.DeserializeObject(responseTmp, settings);
+                response = Newtonsoft.Json.JsonConvert.DeserializeObject(RestCli.MakeRequest(Globals.Token).ToString(), settings);
 
                 //Groups contained in the current API response
                 responseAll = response.groups;
@@ -75,26 +74,24 @@ namespace ElriLin
                 offset = offset + batch;
 
                 //Running total of groups fetched from all pulls.
-                countID = countID + countPage;
+                fetchedCount = fetchedCount + countPage;
 
                 //  If a response count is less than the batch size, there is no more data to pull from the Nebula Cloud.
                 //  Also stop once the total fetched reaches the max count.
-                if ((countPage < batch) || (countID >= maxCount))
-                    done = false;
+                if ((countPage < batch) || (fetchedCount >= maxCount))
+                    fetch = false;
 
 
                 // Check if the next iteration of gropus to pull is less than the batch size. If that is the case set the new page size smaller.
                 // This will avoid fetching more groups than the max count.
-                if (maxCount - countID < batch) getCountString = "page_size=" + (maxCount - countID).ToString();
+                if (maxCount - fetchedCount < batch) pageSizeString = "page_size=" + (maxCount - fetchedCount).ToString();
             }//end while loop
             responseAll = responseAllJSArray;
-            int x = countID;
 
             var groupsTemp = new List<Group>();
             var groupsNamed = new List<Group>();
-            var groups = tList;
 
-            for (int ctGroups = 0; ctGroups < x; ctGroups++)
+            for (int ctGroups = 0; ctGroups < fetchedCount; ctGroups++)
             {
                 Group groupTemp = new Group();
 
@@ -118,9 +115,9 @@ namespace ElriLin
 
                 groupsTemp.Add(groupTemp);
             }//end for ctGroups
-            for (int ctGroups = 0; ctGroups < x; ctGroups++)
+            for (int ctGroups = 0; ctGroups < fetchedCount; ctGroups++)
             {
-                Boolean done2 = false;
+                Boolean reachedRoot = false;
                 Group tempGroup = new Group();
                 string GroupName = "";
                 string parentID = "";
@@ -128,12 +125,12 @@ namespace ElriLin
                 GroupName = tempGroup.Text;
                 parentID = tempGroup.ParentId;
                 var seen = new HashSet<string> { tempGroup.Value };
-                while (!done2)
+                while (!reachedRoot)
                 {
                     if (parentID != "" && seen.Add(parentID))
                     {
                         // We aren't at the root of the tree. Find group one level up, prepend the name and reset loop.
-                        for (int i = 0; i < x; i++)
+                        for (int i = 0; i < fetchedCount; i++)
                         {
                             if (groupsTemp[i].Value == parentID)
                             {
@@ -147,19 +144,19 @@ namespace ElriLin
                     {
                         //We've reached the root of the tree (or a parent not fetched or already seen) and have a full Parent >> Child >> Grandchild entry. Save/update it and move to next group.
                         tempGroup.Text = GroupName;
-                        done2 = true;
+                        reachedRoot = true;
                     }
-                }//end while !done2
+                }//end while !reachedRoot
 
                 //Add fully qualifed name tempGroup to List<> structure, groups.
                 groups.Add(tempGroup);
 
             }//end for ctGroups
 
-            groups.Sort(delegate (Group x1, Group y)
+            groups.Sort(delegate (Group x, Group y)
             {
                 return string.Compare(
-                    x1.Text, y.Text
+                    x.Text, y.Text
                 );
             });
 
@@ -213,7 +210,7 @@ namespace ElriLin
             }//end if (!Globals.GroupNoChildren)
 
             Globals.GroupsAll = new List<Group>(groups);
-            if (!Globals.GroupZero) { groups.RemoveAll(x2 => x2.CountChildren == 0); }
+            if (!Globals.GroupZero) { groups.RemoveAll(g => g.CountChildren == 0); }
 
             return groups;
         }//end public List<Group> FillGroups
