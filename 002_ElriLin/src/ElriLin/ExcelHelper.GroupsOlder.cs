@@ -20,11 +20,11 @@ namespace ElriLin
         {
             List<Group> groups = new List<Group>();
             string url = "";
-            dynamic array = "";
-            dynamic groupsArray = "";
+            dynamic groupsJson = "";
+            dynamic response = "";
             int countArr = 0;
             Newtonsoft.Json.Linq.JArray ourobjects = Newtonsoft.Json.Linq.JArray.Parse("[]");
-            JsonSerializerSettings settingsss = new JsonSerializerSettings
+            JsonSerializerSettings settings = new JsonSerializerSettings
             {
                 NullValueHandling = NullValueHandling.Include,
                 MissingMemberHandling = MissingMemberHandling.Ignore
@@ -36,9 +36,9 @@ namespace ElriLin
             restClientInterface.EndPoint = url;
             restClientInterface.Method = HttpVerb.GET;
             var json = restClientInterface.MakeRequest(Globals.Token).ToString();
-            groupsArray = Newtonsoft.Json.JsonConvert.DeserializeObject(json, settingsss);
-            array = groupsArray.groups;
-            countArr = (int)array.Count;
+            response = Newtonsoft.Json.JsonConvert.DeserializeObject(json, settings);
+            groupsJson = response.groups;
+            countArr = (int)groupsJson.Count;
             List<Group> helpGroups = new List<Group>();
 
             //fills all groups
@@ -46,19 +46,19 @@ namespace ElriLin
             for (int index = 0; index < countArr; index++)
             {
                 Group grp2 = new Group();
-                grp2.Text = array[index]["name"].ToString();
-                grp2.Value = array[index]["id"].ToString();
-                grp2.ParentId = array[index]["parent_id"].ToString();
-                grp2.Count = array[index]["machines_count"];
-                grp2.CountChildren = array[index]["machines_count"];
+                grp2.Text = groupsJson[index]["name"].ToString();
+                grp2.Value = groupsJson[index]["id"].ToString();
+                grp2.ParentId = groupsJson[index]["parent_id"].ToString();
+                grp2.Count = groupsJson[index]["machines_count"];
+                grp2.CountChildren = groupsJson[index]["machines_count"];
                 helpGroups2.Add(grp2);
 
                 Group grp = new Group();
-                grp.Text = array[index]["name"].ToString();
-                grp.Value = array[index]["id"].ToString();
-                grp.ParentId = array[index]["parent_id"].ToString();
-                grp.Count = array[index]["machines_count"];
-                grp.CountChildren = array[index]["machines_count"];
+                grp.Text = groupsJson[index]["name"].ToString();
+                grp.Value = groupsJson[index]["id"].ToString();
+                grp.ParentId = groupsJson[index]["parent_id"].ToString();
+                grp.Count = groupsJson[index]["machines_count"];
+                grp.CountChildren = groupsJson[index]["machines_count"];
                 helpGroups.Add(grp);
             }
 
