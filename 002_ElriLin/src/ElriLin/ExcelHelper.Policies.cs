@@ -10,7 +10,7 @@ namespace ElriLin
     {
         public List<Policy> FillPolicies()
         {
-            List<Policy> policy = new List<Policy>();
+            List<Policy> policies = new List<Policy>();
             int MAX_PCOUNT = 1000000;
             int PAGE_SIZE = Globals.ApiBatch;
 
@@ -24,8 +24,8 @@ namespace ElriLin
             dynamic parsed_body = "";
             int policyCount = 0;
             JArray allData = JArray.Parse("[]");
-            string pzUrl = "page_size=" + Globals.ApiBatch;
-            string si = "&start_index=";
+            string pageSizeString = "page_size=" + Globals.ApiBatch;
+            string startIndexString = "&start_index=";
             var nextCall = true;
             var start_index = 0;
 
@@ -39,15 +39,15 @@ namespace ElriLin
                 MissingMemberHandling = MissingMemberHandling.Ignore
             };
 
-            RestClientInterface endpoint = new RestClientInterface();
+            RestClientInterface restClient = new RestClientInterface();
             while (nextCall)
             {
 
-                nextPage = Globals.CloudServer + "/api/v1/policies?" + pzUrl + si + start_index;
+                nextPage = Globals.CloudServer + "/api/v1/policies?" + pageSizeString + startIndexString + start_index;
 
-                endpoint.EndPoint = nextPage;
-                endpoint.Method = HttpVerb.GET;
-                string response = endpoint.MakeRequest(Globals.Token).ToString();
+                restClient.EndPoint = nextPage;
+                restClient.Method = HttpVerb.GET;
+                string response = restClient.MakeRequest(Globals.Token).ToString();
 
                 parsed_body = JsonConvert.DeserializeObject(response, jsonSerializerSettings);
                 body = parsed_body.policies;
@@ -72,7 +72,7 @@ namespace ElriLin
                 // only the policies you need
                 if (MAX_PCOUNT - receivedCount < PAGE_SIZE)
                 {
-                    pzUrl = "page_size=" + (MAX_PCOUNT - receivedCount);
+                    pageSizeString = "page_size=" + (MAX_PCOUNT - receivedCount);
                 }
 
  
@@ -85,21 +85,21 @@ namespace ElriLin
             for (int i = 0; i < policyCount; i++)
             {
 
-                var t = new Policy
+                var policy = new Policy
                 {
                     Text = body[i].name.ToString(),
                     Value = body[i].id.ToString()
                 };
 
-                policy.Add(t);
+                policies.Add(policy);
             }
             // Sort the data by name.
-            policy.Sort(delegate (Policy x,
+            policies.Sort(delegate (Policy x,
               Policy y)
             { return string.Compare(x.Text,
               y.Text); });
 
-            return policy;
+            return policies;
         }
 
     }
