@@ -46,9 +46,7 @@ namespace ElriLin
 
 				restClient.EndPoint = url;
 				restClient.Method = HttpVerb.GET;
-                var response1 = restClient.MakeRequest(Globals.Token);
-                string response2 = response1.ToString();
-				response = JsonConvert.DeserializeObject(response2, settings);
+				response = JsonConvert.DeserializeObject(restClient.MakeRequest(Globals.Token), settings);
 				// Number of records in this api call
 				responseOut = response.schedules;
                 totalCount = (int)responseOut.Count;
@@ -66,12 +64,12 @@ namespace ElriLin
 				totalFetchedCount += fetchCount;
 				// if fetch count is less than requested, no more available records
 				// if number fetched is equal or exceeds to total count, all records are fetched
-				if (fetchCount < apiBatch || totalFetchedCount >= (int)totalRecCount)
+				if (fetchCount < apiBatch || totalFetchedCount >= totalRecCount)
 					fetch = false;
 
 				if (totalRecCount - totalFetchedCount < apiBatch)
 				{
-					pageSizeString = "page_size=" + ((int)(totalRecCount - totalFetchedCount)).ToString();
+					pageSizeString = "page_size=" + (totalRecCount - totalFetchedCount).ToString();
 				}
 			} // End while fetch
 
@@ -115,9 +113,7 @@ namespace ElriLin
             RestClientInterface restClient = new RestClientInterface();
 			restClient.EndPoint = url;
 			restClient.Method = HttpVerb.GET;
-            var response1 = restClient.MakeRequest(Globals.Token);
-            string response2 = response1.ToString();
-            response = JsonConvert.DeserializeObject(response2, settings);
+            response = JsonConvert.DeserializeObject(restClient.MakeRequest(Globals.Token), settings);
 			// Number of records in this api call
 			responseOut = response.group_ids;
 			totalCount = (int)responseOut.Count;
