@@ -140,14 +140,14 @@ namespace ElriLin
                 {
 
                     //Add Row Coloring
-                    string ListSeperator = System.Threading.Thread.CurrentThread.CurrentCulture.TextInfo.ListSeparator;
+                    string listSeparator = System.Threading.Thread.CurrentThread.CurrentCulture.TextInfo.ListSeparator;
                     Excel.Range range = AddIn.ExcelApp.get_Range("A5", Type.Missing);
                     range = range.get_Resize(rowCount, colCount);
                     AddIn.ExcelApp.UseSystemSeparators = false;
 
                     Excel.FormatCondition condition = range.FormatConditions
                         .Add(Excel.XlFormatConditionType.xlExpression, Excel.XlFormatConditionOperator.xlEqual,
-                            "=MOD(SUBTOTAL(3" + ListSeperator + "$A$5:$A5)" + ListSeperator + "2)",
+                            "=MOD(SUBTOTAL(3" + listSeparator + "$A$5:$A5)" + listSeparator + "2)",
                             Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
 
                     condition.Interior.PatternColorIndex = Excel.XlColorIndex.xlColorIndexAutomatic;
@@ -183,15 +183,15 @@ namespace ElriLin
         // SheetName is the Name of the Worksheet that you want to see if it exist or not
         public bool WorksheetExists(string SheetName)
         {
-            bool WorkSheetthere = false;
-            foreach (Microsoft.Office.Interop.Excel._Worksheet TheWorkSheet in AddIn.ExcelApp.Worksheets)
+            bool worksheetExists = false;
+            foreach (Microsoft.Office.Interop.Excel._Worksheet sheet in AddIn.ExcelApp.Worksheets)
             {
-                if (TheWorkSheet.Name == SheetName)
+                if (sheet.Name == SheetName)
                 {
-                    WorkSheetthere = true;
+                    worksheetExists = true;
                 }
             }
-            return WorkSheetthere;
+            return worksheetExists;
         }
 
 
@@ -206,15 +206,15 @@ namespace ElriLin
             catch { }
 
             Excel.Worksheet excelSheet = null;
-            Excel.Worksheet CurrWS = null;
+            Excel.Worksheet existingSheet = null;
 
             try {
 
                 //delete the existing sheet first
                 if (WorksheetExists(SheetName))
                 {
-                    CurrWS = (Excel.Worksheet)AddIn.ExcelApp.Worksheets[SheetName];
-                    CurrWS.Delete();
+                    existingSheet = (Excel.Worksheet)AddIn.ExcelApp.Worksheets[SheetName];
+                    existingSheet.Delete();
                 }
 
                 excelSheet = AddIn.ExcelApp.ActiveWorkbook.Sheets.Add(Type.Missing, AddIn.ExcelApp.ActiveWorkbook.Sheets[AddIn.ExcelApp.ActiveWorkbook.Sheets.Count], Type.Missing, Type.Missing) as Excel.Worksheet;
@@ -273,7 +273,7 @@ namespace ElriLin
             //release com object
             finally {
                 if (excelSheet != null && Marshal.IsComObject(excelSheet)) Marshal.ReleaseComObject(excelSheet);
-                if (CurrWS != null && Marshal.IsComObject(CurrWS)) Marshal.ReleaseComObject(CurrWS);
+                if (existingSheet != null && Marshal.IsComObject(existingSheet)) Marshal.ReleaseComObject(existingSheet);
             }
 
 
