@@ -108,34 +108,34 @@ namespace ElriLin
 
                     Color color = Globals.Green;
 
-                    Excel.Point activeConfiguration = null;
+                    Excel.Point point = null;
 
                     for (int pointIndex = 1;
                         pointIndex <= oResultChart.SeriesCollection(1).DataLabels.Count;
                         pointIndex++)
                     {
 
-                        var greenChart = oResultChart.SeriesCollection(1).DataLabels(pointIndex).Text.StartsWith("Protected") ||
+                        var greenPoint = oResultChart.SeriesCollection(1).DataLabels(pointIndex).Text.StartsWith("Protected") ||
                                 oResultChart.SeriesCollection(1).DataLabels(pointIndex).Text.StartsWith(Globals.ConfigActiveText) ||
                                 (oResultChart.SeriesCollection(1).DataLabels(pointIndex).Text.StartsWith("True") && cTitle.Contains("Online")) ||
                                 (oResultChart.SeriesCollection(1).DataLabels(pointIndex).Text.StartsWith("False") &&
                                     (cTitle.Contains("Scan") || cTitle.Contains("Remediation") || cTitle.Contains("Reboot") || cTitle.Contains("Isolated") || cTitle.Contains("Suspicious")));
 
-                        if (greenChart)
+                        if (greenPoint)
                         {
                             var textSplit = "";
                             color = Globals.Green;
                             if (oResultChart.SeriesCollection(1).DataLabels(pointIndex).Text.StartsWith(Globals.ConfigActiveText))
                             {
-                                activeConfiguration = oResultChart.SeriesCollection(1).Points(pointIndex);
-                                textSplit = activeConfiguration.DataLabel.Text.Substring(activeConfiguration.DataLabel.Text.IndexOf("\n") + 1);
+                                point = oResultChart.SeriesCollection(1).Points(pointIndex);
+                                textSplit = point.DataLabel.Text.Substring(point.DataLabel.Text.IndexOf("\n") + 1);
                                 textSplit = textSplit.TrimEnd(new [] { '%' });
                                 Globals.ActiveAgents = Math.Round(Convert.ToDouble(textSplit), MidpointRounding.AwayFromZero);
                             }
                             else if (oResultChart.SeriesCollection(1).DataLabels(pointIndex).Text.StartsWith("Protected"))
                             {
-                                activeConfiguration = oResultChart.SeriesCollection(1).Points(pointIndex);
-                                textSplit = activeConfiguration.DataLabel.Text.Substring(activeConfiguration.DataLabel.Text.IndexOf("\n") + 1);
+                                point = oResultChart.SeriesCollection(1).Points(pointIndex);
+                                textSplit = point.DataLabel.Text.Substring(point.DataLabel.Text.IndexOf("\n") + 1);
                                 textSplit = textSplit.TrimEnd(new [] { '%' });
                                 Globals.ProtectedAgents = Math.Round(Convert.ToDouble(textSplit),MidpointRounding.AwayFromZero);
                                     
@@ -154,8 +154,8 @@ namespace ElriLin
                         {
                             var textSplit = "";
                             color = Globals.Red;
-                            activeConfiguration = oResultChart.SeriesCollection(1).Points(pointIndex);
-                            textSplit = activeConfiguration.DataLabel.Text.Substring(activeConfiguration.DataLabel.Text.IndexOf("\n") + 1);
+                            point = oResultChart.SeriesCollection(1).Points(pointIndex);
+                            textSplit = point.DataLabel.Text.Substring(point.DataLabel.Text.IndexOf("\n") + 1);
                             textSplit = textSplit.TrimEnd(new[] { '%' });
                             if (cTitle.Contains("Scan"))
                             {
@@ -184,8 +184,8 @@ namespace ElriLin
                             .Format.Fill.ForeColor.RGB = ColorTranslator.ToOle(color);
                     }
 
-                    if (activeConfiguration != null)
-                        if (Marshal.IsComObject(activeConfiguration)) Marshal.ReleaseComObject(activeConfiguration);
+                    if (point != null)
+                        if (Marshal.IsComObject(point)) Marshal.ReleaseComObject(point);
 
                     oResultChart.SeriesCollection(1).DataLabels.Font.Color = Color.White;
 
@@ -218,9 +218,9 @@ namespace ElriLin
 
                 AddIn.ExcelApp.get_Range("A2", "A2").Select();
             }
-            catch (Exception fin)
+            catch (Exception ex)
             {
-                fin.Data.Add("ExcelHelper", " Error occurred in the CreateChart() method" + "\r\n" + fin.Message);
+                ex.Data.Add("ExcelHelper", " Error occurred in the CreateChart() method" + "\r\n" + ex.Message);
                 throw;
             }
             finally
