@@ -59,13 +59,13 @@ namespace ElriLin
                     string result = rClient.MakeRequest(Globals.Token);
                     dynamic respObject = JsonConvert.DeserializeObject(result);
                     displayName = respObject.display_name;
-                    JArray accessTokens = (JArray)respObject.feature_flags;
+                    JArray featureFlags = (JArray)respObject.feature_flags;
                     Globals.EPREnabled = false;
                     obdelixRibbonSplitButtonSuspiciousActivity.Enabled = false;
                     obdelixRibbonSplitButtonSuspiciousActivity.ScreenTip = "Endpoint Protection and Response (EPR) feature not enabled";
-                    for (int i = 0; i < accessTokens.Count; i++)
+                    for (int i = 0; i < featureFlags.Count; i++)
                     {
-                        if (accessTokens[i].ToString().ToLower() == "edr")
+                        if (featureFlags[i].ToString().ToLower() == "edr")
                         {
                             Globals.EPREnabled = true;
                             obdelixRibbonSplitButtonSuspiciousActivity.Enabled = true;
@@ -86,13 +86,13 @@ namespace ElriLin
                     Globals.Token = tokenOnly;
                     username = respObject.email.ToString();
                     displayName = respObject.display_name.ToString();
-                    JArray accessTokens = (JArray)respObject.feature_flags;
+                    JArray featureFlags = (JArray)respObject.feature_flags;
                     Globals.EPREnabled = false;
                     obdelixRibbonSplitButtonSuspiciousActivity.Enabled = false;
                     obdelixRibbonSplitButtonSuspiciousActivity.ScreenTip = "Endpoint Protection and Response (EPR) feature not enabled";
-                    for (int i = 0; i < accessTokens.Count; i++)
+                    for (int i = 0; i < featureFlags.Count; i++)
                     {
-                        if (accessTokens[i].ToString().ToLower() == "edr")
+                        if (featureFlags[i].ToString().ToLower() == "edr")
                         {
                             Globals.EPREnabled = true;
                             obdelixRibbonSplitButtonSuspiciousActivity.Enabled = true;

@@ -54,14 +54,14 @@ namespace ElriLin
 
                     crypto.SetSettings("ExcelAddin", "Token", crypto.Encrypt(Globals.Token));
 
-                    JArray ja = (JArray)responseData.feature_flags;
+                    JArray featureFlags = (JArray)responseData.feature_flags;
                     Globals.EPREnabled = false;
                     obdelixRibbonSplitButtonSuspiciousActivity.Enabled = false;
                     obdelixRibbonSplitButtonSuspiciousActivity.ScreenTip = "Endpoint Protection and Response (EPR) feature not enabled";
 
-                    for (int i = 0; i < ja.Count; i++)
+                    for (int i = 0; i < featureFlags.Count; i++)
                     {
-                        if (ja[i].ToString().ToLower() == "edr")
+                        if (featureFlags[i].ToString().ToLower() == "edr")
                         {
                             Globals.EPREnabled = true;
                             obdelixRibbonSplitButtonSuspiciousActivity.Enabled = true;
@@ -88,14 +88,14 @@ namespace ElriLin
                     Globals.Token = tokenOnly;
                     username = responseData.email.ToString();
                     displayName = responseData.display_name.ToString();
-                    JArray ja = (JArray)responseData.feature_flags;
+                    JArray featureFlags = (JArray)responseData.feature_flags;
                     Globals.EPREnabled = false;
                     obdelixRibbonSplitButtonSuspiciousActivity.Enabled = false;
                     obdelixRibbonSplitButtonSuspiciousActivity.ScreenTip = "Endpoint Protection and Response (EPR) feature not enabled";
 
-                    for (int i = 0; i < ja.Count; i++)
+                    for (int i = 0; i < featureFlags.Count; i++)
                     {
-                        if (ja[i].ToString().ToLower() == "edr")
+                        if (featureFlags[i].ToString().ToLower() == "edr")
                         {
                             Globals.EPREnabled = true;
                             obdelixRibbonSplitButtonSuspiciousActivity.Enabled = true;
