@@ -22,7 +22,7 @@ namespace ElriLin
         /// <param name="sender"></param>
         /// <param name="control"></param>
         /// <param name="pressed"></param>
-        private void GenerateSummaryReport_OnClick(object sender, IRibbonControl control, bool pressed)
+        private void ExportSheetToPdf_OnClick(object sender, IRibbonControl control, bool pressed)
         {
             if (!CheckIfLoggedIn())
                 return;
@@ -114,8 +114,8 @@ namespace ElriLin
         private void ObdelixRibbonButtonConfig_OnClick(object sender, IRibbonControl control, bool pressed)
         {
             var response = Globals.Analytics.TrackEvent("Configurations", "Action", "Edit").Result;
-            using (FormConfiguration formw = new FormConfiguration())
-                formw.ShowDialog();
+            using (FormConfiguration form = new FormConfiguration())
+                form.ShowDialog();
         }
 
         /// <summary>
