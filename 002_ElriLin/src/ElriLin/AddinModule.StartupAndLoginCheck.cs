@@ -144,8 +144,8 @@ namespace ElriLin
         {
             try
             {
-                RestClientInterface Account = new RestClientInterface(server + "/api/v1/account", HttpVerb.GET);
-                Account.MakeRequest(Globals.Token).ToString();
+                RestClientInterface accountClient = new RestClientInterface(server + "/api/v1/account", HttpVerb.GET);
+                accountClient.MakeRequest(Globals.Token).ToString();
                 return true;
             }
             catch
