@@ -207,15 +207,15 @@ namespace OneView
                 System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                 dynamic dynObj = JsonConvert.DeserializeObject(input);
                 string uri = dynObj["requestInfo"]["endpoint"].ToString();
-                string str = dynObj["requestBody"]["SAMLResponse"].ToString();
+                string samlResponse = dynObj["requestBody"]["SAMLResponse"].ToString();
 
                 NameValueCollection param = HttpUtility.ParseQueryString(String.Empty);
 
-                param.Add("SAMLResponse", str);
+                param.Add("SAMLResponse", samlResponse);
 
-                string json = param.ToString();
+                string formBody = param.ToString();
 
-                byte[] data = System.Text.Encoding.ASCII.GetBytes(json);
+                byte[] data = System.Text.Encoding.ASCII.GetBytes(formBody);
                 HttpWebRequest req = (HttpWebRequest)WebRequest.Create(uri);
 
                 req.Method = "POST";
