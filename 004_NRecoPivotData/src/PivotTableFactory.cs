@@ -191,24 +191,24 @@ namespace NReco.PivotData {
 
 			void copyKeys(ValueKey toCopy, object[] dest, int idx) {
 				for (int k=0; k<=idx; k++) {
-					dest[k] = ((object[])toCopy.DimKeys)[k];
+					dest[k] = toCopy.DimKeys[k];
 				}
-				for (int k=idx+1; k<((object[])toCopy.DimKeys).Length; k++) {
+				for (int k=idx+1; k<toCopy.DimKeys.Length; k++) {
 					dest[k] = Key.Empty;
 				}
 			}
 
 			public int Compare(ValueKey a, ValueKey b) {
 				// checks if a,b have the same parents..
-				for (int i=0;i<((object[])a.DimKeys).Length-1;i++) {
-					if (!((object[])a.DimKeys)[i].Equals( ((object[])b.DimKeys)[i] )) {
-						copyKeys(a, (object[])x.DimKeys, i);
+				for (int i=0;i<a.DimKeys.Length-1;i++) {
+					if (!a.DimKeys[i].Equals( b.DimKeys[i] )) {
+						copyKeys(a, x.DimKeys, i);
 						var xVal = getAggregatorValue(getSortMeasure(x), m);
-						copyKeys(b, (object[])y.DimKeys, i);
+						copyKeys(b, y.DimKeys, i);
 						var yVal = getAggregatorValue(getSortMeasure(y), m);
 						var r = useKeyComparer.Compare(xVal, yVal);
 						if (r!=0)  return r;
-						return NaturalSortKeyComparer.Instance.Compare(((object[])a.DimKeys)[i], ((object[])b.DimKeys)[i]);
+						return NaturalSortKeyComparer.Instance.Compare(a.DimKeys[i], b.DimKeys[i]);
 					}
 				}
 				// otherwise compare simple keys

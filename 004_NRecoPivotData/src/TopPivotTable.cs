@@ -77,28 +77,28 @@ namespace NReco.PivotData {
 			var restKey = orgKeys[limit - 1];
 			var otherKeyCur = orgKeys[limit];
 
-			var newKeyVals = new object[(otherKeyCur.DimKeys as object[]).Length];
+			var newKeyVals = new object[otherKeyCur.DimKeys.Length];
 			for (int i = 0; i < newKeyVals.Length; i++)
 				newKeyVals[i] = otherKey;
 			specialKeys.Add(new ValueKey(newKeyVals));
 			otherInfo[0] = new Tuple<int, int>(limit, orgKeys.Length - 1);
 			// other category can be split by some hierarchical levels
 			// `otherGaps` -  are groups of values from the specific "other" level
-			for (int i = 0; i < (otherKeyCur.DimKeys as object[]).Length - 1; i++) {
+			for (int i = 0; i < otherKeyCur.DimKeys.Length - 1; i++) {
 
 				var interrestedKey = (object[])(newKeyVals.Clone());
-				object dimVal = (restKey.DimKeys as object[])[i];
+				object dimVal = restKey.DimKeys[i];
 
 				if (!Key.Equals(dimVal,
-					(otherKeyCur.DimKeys as object[])[i]))
+					otherKeyCur.DimKeys[i]))
 					break;
 
 				for (int j = 0; j <= i; j++)
-					interrestedKey[j] = (restKey.DimKeys as object[])[j];
+					interrestedKey[j] = restKey.DimKeys[j];
 
 				int afterLastAtLevelIdx = -1;
 				for (int j = limit + 1; j < orgKeys.Length; j++) {
-					if (!Key.Equals(dimVal, (orgKeys[j].DimKeys as object[])[i]))
+					if (!Key.Equals(dimVal, orgKeys[j].DimKeys[i]))
 					{
 						afterLastAtLevelIdx = j;
 						break;
@@ -154,8 +154,8 @@ namespace NReco.PivotData {
 
 		int OtherKeyDimLevel(ValueKey k, OtherKey otherKey) {
 			if (k != null) {
-				for (int dimIdx = 0; dimIdx < (k.DimKeys as object[]).Length; dimIdx++)
-					if ((k.DimKeys as object[])[dimIdx] == otherKey)
+				for (int dimIdx = 0; dimIdx < k.DimKeys.Length; dimIdx++)
+					if (k.DimKeys[dimIdx] == otherKey)
 						return dimIdx;
 			}
 			return -1;

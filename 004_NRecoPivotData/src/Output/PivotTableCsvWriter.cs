@@ -99,7 +99,7 @@ namespace NReco.PivotData.Output {
 				// column header
 				string keyOut = string.Empty;
 				for (var d = 0; d < pvtTbl.Columns.Length; d++) {
-					var keyPart = formatKeyValue(((object[]) columnRowKey.DimKeys)[d], pvtTbl.Columns[d]);
+					var keyPart = formatKeyValue(columnRowKey.DimKeys[d], pvtTbl.Columns[d]);
 					if (!string.IsNullOrEmpty(keyPart)) {
 						if (keyOut.Length > 0) keyOut += " ";
 						keyOut += keyPart;
@@ -118,8 +118,8 @@ namespace NReco.PivotData.Output {
 				var rowKey = pvtTbl.RowKeys[rowIdx];
 				if (RenderRowHeaderColumn) {
 					// write first column (fixed column would contain dimension values)
-					for (int d = 0; d < ((object[]) rowKey.DimKeys).Length; d++) {
-						csv.WriteValue(formatKeyValue( ((object[]) rowKey.DimKeys)[d], pvtTbl.Rows[d]));
+					for (int d = 0; d < rowKey.DimKeys.Length; d++) {
+						csv.WriteValue(formatKeyValue( rowKey.DimKeys[d], pvtTbl.Rows[d]));
 					}
 				}
 				for (int c = 0; c < pvtTbl.ColumnKeys.Length; c++) {

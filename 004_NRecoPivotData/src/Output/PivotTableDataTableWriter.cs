@@ -51,18 +51,18 @@ namespace NReco.PivotData.Output {
 				var rowKey = pvtRows[r];
 				// prepare data row
 				object[] dataRow = new object[resultTable.Columns.Count];
-				for (var d=0;d<((object[])rowKey.DimKeys).Length;d++) {
-					var val = ((object[])rowKey.DimKeys)[d];
+				for (var d=0;d<rowKey.DimKeys.Length;d++) {
+					var val = rowKey.DimKeys[d];
 					if (Key.IsEmpty(val)) // dirty trick to avoid problems with data readers (missed headers etc)
 						val = DBNull.Value;
 					dataRow[d] = val; 
 				}
 				for (var c=0;c<pvtCols.Length;c++) {
-                    writeAggrFn(dataRow, ((object[])rowKey.DimKeys).Length + c * aggrs.Length, pvtTbl.GetValue(rowKey, pvtCols[c]));
+                    writeAggrFn(dataRow, rowKey.DimKeys.Length + c * aggrs.Length, pvtTbl.GetValue(rowKey, pvtCols[c]));
 				}
 				// put data
                 if (TotalsColumn)
-                    writeAggrFn(dataRow, ((object[])rowKey.DimKeys).Length + pvtCols.Length * aggrs.Length, pvtTbl.GetValue(rowKey, null));
+                    writeAggrFn(dataRow, rowKey.DimKeys.Length + pvtCols.Length * aggrs.Length, pvtTbl.GetValue(rowKey, null));
 				resultTable.Rows.Add(dataRow);
 			}
             if (TotalsRow || GrandTotal) {
@@ -135,7 +135,7 @@ namespace NReco.PivotData.Output {
 		}
 
 		Type GetDimKeyType(ValueKey[] rowKeys, int rowI) {
-			return PivotDataHelper.GetDimensionType(rowKeys.Select( rowKey => ((object[])rowKey.DimKeys)[rowI] ));
+			return PivotDataHelper.GetDimensionType(rowKeys.Select( rowKey => rowKey.DimKeys[rowI] ));
         }
 
         string ToString(object key, string dim) {
@@ -150,9 +150,9 @@ namespace NReco.PivotData.Output {
 
 		string GetColumnName(IPivotTable pvtTbl, ValueKey colKey) {
 			var formatValue = FormatColumnKey ?? ToString;
-			var keysString = new string[((object[]) colKey.DimKeys).Length];
-			for (var d = 0; d < ((object[]) colKey.DimKeys).Length; d++) {
-				keysString[d] = formatValue(((object[])colKey.DimKeys)[d], pvtTbl.Columns[d]);
+			var keysString = new string[colKey.DimKeys.Length];
+			for (var d = 0; d < colKey.DimKeys.Length; d++) {
+				keysString[d] = formatValue(colKey.DimKeys[d], pvtTbl.Columns[d]);
 			}
 			return string.Join(ColumnCaptionSeparator, keysString);
 		}
@@ -168,12 +168,12 @@ namespace NReco.PivotData.Output {
                 if (composite) {
                     CompositeAggregator composAgg;
                     if ((composAgg = cell.Value as CompositeAggregator) != null) {
-                        if (UpdateAggregatorType((Object)composAgg.Aggregators[idx].Value, ref aggrType)) 
+                        if (UpdateAggregatorType(composAgg.Aggregators[idx].Value, ref aggrType)) 
                             continue;
                         break;
                     }
                 }
-                if (!UpdateAggregatorType((Object)cell.Value.Value, ref aggrType))
+                if (!UpdateAggregatorType(cell.Value.Value, ref aggrType))
                     break;
             }
             return aggrType ?? typeof(String);
