@@ -118,8 +118,7 @@ namespace NReco.PivotData {
 				if (!namedRegs.TryGetValue(aggrCfg.Name, out aggrReg)) {
 					throw new ArgumentException(String.Format(Resources.LazyStringTable.GetString27(), aggrCfg.Name));
 				}
-				var factory = aggrReg.Creator(aggrReg.AggregatorType, aggrCfg.Params);
-				aggrFactory[i] = factory;
+				aggrFactory[i] = aggrReg.Creator(aggrReg.AggregatorType, aggrCfg.Params);
 			}
 			return aggrFactory;
 		}

@@ -133,8 +133,7 @@ namespace NReco.PivotData {
 		/// </summary>
 		protected virtual IComparer<object> GetDimensionComparer( string dimension ) {
 			if (!dimKeyComparers.ContainsKey(dimension)) {
-				IComparer<object> comparer = NaturalSortKeyComparer.Instance;
-				return comparer;
+				return NaturalSortKeyComparer.Instance;
 			}
 			return dimKeyComparers[dimension];
 		}
