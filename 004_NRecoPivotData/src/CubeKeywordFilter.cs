@@ -384,15 +384,15 @@ namespace NReco.PivotData {
 							}
 						}
 					}
-					int maxMatchCnt = -1;
+					int maxMatchAny = -1;
 					int maxMatchAll = -1;
 					for (int j = 0; j < matchByDimsAll.Length; j++) {
 						var dimLabel = resolveDimLabel(j, pvtData.Dimensions[j]);
 						if (!searchF.MatchesHint(dimLabel))
 							continue;
 						if (matchByDimsAny[j] > 0 || !isTotalStatusFilter) {
-							if (maxMatchCnt < 0 || matchByDimsAny[maxMatchCnt] < matchByDimsAny[j])
-								maxMatchCnt = j;
+							if (maxMatchAny < 0 || matchByDimsAny[maxMatchAny] < matchByDimsAny[j])
+								maxMatchAny = j;
 						}
 						if (matchByDimsAll[j] > 0) {
 							if (maxMatchAll < 0 || matchByDimsAll[maxMatchAll] < matchByDimsAll[j])
@@ -403,7 +403,7 @@ namespace NReco.PivotData {
 						searchF.DimensionIndex = maxMatchAll;
 						searchF.IsDimensionMatch = true;
 					} else {
-						searchF.DimensionIndex = maxMatchCnt;
+						searchF.DimensionIndex = maxMatchAny;
 					}
 				}
 			}
@@ -456,16 +456,16 @@ namespace NReco.PivotData {
 				// match exclude keywords first, than include
 				var excludeFilters = factorFilter.Where(f => f.IsExcluded).ToArray();
 				var includeFilters = factorFilter.Where(f => !f.IsExcluded).ToArray();
-				matchByFactors.Add((val) => {
+				matchByFactors.Add((row) => {
 					if (excludeFilters.Length>0) {
 						for (int i=0; i<excludeFilters.Length; i++) {
-							if (!MatchFilter(excludeFilters[i], val, isCompositeAggr))
+							if (!MatchFilter(excludeFilters[i], row, isCompositeAggr))
 								return false;
 						}
 					}
 					if (includeFilters.Length>0) {
 						for (int i=0; i<includeFilters.Length; i++) {
-							if (MatchFilter(includeFilters[i], val, isCompositeAggr))
+							if (MatchFilter(includeFilters[i], row, isCompositeAggr))
 								return true;
 						}
 						return false;
@@ -476,11 +476,11 @@ namespace NReco.PivotData {
 			// match by aggregators
 			var matchByAggregators = new List<Func<KeyValuePair<object[], IAggregator>, bool>>();
 			foreach (var aggrFilter in searchFilters.Where(f => f.AggregatorIndex >= 0)) {
-				matchByAggregators.Add((filter) => {
-					bool matched = aggrFilter.MatchesNumeric(GetAggrValue(filter.Value, aggrFilter.AggregatorIndex, isCompositeAggr));
+				matchByAggregators.Add((row) => {
+					bool matched = aggrFilter.MatchesNumeric(GetAggrValue(row.Value, aggrFilter.AggregatorIndex, isCompositeAggr));
 					if (matched && aggrFilter.AndTerms != null) {
 						for (int i = 0; i < aggrFilter.AndTerms.Length; i++) {
-							if (!MatchFilter(aggrFilter.AndTerms[i], filter, isCompositeAggr))
+							if (!MatchFilter(aggrFilter.AndTerms[i], row, isCompositeAggr))
 								return false;
 						}
 					}
@@ -488,14 +488,14 @@ namespace NReco.PivotData {
 				});
 			}
 			
-			return (filter) => {
+			return (row) => {
 				for (int i=0; i<matchByFactors.Count; i++) {
-					if (!matchByFactors[i](filter))
+					if (!matchByFactors[i](row))
 						return false;
 				}
 				if (matchByAggregators.Count > 0) {
 					for (int i = 0; i < matchByAggregators.Count; i++) {
-						if (matchByAggregators[i](filter))
+						if (matchByAggregators[i](row))
 							return true;
 					}
 					return false;
