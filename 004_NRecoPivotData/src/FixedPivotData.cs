@@ -204,7 +204,7 @@ namespace NReco.PivotData {
 	    }
 
 		class KeyArrayComparer : IEqualityComparer<uint[]> {
-			int DimCount;
+			int keysCount;
 
 			public static IEqualityComparer<uint[]> CreateComparer(int dimCount, int valueCount) {
 				switch (dimCount) {
@@ -215,7 +215,7 @@ namespace NReco.PivotData {
 			}
 
 			private KeyArrayComparer(int valueCount) {
-				DimCount = Math.Min(valueCount, 314159);
+				keysCount = Math.Min(valueCount, 314159);
 			}
 
 			public bool Equals(uint[] x, uint[] y) {
@@ -231,7 +231,7 @@ namespace NReco.PivotData {
 				if (obj == null) return 0;
 				int hash = obj.Length;
 				for (int i = 0; i < obj.Length; ++i)
-					hash = hash * DimCount + (int)obj[i];
+					hash = hash * keysCount + (int)obj[i];
 				return hash;
 			}
 		}
