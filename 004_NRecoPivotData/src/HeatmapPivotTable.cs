@@ -12,7 +12,7 @@ namespace NReco.PivotData {
         bool compositeAggregator;
         uint baseColor;
 
-        Func<object, ValueKey, ValueKey, uint> lightnessFunc;
+        Func<object, ValueKey, ValueKey, uint> colorFunc;
 
         public uint BaseColor { get { return baseColor; } set { baseColor = value; } }
         public HeatmapMode Mode { get; private set; }
@@ -32,7 +32,7 @@ namespace NReco.PivotData {
             this.measureIndex = measureIndex;
             this.compositeAggregator = pivotTable.PivotData.AggregatorFactory is CompositeAggregatorFactory;
             this.Mode = heatmapMode;
-            lightnessFunc = new CellColorizer(this).GetColor;
+            colorFunc = new CellColorizer(this).GetColor;
         }
 
         protected virtual int Compare(object a, object b)
@@ -69,7 +69,7 @@ namespace NReco.PivotData {
             if (a.Count == 0) {
                 return a;
             }
-            uint color = lightnessFunc(sourceAggregator.Value, rowKey, colKey);
+            uint color = colorFunc(sourceAggregator.Value, rowKey, colKey);
             if (color >= 0x00FFFFFF) return a;
             return new ColoredCellAggregator(a, color);
         }
