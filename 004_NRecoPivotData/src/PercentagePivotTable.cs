@@ -15,7 +15,7 @@ namespace NReco.PivotData {
 		}
 
 		IPivotTable pivotTable;
-		KeyIndexCache vc;
+		KeyIndexCache keyIndexCache;
 		Func<ValueKey, ValueKey, IAggregator> calcTotalAggrFunc;
 		int[] calcMeasureIndexes;
 		bool isComposite;
@@ -67,7 +67,7 @@ namespace NReco.PivotData {
 			}
 			this.pivotTable = pivotTable;
 			isComposite = pivotTable.PivotData.AggregatorFactory is CompositeAggregatorFactory;
-			vc = new KeyIndexCache(this.pivotTable);
+			keyIndexCache = new KeyIndexCache(this.pivotTable);
 
 			calcMeasureIndexes = measureIndexes;
 		}
@@ -145,13 +145,13 @@ namespace NReco.PivotData {
 
 		IAggregator CalcPercent(IAggregator primaryAggr, IAggregator totalAggr, ValueKey rowKey, ValueKey colKey) {
 			if (primaryAggr.Count > 0) {
-				decimal num = Convert.ToDecimal(primaryAggr.Value);
+				decimal value = Convert.ToDecimal(primaryAggr.Value);
 				decimal total = Convert.ToDecimal(totalAggr.Value);
 				if (total != 0) {
-					num = num * 100 / total;
+					value = value * 100 / total;
 					if (RoundDigits.HasValue)
-						num = Math.Round(num, RoundDigits.Value);
-					return new PercentageAggregator(primaryAggr.Count, num);
+						value = Math.Round(value, RoundDigits.Value);
+					return new PercentageAggregator(primaryAggr.Count, value);
 				}
 			}
 			return new PercentageAggregator(primaryAggr.Count, null);
@@ -161,10 +161,10 @@ namespace NReco.PivotData {
 			var primaryAggr = pivotTable.GetValue(rowKey, colKey);
 			var totalAggr = this.calcTotalAggrFunc(rowKey, colKey);
 			if (isComposite) {
-				var percentAggr = primaryAggr as CompositeAggregator;
-				if (percentAggr != null) {
+				var primaryCompositeAggr = primaryAggr as CompositeAggregator;
+				if (primaryCompositeAggr != null) {
 					var totalCompositeAggr = (CompositeAggregator)totalAggr;
-					var aggrs = (IAggregator[])percentAggr.Aggregators.Clone();
+					var aggrs = (IAggregator[])primaryCompositeAggr.Aggregators.Clone();
 					if (calcMeasureIndexes != null) {
 						for (int i = 0; i < calcMeasureIndexes.Length; i++) {
 							var aggrIndex = calcMeasureIndexes[i];
