@@ -113,11 +113,11 @@ namespace NReco.PivotData {
 		/// </summary>
 		bool doesMeasureExist( int idx, IPivotData pvtData ) {
 			if (idx<0)  return false;
-			int m = 1;
+			int measuresCount = 1;
 			if (pvtData.AggregatorFactory is CompositeAggregatorFactory) {
-				m = ((CompositeAggregatorFactory)pvtData.AggregatorFactory).Factories.Length;
+				measuresCount = ((CompositeAggregatorFactory)pvtData.AggregatorFactory).Factories.Length;
 			}
-			return idx<m;
+			return idx<measuresCount;
 		}
 		
 		string[] getDistinctDims( PivotTableConfiguration config ) {
@@ -173,7 +173,7 @@ namespace NReco.PivotData {
 			Func<ValueKey, IAggregator> getSortMeasure;
 			
 			bool isComposite;
-			int m;
+			int measureIdx;
 
 			ValueKey x, y;
 
@@ -184,7 +184,7 @@ namespace NReco.PivotData {
 				this.getSortMeasure = getSortMeasure;
 				x = new ValueKey(new object[dims]);
 				y = new ValueKey(new object[dims]);
-				m = measureIdx;
+				this.measureIdx = measureIdx;
 				useKeyComparer = isDescSort ? NaturalSortKeyComparer.ReverseInstance : NaturalSortKeyComparer.Instance;
 			}
 
@@ -202,16 +202,16 @@ namespace NReco.PivotData {
 				for (int i=0;i<a.DimKeys.Length-1;i++) {
 					if (!a.DimKeys[i].Equals( b.DimKeys[i] )) {
 						copyKeys(a, x.DimKeys, i);
-						var xVal = getAggregatorValue(getSortMeasure(x), m);
+						var xVal = getAggregatorValue(getSortMeasure(x), measureIdx);
 						copyKeys(b, y.DimKeys, i);
-						var yVal = getAggregatorValue(getSortMeasure(y), m);
+						var yVal = getAggregatorValue(getSortMeasure(y), measureIdx);
 						var r = useKeyComparer.Compare(xVal, yVal);
 						if (r!=0)  return r;
 						return NaturalSortKeyComparer.Instance.Compare(a.DimKeys[i], b.DimKeys[i]);
 					}
 				}
 				// otherwise compare simple keys
-				return useKeyComparer.Compare( getAggregatorValue(getSortMeasure(a),m) ,  getAggregatorValue(getSortMeasure(b),m) );
+				return useKeyComparer.Compare( getAggregatorValue(getSortMeasure(a),measureIdx) ,  getAggregatorValue(getSortMeasure(b),measureIdx) );
 			}
 
 			object getAggregatorValue(IAggregator aggr, int idx) {
