@@ -111,16 +111,16 @@ namespace NReco.PivotData {
 		}
 
 		IAggregatorFactory[] createAggregatorFactory(AggregatorFactoryConfiguration[] cfgs) {
-			var aggrFactory = new IAggregatorFactory[cfgs.Length];
+			var aggrFactories = new IAggregatorFactory[cfgs.Length];
 			for (int i=0;i<cfgs.Length;i++) {
 				var aggrCfg = cfgs[i];
 				AggregatorRegistration aggrReg;
 				if (!namedRegs.TryGetValue(aggrCfg.Name, out aggrReg)) {
 					throw new ArgumentException(String.Format(Resources.LazyStringTable.GetString27(), aggrCfg.Name));
 				}
-				aggrFactory[i] = aggrReg.Creator(aggrReg.AggregatorType, aggrCfg.Params);
+				aggrFactories[i] = aggrReg.Creator(aggrReg.AggregatorType, aggrCfg.Params);
 			}
-			return aggrFactory;
+			return aggrFactories;
 		}
 
 		AggregatorFactoryConfiguration createAggregatorFactoryCfg(IAggregatorFactory fact) {
