@@ -244,36 +244,36 @@ namespace NReco.PivotData.Input {
 
             readData( (data, getValue) => {
 
-                uint vi;
+                uint keyIdx;
                 foreach (var o in data)
                 {
-                    var vx = new uint[dims.Length];
+                    var cell = new uint[dims.Length];
                     for (int i = 0; i < dims.Length; i++)
                     {
                         var val = getValue(o, dims[i]) ?? DBNull.Value;
-                        if (!keysMap.TryGetValue(val, out vi))
+                        if (!keysMap.TryGetValue(val, out keyIdx))
                         {
-                            vi = (uint)keys.Count;
+                            keyIdx = (uint)keys.Count;
                             keys.Add(val);
-                            keysMap[val] = vi;
+                            keysMap[val] = keyIdx;
                         }
-                        vx[i] = vi;
+                        cell[i] = keyIdx;
                     }
-                    cells.Add(vx);
+                    cells.Add(cell);
 
                     if (pvtConfig.Aggregators.Length == 1)
                     {
                         values.Add(getAggrComposer(pvtConfig.Aggregators[0].Name).GetAggregatorState(pvtConfig.Aggregators[0], o, getValue));
                     } else
                     {
-                        var vValue = new object[pvtConfig.Aggregators.Length + 1];
+                        var compositeState = new object[pvtConfig.Aggregators.Length + 1];
                         for (int j = 0; j < pvtConfig.Aggregators.Length; j++)
                         {
                             var aggrCfg = pvtConfig.Aggregators[j];
-                            vValue[j] = getAggrComposer(aggrCfg.Name).GetAggregatorState(aggrCfg, o, getValue);
+                            compositeState[j] = getAggrComposer(aggrCfg.Name).GetAggregatorState(aggrCfg, o, getValue);
                         }
-                        vValue[pvtConfig.Aggregators.Length] = getValue(o, countDim);
-                        values.Add(vValue);
+                        compositeState[pvtConfig.Aggregators.Length] = getValue(o, countDim);
+                        values.Add(compositeState);
                     }
                 }
 
