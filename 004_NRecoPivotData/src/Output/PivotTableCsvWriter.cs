@@ -41,9 +41,9 @@ namespace NReco.PivotData.Output {
 
 		void WriteMeasureName(CsvWriter csv, String name, int aggrCnt, IPivotTable pvtTbl) {
 			if (aggrCnt>1) {
-				var cvtFac = (CompositeAggregatorFactory)pvtTbl.PivotData.AggregatorFactory;
+				var compositeFactory = (CompositeAggregatorFactory)pvtTbl.PivotData.AggregatorFactory;
 				for (int i=0;i<aggrCnt;i++) {
-					var measureFacName = FormatMeasureHeader!=null ? FormatMeasureHeader(cvtFac.Factories[i], i) : cvtFac.Factories[i].ToString();
+					var measureFacName = FormatMeasureHeader!=null ? FormatMeasureHeader(compositeFactory.Factories[i], i) : compositeFactory.Factories[i].ToString();
 					string outputKey = string.Format("{0} {1}", name, measureFacName);
 					csv.WriteValue(outputKey);
 				}
