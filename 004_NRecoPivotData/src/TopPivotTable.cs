@@ -86,7 +86,7 @@ namespace NReco.PivotData {
 			// `otherGaps` -  are groups of values from the specific "other" level
 			for (int i = 0; i < otherKeyCur.DimKeys.Length - 1; i++) {
 
-				var interrestedKey = (object[])(newKeyVals.Clone());
+				var levelKey = (object[])(newKeyVals.Clone());
 				object dimVal = restKey.DimKeys[i];
 
 				if (!Key.Equals(dimVal,
@@ -94,7 +94,7 @@ namespace NReco.PivotData {
 					break;
 
 				for (int j = 0; j <= i; j++)
-					interrestedKey[j] = restKey.DimKeys[j];
+					levelKey[j] = restKey.DimKeys[j];
 
 				int afterLastAtLevelIdx = -1;
 				for (int j = limit + 1; j < orgKeys.Length; j++) {
@@ -113,7 +113,7 @@ namespace NReco.PivotData {
 					if (afterLastAtLevelIdx > otherGapEnd)
 						specialKeys.RemoveAt(0);
 				}
-				specialKeys.Insert(0, new ValueKey(interrestedKey));
+				specialKeys.Insert(0, new ValueKey(levelKey));
 				otherInfo[i + 1] = new Tuple<int, int>(limit, otherInfo[i].Item1 - 1);
 			}
 			var rv = new ValueKey[limit + specialKeys.Count];
