@@ -94,9 +94,9 @@ namespace NReco.PivotData {
 					var measureAgg = _PivotTable.GetValue(rowKey, _PivotTable.ColumnKeys[i]);
 					// if composite aggregator - required measure
 					if (_CompositeAggregator) {
-						CompositeAggregator tmpAgg;
-						if ((tmpAgg = measureAgg as CompositeAggregator) != null)
-							measureAgg = tmpAgg.Aggregators[_MeasureIndex];
+						CompositeAggregator compositeAgg;
+						if ((compositeAgg = measureAgg as CompositeAggregator) != null)
+							measureAgg = compositeAgg.Aggregators[_MeasureIndex];
 					}
 					aggregator.Push(measureAgg.Value,(v,msr)=>v);
 				}
@@ -115,9 +115,9 @@ namespace NReco.PivotData {
 					var measureAgg = _PivotTable.GetValue(_PivotTable.RowKeys[i], colKey);
 					// if composite aggregator - required measure
 					if (_CompositeAggregator) {
-						CompositeAggregator tmpAgg;
-						if ((tmpAgg = measureAgg as CompositeAggregator) != null)
-							measureAgg = tmpAgg.Aggregators[_MeasureIndex];
+						CompositeAggregator compositeAgg;
+						if ((compositeAgg = measureAgg as CompositeAggregator) != null)
+							measureAgg = compositeAgg.Aggregators[_MeasureIndex];
 					}
 					aggregator.Push(measureAgg.Value,(v,msr)=>v);
 				}
