@@ -83,8 +83,7 @@ namespace NReco.PivotData {
             public bool Equals(int[] x, int[] y)
             {
                 if (x.Length != y.Length) { return false; }
-                var l = x.Length;
-	            switch (l){
+	            switch (x.Length){
 		            case 1: return x[0] == y[0];
 		            case 2: return x[0] == y[0] && x[1] == y[1];
 		            case 3: return x[0] == y[0] && x[1] == y[1] && x[2] == y[2];
@@ -100,8 +99,7 @@ namespace NReco.PivotData {
             public int GetHashCode(int[] obj)
             {
                 if (obj == null) { return 0; }
-                var l = obj.Length;
-                switch (l)
+                switch (obj.Length)
                 {
                     case 1: return obj[0].GetHashCode();
                     case 2: return obj[0] * 31 + obj[1];
