@@ -18,13 +18,13 @@ namespace GarvoVex.Service
 
                 if (this.OneViewAccount == true)
                 {
-                    oneViewLogin.Login(this.UserName, this.Laluan);
+                    oneViewLogin.Login(this.UserName, this.Password);
                     this.Token = oneViewLogin.GetToken(this.OneViewSiteId);
                     GetLicenseInfo();
                 }
                 else
                 {
-                    string param = new JObject(new JProperty("email", this.UserName), new JProperty("password", this.Laluan)).ToString();
+                    string param = new JObject(new JProperty("email", this.UserName), new JProperty("password", this.Password)).ToString();
                     String uri = this.ManagementServer + "/api/v1/auth/login";
                     var login = new ElriLin.RestClientInterface(uri, HttpVerb.POST, param);
                     var rcResponse = login.MakeRequest();

@@ -652,7 +652,7 @@ namespace GarvoVex.Service
                 EmailSSL = (bool)custJsonString["email"]["email_enable_ssl"];
 
                 UserName = custJsonString["credentials"]["email"].ToString();
-                Laluan = crypto.Decrypt(custJsonString["credentials"]["password"].ToString());
+                Password = crypto.Decrypt(custJsonString["credentials"]["password"].ToString());
                 OneViewAccount = (bool)custJsonString["credentials"]["oneview"];
                 OneViewSiteId = custJsonString["credentials"]["oneview_siteid"].ToString();
 

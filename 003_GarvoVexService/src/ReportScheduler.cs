@@ -83,7 +83,7 @@ namespace GarvoVex.Service {
 
         // Auth
         private string UserName = "";
-        private string Laluan = "";
+        private string Password = "";
         private bool OneViewAccount = false;
         private string OneViewSiteId = "";
 
