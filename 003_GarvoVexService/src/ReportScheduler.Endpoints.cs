@@ -38,19 +38,19 @@ namespace GarvoVex.Service
                 int column_count = 0;
 
                 string key = "";
-                string year = "";
-                string month = "";
-                string day = "";
+                string child = "";
+                string grandchild = "";
+                string great_grandchild = "";
 
                 string group_name = "";
-                string group_parent_path = "";
+                string last_seen_text = "";
                 string created_at = "";
                 string endpoint_id = "";
                 string group_id = "";
                 double hours_from_last_checkin = 999;
                 DateTime last_seen_at;
 
-                var id = JArray.Parse("[]");
+                var machine_records = JArray.Parse("[]");
                 var settings = new JsonSerializerSettings
                 {
                     NullValueHandling = NullValueHandling.Include,
@@ -80,14 +80,14 @@ namespace GarvoVex.Service
 
                         try
                         {  /// Retrieves the endpoints and converts to JSON
-                            var m = iRestClient.MakeRequest(Token).ToString();
+                            var response = iRestClient.MakeRequest(Token).ToString();
 
-                            dynamic mm = JsonConvert.DeserializeObject(m, settings);
+                            dynamic response_data = JsonConvert.DeserializeObject(response, settings);
 
 
-                            column_count = (int)mm["machines"].Count;
-                            total_count = (int)mm["total_count"];
-                            id.Merge(JArray.Parse(mm["machines"].ToString()));
+                            column_count = (int)response_data["machines"].Count;
+                            total_count = (int)response_data["total_count"];
+                            machine_records.Merge(JArray.Parse(response_data["machines"].ToString()));
 
 
                             // Global vars
@@ -126,12 +126,12 @@ namespace GarvoVex.Service
                 }
 
                 // Checks if no endpoints were found
-                if (id.Count == 0)
+                if (machine_records.Count == 0)
                 {
                     return; // No endpoints found
                 }
 
-                var keys = id[0].ToObject<Dictionary<string, object>>();
+                var keys = machine_records[0].ToObject<Dictionary<string, object>>();
 
 
                 List<KeyValuePair<string, string>> pair = new List<KeyValuePair<string, string>>();
@@ -265,13 +265,13 @@ namespace GarvoVex.Service
                     name = "";
                     os_platform = "";
                     group_name = "";
-                    group_parent_path = "";
+                    last_seen_text = "";
                     created_at = "";
                     group_id = "";
                     hours_from_last_checkin = 999;
 
-                    endpoint_id = id[j]["id"].ToString(); // Global dictionary            
-                    group_id = id[j]["group_id"].ToString(); // Global dictionary
+                    endpoint_id = machine_records[j]["id"].ToString(); // Global dictionary            
+                    group_id = machine_records[j]["group_id"].ToString(); // Global dictionary
 
 
                     try
@@ -292,12 +292,12 @@ namespace GarvoVex.Service
                         string[] subkeys = pair[i].Key.Split('.');
                         int count_subkeys = subkeys.Length;
                         key = subkeys[0];
-                        year = count_subkeys > 1 ? subkeys[1] : "";
-                        month = count_subkeys > 2 ? subkeys[2] : "";
-                        day = count_subkeys > 3 ? subkeys[3] : "";
+                        child = count_subkeys > 1 ? subkeys[1] : "";
+                        grandchild = count_subkeys > 2 ? subkeys[2] : "";
+                        great_grandchild = count_subkeys > 3 ? subkeys[3] : "";
 
-                        if (subkeys.Length == 1) tmp = id[j][key] == null ? "null" : id[j][key].ToString();
-                        else if (subkeys.Length <= 4) tmp = id[j].SelectToken(pair[i].Key) == null ? "null" : id[j].SelectToken(pair[i].Key).ToString();
+                        if (subkeys.Length == 1) tmp = machine_records[j][key] == null ? "null" : machine_records[j][key].ToString();
+                        else if (subkeys.Length <= 4) tmp = machine_records[j].SelectToken(pair[i].Key) == null ? "null" : machine_records[j].SelectToken(pair[i].Key).ToString();
 
                         // Transforms some values to human readable format
                         switch (key)
@@ -320,7 +320,7 @@ namespace GarvoVex.Service
                                 tmp = textInfo.ToTitleCase(tmp);
 
                                 // Adding semantics for the status "scan_needed"
-                                if (year == "scan_needed" && month == "last_scanned_at" && tmp.ToLower() != "null")
+                                if (child == "scan_needed" && grandchild == "last_scanned_at" && tmp.ToLower() != "null")
                                 {
                                     tmp = eHelper.ParseDateTime(tmp);
                                 }
@@ -365,13 +365,13 @@ namespace GarvoVex.Service
                             case "last_seen_at":
                                 // The last time the endpoint has checked in with Management Service
                                 // this is used to determine the status of the endpoint 
-                                group_parent_path = tmp.ToString();
-                                tmp = DateTime.TryParse(group_parent_path, out last_seen_at) ? eHelper.ParseDateTime(tmp) : "";
+                                last_seen_text = tmp.ToString();
+                                tmp = DateTime.TryParse(last_seen_text, out last_seen_at) ? eHelper.ParseDateTime(tmp) : "";
 
                                 break;
                             case "last_seen_hours":
                                 // Calculates the time between the last time the endpoint checked in and the current UTC time
-                                hours_from_last_checkin = DateTime.TryParse(group_parent_path, CultureInfo.CurrentCulture, DateTimeStyles.AdjustToUniversal, out last_seen_at) ? Math.Floor((DateTime.UtcNow - last_seen_at).TotalHours) : 999;
+                                hours_from_last_checkin = DateTime.TryParse(last_seen_text, CultureInfo.CurrentCulture, DateTimeStyles.AdjustToUniversal, out last_seen_at) ? Math.Floor((DateTime.UtcNow - last_seen_at).TotalHours) : 999;
                                 tmp = hours_from_last_checkin.ToString();
                                 break;
                             case "endpoint_status":
@@ -408,7 +408,7 @@ namespace GarvoVex.Service
                     dt.Rows.Add(dr);
 
                     // Save Endpoint ID, Name, OS, Group, Last Seen and Created
-                    List<string> details = new List<string>(new[] { name, os_platform, group_name, group_parent_path, created_at });
+                    List<string> details = new List<string>(new[] { name, os_platform, group_name, last_seen_text, created_at });
                     try 
                     {
                         Machines.Add(endpoint_id, details);
@@ -420,7 +420,7 @@ namespace GarvoVex.Service
               
 
                 // Runs the summarize method
-                if (id.Count > 0)
+                if (machine_records.Count > 0)
                 {
                     List<string> res = new List<string>();
 
