@@ -37,7 +37,7 @@ namespace GarvoVex.Service
                 dynamic AgentInfoObject = "";
                 int RecordsRetrieved = 0;
                 int TotalRecords = 0;
-                int CountX = 0;
+                int PercentComplete = 0;
 
                 // This value adjusts how often updates to "% complete" are sent to the log file. It can be adjusted from 1 to MachineCount.
                 int LoopMod = 20;
@@ -60,13 +60,13 @@ namespace GarvoVex.Service
                 // Creates a JSON array object to store agent_info records retrievd from Draberia Nebula instance.
                 JArray ModifiedTotalAgentInfo = new JArray();
 
-                for (int MachineID = 0; MachineID < MachinesCount; MachineID++)
+                for (int MachineIndex = 0; MachineIndex < MachinesCount; MachineIndex++)
                 {
                     try
                     {
                         // Configures REST endpoint and HTTP method.
                         RESTClient.EndPoint = ManagementServer +
-                            "/api/v1/machines/" + Machines.Keys.ElementAt(MachineID) + "/agent_info";
+                            "/api/v1/machines/" + Machines.Keys.ElementAt(MachineIndex) + "/agent_info";
 
                         // This endpoint is POST, rather than GET.
                         RESTClient.Method = HttpVerb.POST;
@@ -88,7 +88,7 @@ namespace GarvoVex.Service
                                 
                             } else
                             {
-                                var Message = "Computer Name: " + Machines.Values.ElementAt(MachineID)[0].ToString() + "\r\n" + ex.Message;
+                                var Message = "Computer Name: " + Machines.Values.ElementAt(MachineIndex)[0].ToString() + "\r\n" + ex.Message;
                                 Log.Error(Message);
                             }
                         }
@@ -98,10 +98,10 @@ namespace GarvoVex.Service
 
                         // Creates a native JSON object to store values from the object derived from the API response.
                         JObject ModifiedAgentInfo = new JObject(
-                                new JProperty("machine_id", Machines.Keys.ElementAt(MachineID)),
-                                new JProperty("computer_name", Machines.Values.ElementAt(MachineID)[0]),
-                                new JProperty("operating_system", Machines.Values.ElementAt(MachineID)[1]),
-                                new JProperty("group_name", Machines.Values.ElementAt(MachineID)[2])
+                                new JProperty("machine_id", Machines.Keys.ElementAt(MachineIndex)),
+                                new JProperty("computer_name", Machines.Values.ElementAt(MachineIndex)[0]),
+                                new JProperty("operating_system", Machines.Values.ElementAt(MachineIndex)[1]),
+                                new JProperty("group_name", Machines.Values.ElementAt(MachineIndex)[2])
                         );
 
                         // Parses the agent_info object of the API response into an iterable collection object.
@@ -118,8 +118,8 @@ namespace GarvoVex.Service
                         }
 
                         // Creates the static feild values.
-                        JProperty LastSeen = new JProperty("last_seen", Machines.Values.ElementAt(MachineID)[3]);
-                        JProperty CreatedAt = new JProperty("created_at", Machines.Values.ElementAt(MachineID)[4]);
+                        JProperty LastSeen = new JProperty("last_seen", Machines.Values.ElementAt(MachineIndex)[3]);
+                        JProperty CreatedAt = new JProperty("created_at", Machines.Values.ElementAt(MachineIndex)[4]);
 
                         // Creates the modifiable string values with their default values.
                         JProperty ProtectionStatus = new JProperty("Protection Status", @"Unprotected");
@@ -272,15 +272,15 @@ namespace GarvoVex.Service
                         TotalRecords = ModifiedTotalAgentInfo.Count;
 
                         // Updates when agent info has been collected for x mod LoopMod machines.
-                        if (MachineID % LoopMod == 0)
+                        if (MachineIndex % LoopMod == 0)
                         {
-                            CountX = (int)Math.Round((double)(100 * MachineID) / (double) MachinesCount);
-                            Log.Trace($"Collecting agent info from " + MachineID.ToString("N0") + " " + "of " + MachinesCount.ToString("N0") + " machines (" + CountX.ToString() + "%)...");
+                            PercentComplete = (int)Math.Round((double)(100 * MachineIndex) / MachinesCount);
+                            Log.Trace("Collecting agent info from " + MachineIndex.ToString("N0") + " " + "of " + MachinesCount.ToString("N0") + " machines (" + PercentComplete.ToString() + "%)...");
                         }
                     }
                     catch (Exception Ex)
                     {
-                        Log.Error("Computer Name: " + Machines.Values.ElementAt(MachineID)[0].ToString() + "\r\n" + Ex.Message);
+                        Log.Error("Computer Name: " + Machines.Values.ElementAt(MachineIndex)[0].ToString() + "\r\n" + Ex.Message);
                     }
                 }
 
@@ -299,14 +299,14 @@ namespace GarvoVex.Service
                 // Breaks and delivers a null array if there are no agents.
                 if (Jagents.Count == 0) { return; }
 
-                // Copies the first machine's keys/properties (agent_info instance) from Draberia Nebula to a D-I-C-T-I-O-N-A-R-Y.
+                // Copies the first machine's keys/properties (agent_info instance) from Draberia Nebula to a dictionary.
                 Dictionary<string, object> D = Jagents[0].ToObject<Dictionary<string, object>>();
 
                 // Placeholder for most properties names for proper indexing in WorkingTable.
                 List<KeyValuePair<string, string>> PropertyArray =
                     new List<KeyValuePair<string, string>> { };
 
-                // Placeholder index for D-I-C-T-I-O-N-A-R-Y and PropertyArray.
+                // Placeholder index for dictionary and PropertyArray.
                 int Index = 0;
 
                 // This copies the keys and children keys associated to the incoming agent_info records
@@ -472,12 +472,12 @@ namespace GarvoVex.Service
                         // Creates the complete column set for the raw data table excluding the 'count' column.
                         WorkingTable[i + 1, j] = (String)PValue;
 
-                        // Outputs the valid D-I-C-T-I-O-N-A-R-Y columns and values.
+                        // Outputs the valid dictionary columns and values.
                         DR[j + 1] = PValue;
                     }
 
                     // Sets the count column.
-                    DR[0] = (object)"1";
+                    DR[0] = "1";
 
                     // Adds the row to the data table.
                     DT.Rows.Add(DR);
