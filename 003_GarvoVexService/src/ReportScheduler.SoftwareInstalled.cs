@@ -24,7 +24,7 @@ namespace GarvoVex.Service
             {
                 // JSON array built by hand
                 StringBuilder sb = new StringBuilder("[");
-                dynamic x2 = "";
+                dynamic softwareList = "";
                 int r = 0, c = 0, totalSoft = 0, pct = 0;
                 int step = 20;
 
@@ -42,14 +42,14 @@ namespace GarvoVex.Service
                 // Prepare to make REST calls to the management server
                 RestClientInterface rest = new RestClientInterface();
                 JArray installedSoftware = new JArray();
-                string curCompID = "";
+                string curCompName = "";
 
                 for (int i = 0; i < max; i++)
                 {
                     try
                     {
                         // Get the computer name for this machine to add to the JSON report
-                        curCompID = Machines.Values.ElementAt(i)?[0].ToString();
+                        curCompName = Machines.Values.ElementAt(i)?[0].ToString();
 
                         // Execute API call to retrieve agent software installed
                         rest.EndPoint = ManagementServer + "/api/v1/machines/" + Machines.Keys.ElementAt(i) + "/asset_info";
@@ -76,7 +76,7 @@ namespace GarvoVex.Service
                             else
                             {
                                 // Otherwise add the machine information to the blob
-                                JProperty nm = new JProperty("computer_name", Machines.Values.ElementAt(i) == null ? "N/A" : curCompID);
+                                JProperty nm = new JProperty("computer_name", Machines.Values.ElementAt(i) == null ? "N/A" : curCompName);
                                 JProperty os = new JProperty("operating_system", Machines.Values.ElementAt(i) == null ? "N/A" : Machines.Values.ElementAt(i)[1]);
                                 ((JObject)software[j]).AddFirst(os);
                                 ((JObject)software[j]).AddFirst(nm);
@@ -84,13 +84,13 @@ namespace GarvoVex.Service
                         }
 
                         json = software.ToString();
-                        x2 = JsonConvert.DeserializeObject(json, jsonSettings);
+                        softwareList = JsonConvert.DeserializeObject(json, jsonSettings);
 
                         // Tally total softwares installed across all machines
-                        r = x2.Count;
+                        r = softwareList.Count;
                         totalSoft = totalSoft + r;
 
-                        if (x2.Count > 0) // only include non-empty arrays
+                        if (softwareList.Count > 0) // only include non-empty arrays
                         {
                             sb.Append(software.ToString().TrimStart(new Char[] { '[' }).TrimEnd(new Char[] { ']', '\r', '\n' }) + ",");
                         }
@@ -107,41 +107,41 @@ namespace GarvoVex.Service
                 var softwares = new JValue((machineInfo as JObject)?["asset_info"]?.ToString());
                 if (sb.ToString().EndsWith(",")) sb.Length--;
 
-                x2 = JsonConvert.DeserializeObject(sb.Append("]").ToString(), jsonSettings);
-                JArray j2 = JArray.Parse(sb.ToString());
+                softwareList = JsonConvert.DeserializeObject(sb.Append("]").ToString(), jsonSettings);
+                JArray allSoftware = JArray.Parse(sb.ToString());
 
                 // Exit if no data retrieved
-                if (j2.Count == 0) return;
+                if (allSoftware.Count == 0) return;
 
                 // Creates a Data Table for use with Pivot Data Tables
-                Dictionary<string, object> result = j2[0].ToObject<Dictionary<string, object>>();
+                Dictionary<string, object> result = allSoftware[0].ToObject<Dictionary<string, object>>();
                 List<KeyValuePair<string, string>> Cols = new List<KeyValuePair<string, string>>();
                 int colcnter = 0;
 
-                string currentKey = "String";
+                string currentType = "String";
                 for (var i = 0; i < result.Count; i++)
                 {
                     KeyValuePair<string, object> item = result.ElementAt(i);
 
-                    currentKey = "String";
-                    currentKey = eHelper.GetDataType(item);
-                    if (currentKey == "Object")
+                    currentType = "String";
+                    currentType = eHelper.GetDataType(item);
+                    if (currentType == "Object")
                     {
                         foreach (var row2 in ((JObject)item.Value).ToObject<Dictionary<string, object>>())
                         {
-                            currentKey = eHelper.GetDataType(row2);
-                            if (currentKey == "Object")
+                            currentType = eHelper.GetDataType(row2);
+                            if (currentType == "Object")
                             {
                                 foreach (var row3 in ((JObject)row2.Value).ToObject<Dictionary<string, object>>())
                                 {
-                                    currentKey = eHelper.GetDataType(row3);
-                                    Cols.Insert(colcnter, new KeyValuePair<string, string>(item.Key + "." + row2.Key + "." + row3.Key, currentKey));
+                                    currentType = eHelper.GetDataType(row3);
+                                    Cols.Insert(colcnter, new KeyValuePair<string, string>(item.Key + "." + row2.Key + "." + row3.Key, currentType));
                                     colcnter++;
                                 }
                             }
                             else
                             {
-                                Cols.Insert(colcnter, new KeyValuePair<string, string>(item.Key + "." + row2.Key, currentKey));
+                                Cols.Insert(colcnter, new KeyValuePair<string, string>(item.Key + "." + row2.Key, currentType));
                                 colcnter++;
                             }
                         }
@@ -158,7 +158,7 @@ namespace GarvoVex.Service
                     }
                     else if (item.Key == "version")
                     {
-                        Cols.Insert(colcnter, new KeyValuePair<string, string>(item.Key, currentKey));
+                        Cols.Insert(colcnter, new KeyValuePair<string, string>(item.Key, currentType));
                         colcnter++;
                         Cols.Insert(colcnter, new KeyValuePair<string, string>("product_version", "Reference"));
                         colcnter++;
@@ -166,7 +166,7 @@ namespace GarvoVex.Service
                     else
                     {
                         if (!Globals.ConfigIds && item.Key.ToLower().EndsWith("id")) continue;
-                        Cols.Insert(colcnter, new KeyValuePair<string, string>(item.Key, currentKey));
+                        Cols.Insert(colcnter, new KeyValuePair<string, string>(item.Key, currentType));
                         colcnter++;
                     }
                 }
@@ -216,16 +216,16 @@ namespace GarvoVex.Service
                         switch (temp.Length)
                         {
                             case 1:
-                                value = x2[j][label] == null ? "null" : x2[j][label].ToString();
+                                value = softwareList[j][label] == null ? "null" : softwareList[j][label].ToString();
                                 break;
                             case 2:
-                                value = x2[j][label][p1] == null ? "null" : x2[j][label][p1].ToString();
+                                value = softwareList[j][label][p1] == null ? "null" : softwareList[j][label][p1].ToString();
                                 break;
                             case 3:
-                                value = x2[j][label][p1][p2] == null ? "null" : x2[j][label][p1][p2].ToString();
+                                value = softwareList[j][label][p1][p2] == null ? "null" : softwareList[j][label][p1][p2].ToString();
                                 break;
                             case 4:
-                                value = x2[j][label][p1][p2][p3] == null ? "null" : x2[j][label][p1][p2][p3].ToString();
+                                value = softwareList[j][label][p1][p2][p3] == null ? "null" : softwareList[j][label][p1][p2][p3].ToString();
                                 break;
                         } // end switch
                         switch (label)
@@ -261,7 +261,7 @@ namespace GarvoVex.Service
                 }
 
                 // Build reports once we load the source table
-                if (x2.Count > 0)
+                if (softwareList.Count > 0)
                 {
                     List<string> bt = new List<string>();
                     if (WindowsEndpoints)
