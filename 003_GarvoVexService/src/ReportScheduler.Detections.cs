@@ -9,8 +9,6 @@ using Newtonsoft.Json.Linq;
 namespace GarvoVex.Service
 {
     using ElriLin;
-    using Newtonsoft.Json;
-    using Newtonsoft.Json.Linq;
     using System.Data;
     using System.Threading;
     internal partial class ReportScheduler
@@ -43,7 +41,7 @@ namespace GarvoVex.Service
                 int IteratorCount = 0;
                 string URL = "";
                 int TotalRecords = 0;
-                int DetectionsRecordCount = 0;
+                int DetectionsColumnCount = 0;
                 dynamic EndPointData = "";
                 JArray Data = JArray.Parse("[]");
                 JsonSerializerSettings JSONSettings = new JsonSerializerSettings
@@ -187,8 +185,8 @@ namespace GarvoVex.Service
                         i++;
                     }
                 }
-                DetectionsRecordCount = headers.Count;
-                string[,] detData = new string[TotalRecords + 1, DetectionsRecordCount];
+                DetectionsColumnCount = headers.Count;
+                string[,] detData = new string[TotalRecords + 1, DetectionsColumnCount];
                 DataTable dt = new DataTable();
                 dynamic val = "";
                 int reportCount = 0;
@@ -207,8 +205,8 @@ namespace GarvoVex.Service
                         dt.Columns.Add(headers[s].Key);
                     }
                 }
-                string PrevGroupID = "";
-                string Output = "";
+                string RecordGroupID = "";
+                string RecordGroupName = "";
                 DateTime RecordDate;
 
                 DateTime endDate = new DateTime(EndDate.Year, EndDate.Month, EndDate.Day, 23, 59, 59);
@@ -244,7 +242,7 @@ namespace GarvoVex.Service
 
                 for (int i2 = 0; i2 < TotalRecords; i2++)
                 {
-                    PrevGroupID = SortedData[i2]["group_id"].ToString();
+                    RecordGroupID = SortedData[i2]["group_id"].ToString();
                     RecordDate = System.DateTime.Parse(SortedData[i2]["reported_at"].ToString());
                     dtType = SortedData[i2]["type"].ToString();
                     dtPath = SortedData[i2]["path"].ToString();
@@ -393,17 +391,17 @@ namespace GarvoVex.Service
                                         val = DateTime.Parse(val).ToOADate().ToString();
                                         break;
                                     case "group_name":
-                                        for (int g = 0; g < Groups.Count; g++) { if (Groups[g].Value == PrevGroupID) { val = Groups[g].Text; break; } }
-                                        Output = val.ToString();
+                                        for (int g = 0; g < Groups.Count; g++) { if (Groups[g].Value == RecordGroupID) { val = Groups[g].Text; break; } }
+                                        RecordGroupName = val.ToString();
                                         break;
                                     case "group_name_level_1":
-                                        if (Output.Contains(">>"))
+                                        if (RecordGroupName.Contains(">>"))
                                         {
-                                            val = Output.Substring(0, Output.IndexOf(" >> "));
+                                            val = RecordGroupName.Substring(0, RecordGroupName.IndexOf(" >> "));
                                         }
                                         else
                                         {
-                                            val = Output;
+                                            val = RecordGroupName;
                                         }
                                         break;
                                     default:
