@@ -39,20 +39,20 @@ namespace GarvoVex.Service
 
                 Log.Trace("User document folder: " + newReport);
 
-                Uri Webb = new System.Uri(htmlTemplate);
-                string htmlTemplateFile = Webb.LocalPath;
+                Uri fileUri = new System.Uri(htmlTemplate);
+                string htmlTemplateFile = fileUri.LocalPath;
 
-                Webb = new System.Uri(email_file);
-                string emailTemplateFile = Webb.LocalPath;
+                fileUri = new System.Uri(email_file);
+                string emailTemplateFile = fileUri.LocalPath;
 
-                Webb = new System.Uri(newReport);
-                string newHTMLreport = Webb.LocalPath;
+                fileUri = new System.Uri(newReport);
+                string newHTMLreport = fileUri.LocalPath;
 
-                Webb = new System.Uri(newEmailFile);
-                string newEmailHTML = Webb.LocalPath;
+                fileUri = new System.Uri(newEmailFile);
+                string newEmailHTML = fileUri.LocalPath;
 
-                Webb = new System.Uri(basePath);
-                string basePathLocalPath = Webb.LocalPath;
+                fileUri = new System.Uri(basePath);
+                string basePathLocalPath = fileUri.LocalPath;
 
                 email_local_file = newEmailHTML;
 
