@@ -39,19 +39,15 @@ namespace GarvoVex.Service
                     SliceQuery slice_query = new SliceQuery(pivotData).Where("operating_system", query);
                     pivotData = slice_query.Execute();
                 }
-                else
-                {
-                    pivotData = pivotData;
-                }
 
                 var pivot_table = new PivotTable(rows: new[] { pivot_column }, columns: null, pivotData: pivotData);
 
-                var csvWriter = new PivotTableDataTableWriter("zaldalio");
-                var result_dt = csvWriter.Write(pivot_table);
+                var table_writer = new PivotTableDataTableWriter("zaldalio");
+                var result_dt = table_writer.Write(pivot_table);
 
                 var list_return = new List<String>();
                 var rows = result_dt.Select("", "Totals desc");
-                var count_count = 0;
+                var total_count = 0;
                 var dt_result = rows.CopyToDataTable<DataRow>().
                     Rows.Cast<DataRow>().
                     Take(11).
@@ -67,7 +63,7 @@ namespace GarvoVex.Service
                     if (values.ItemArray.GetValue(0).ToString() == "Totals")
                     {
                         totalsRow = values;
-                        count_count = Convert.ToInt32(values.ItemArray.GetValue(1));
+                        total_count = Convert.ToInt32(values.ItemArray.GetValue(1));
                     }
                     else
                     {
@@ -83,7 +79,7 @@ namespace GarvoVex.Service
                 Log.Trace(" ");
 
                 dt_result.Rows.Remove(totalsRow);
-                var file_rows = dt_result.Rows.Count;
+                var row_count = dt_result.Rows.Count;
 
                 //docHTML
                 string docHTML = "";
@@ -102,7 +98,7 @@ namespace GarvoVex.Service
                 string column2 = "";
                 string label_value = "";
 
-                int limitCount = (file_rows > 10) ? 10 : file_rows;
+                int limitCount = (row_count > 10) ? 10 : row_count;
 
                 var list_versions_engine = new List<string>();
                 string storeString = "";
@@ -200,7 +196,7 @@ namespace GarvoVex.Service
                         int count = Convert.ToInt32(column2);
                         if (column1 == ConfigActiveText)
                             ActiveAgentsCount = count;
-                        percentage = (double)(100 * count) / (double)count_count;
+                        percentage = (double)(100 * count) / total_count;
                         if (percentage > 99 || percentage < 1)
                         {
                             if (column1 == ConfigActiveText)
@@ -225,7 +221,7 @@ namespace GarvoVex.Service
                         if (x == 1 && column1 == "False") Online2 = ColorFlatRed;
 
                         int count = Convert.ToInt32(column2);
-                        percentage = (double)(100 * count) / (double)count_count;
+                        percentage = (double)(100 * count) / total_count;
                         if (percentage > 99 || percentage < 1)
                         {
                             column1 = column1 + " (" + Math.Round(percentage, 1).ToString() + "%)";
@@ -242,7 +238,7 @@ namespace GarvoVex.Service
                         || pivot_column == "status.isolation.status")
                     {
                         int count = Convert.ToInt32(column2);
-                        percentage = (double)(100 * count) / (double)count_count;
+                        percentage = (double)(100 * count) / total_count;
                         if (column1 == "True")
                         {
                             if (pivot_column == "status.scan_needed.status")
@@ -301,7 +297,7 @@ namespace GarvoVex.Service
                     {
                         var tempColumn1 = column1;
                         int count = Convert.ToInt32(column2);
-                        percentage = (double)(100 * count) / (double)count_count;
+                        percentage = (double)(100 * count) / total_count;
                         if (percentage > 99 || percentage < 1)
                             tempColumn1 = column1 + " (" + Math.Round(percentage, 1).ToString() + "%)";
                         else
@@ -347,7 +343,7 @@ namespace GarvoVex.Service
                         if (x == 2 && column1 == "Unprotected") Protected3 = ColorFlatRed;
 
                         int count = Convert.ToInt32(column2);
-                        percentage = (double)(100 * count) / (double)count_count;
+                        percentage = (double)(100 * count) / total_count;
                         if (column1 == "Protected")
                         {
                             ProtectedAgentsCount = count;
@@ -403,7 +399,7 @@ namespace GarvoVex.Service
                 }
                 
                 var gt_title = "Grand Total";
-                var gt_value = String.Format("{0:n0}", count_count);
+                var gt_value = String.Format("{0:n0}", total_count);
 
                 docHTML += "</tbody><tfoot><tr><td>" + gt_title + "</td><td  style=\"text-align:right;\">" + gt_value + "</td></tr></tfoot></table>";
 
@@ -448,7 +444,7 @@ namespace GarvoVex.Service
                         items => items.Any() ? items.Sum(x => x.countx) : 0);  //specifies how each new key value row should be injected
 
                 var rows = dataTable.Select("", "1 desc");
-                var count_count = 0;
+                var total_count = 0;
 
                 var dt_result = rows.CopyToDataTable<DataRow>().
                     Rows.Cast<DataRow>().
@@ -461,7 +457,7 @@ namespace GarvoVex.Service
 
                 foreach (DataRow values in dt_result.Rows)
                 {
-                    count_count += Convert.ToInt32(values.ItemArray.GetValue(1));
+                    total_count += Convert.ToInt32(values.ItemArray.GetValue(1));
 
                     //for logging
                     Log.Trace(string.Format("{0,-35}    {1,4}", values.ItemArray.GetValue(0).ToString(), values.ItemArray.GetValue(1).ToString()));
@@ -470,7 +466,7 @@ namespace GarvoVex.Service
                 //for logging
                 Log.Trace(" ");
 
-                var file_rows = dt_result.Rows.Count;
+                var row_count = dt_result.Rows.Count;
 
                 //docHTML
                 string docHTML = "";
@@ -483,7 +479,7 @@ namespace GarvoVex.Service
                 string label_col_totals = "";
                 string label_row_total = "<tbody><tr>";
 
-                for (int x = 0; x < file_rows; x++)
+                for (int x = 0; x < row_count; x++)
                 {
                     //the x values must start at 0 and end at 1 based on column = "0" vs "1" when creating csvdata
                     label_col = dt_result.Rows[x][0].ToString();
@@ -507,11 +503,11 @@ namespace GarvoVex.Service
                 label_col_headers += "<th style=\"text-align:right;\" scope=\"col\">Grand Total</th>";
                 label_col_headers += "</tr></thead>";
 
-                label_row_total += "<td style=\"text-align:right;\">" + String.Format("{0:n0}", count_count) + "</td>";
+                label_row_total += "<td style=\"text-align:right;\">" + String.Format("{0:n0}", total_count) + "</td>";
                 label_row_total += "</tr></tbody>";
 
                 labelData += "Grand Total\"";
-                dataData += count_count.ToString();
+                dataData += total_count.ToString();
 
                 docHTML = docHTML + label_col_headers + label_row_total + "</table>";
                 ThreatData = docHTML;
