@@ -337,9 +337,9 @@ namespace GarvoVex.Service {
                 foreach (String schedule in rkUserSchedules.GetValueNames())
                 {
                     RegistryKey rk = Microsoft.Win32.Registry.Users.CreateSubKey(UserId + "\\Software\\Draberia\\ExcelAddin\\Schedules");
-                    string sea = (string)rk.GetValue(schedule);
+                    string scheduleValue = (string)rk.GetValue(schedule);
                     rk.Close();
-                    JObject results = JObject.Parse(sea);
+                    JObject results = JObject.Parse(scheduleValue);
                     bool enabled = (bool)results["enabled"];
                     if (!enabled)
                     {
@@ -357,7 +357,7 @@ namespace GarvoVex.Service {
                     DateTime next;
                     DateTime.TryParseExact(next_run, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out next);
                     if ((run_immediately || ((next >= from) && (next < to))) || next < DateTime.Today){
-                        schedules.Add(schedule, sea);
+                        schedules.Add(schedule, scheduleValue);
                         Log.Trace(" ");
                         Log.Trace("Run this =================> " + schedule);
                     }
