@@ -103,32 +103,32 @@ namespace GarvoVex.Service
                 for (int j = 0; j < groups.Count; j++)
                 {
                     groups[j].ChildrenIds = groups[j].Value + ";";
-                    for (int tmp = 0; tmp < groupsToScan.Count; tmp++)
+                    for (int child = 0; child < groupsToScan.Count; child++)
                     {
-                        if (groupsToScan[tmp].ParentId == groups[j].Value)
+                        if (groupsToScan[child].ParentId == groups[j].Value)
                         {
-                            groups[j].CountChildren += groupsToScan[tmp].Count;
+                            groups[j].CountChildren += groupsToScan[child].Count;
 
-                            if (groupsToScan[tmp].Count > 0)
-                                groups[j].ChildrenIds += groupsToScan[tmp].Value + ";";
+                            if (groupsToScan[child].Count > 0)
+                                groups[j].ChildrenIds += groupsToScan[child].Value + ";";
 
-                            for (int tm = 0; tm < groupsToScan.Count; tm++)
+                            for (int grandchild = 0; grandchild < groupsToScan.Count; grandchild++)
                             {
-                                if (groupsToScan[tm].ParentId == groupsToScan[tmp].Value)
+                                if (groupsToScan[grandchild].ParentId == groupsToScan[child].Value)
                                 {
-                                    groups[j].CountChildren += groupsToScan[tm].Count;
+                                    groups[j].CountChildren += groupsToScan[grandchild].Count;
 
-                                    if (groupsToScan[tm].Count > 0)
-                                        groups[j].ChildrenIds += groupsToScan[tm].Value + ";";
+                                    if (groupsToScan[grandchild].Count > 0)
+                                        groups[j].ChildrenIds += groupsToScan[grandchild].Value + ";";
 
-                                    for (int t = 0; t < groupsToScan.Count; t++)
+                                    for (int descendant = 0; descendant < groupsToScan.Count; descendant++)
                                     {
-                                        if (IsBelow(groupsToScan[t].ParentId, groupsToScan[tm].Value))
+                                        if (IsBelow(groupsToScan[descendant].ParentId, groupsToScan[grandchild].Value))
                                         {
-                                            groups[j].CountChildren += groupsToScan[t].Count;
+                                            groups[j].CountChildren += groupsToScan[descendant].Count;
 
-                                            if (groupsToScan[t].Count > 0)
-                                                groups[j].ChildrenIds += groupsToScan[t].Value + ";";
+                                            if (groupsToScan[descendant].Count > 0)
+                                                groups[j].ChildrenIds += groupsToScan[descendant].Value + ";";
                                         }
                                     }
                                 }
