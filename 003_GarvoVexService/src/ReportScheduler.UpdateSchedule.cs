@@ -41,7 +41,7 @@ namespace GarvoVex.Service
             var repeat = reportJson["schedule"]["repeat"].ToString();
             Repeat = repeat;
             var every = reportJson["schedule"]["every"].ToString();
-            var arr = reportJson["schedule"]["day_of_week"].ToObject<bool[]>();
+            var runDays = reportJson["schedule"]["day_of_week"].ToObject<bool[]>();
             var monthDay = Convert.ToInt32(reportJson["schedule"]["day_of_month"].ToString());
 
             if (repeat == "Daily")
@@ -51,7 +51,7 @@ namespace GarvoVex.Service
             }
             else if (repeat == "Weekly")
             {
-                List<Boolean> arrTemp = new List<Boolean>(arr);
+                List<Boolean> runDaysList = new List<Boolean>(runDays);
                 var tempDayOfWeek = (int) date.DayOfWeek;
                 for(var i = 1; i < 8; i++)
                 {
@@ -59,7 +59,7 @@ namespace GarvoVex.Service
                     if (tempDayOfWeek > 6)
                         tempDayOfWeek = 0;
 
-                    if (arrTemp[tempDayOfWeek])
+                    if (runDaysList[tempDayOfWeek])
                     {
                         runDate = date.AddDays(i);
                         runDate = runDate.Add(ts);
