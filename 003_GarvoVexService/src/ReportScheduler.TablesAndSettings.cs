@@ -245,41 +245,41 @@ namespace GarvoVex.Service
                             {
                                 EndpointScanNeededCount = count;
                                 if (percentage < 1)
-                                    EndpointScanNeeded = Math.Round(Convert.ToDouble(percentage), 1, MidpointRounding.AwayFromZero);
+                                    EndpointScanNeeded = Math.Round(percentage, 1, MidpointRounding.AwayFromZero);
                                 else
-                                    EndpointScanNeeded = Math.Round(Convert.ToDouble(percentage), MidpointRounding.AwayFromZero);
+                                    EndpointScanNeeded = Math.Round(percentage, MidpointRounding.AwayFromZero);
                             }
                             else if (pivot_column == "status.remediation_required.status")
                             {
                                 EndpointRemediationRequiredCount = count;
                                 if (percentage < 1)
-                                    EndpointRemediationRequired = Math.Round(Convert.ToDouble(percentage), 1, MidpointRounding.AwayFromZero);
+                                    EndpointRemediationRequired = Math.Round(percentage, 1, MidpointRounding.AwayFromZero);
                                 else
-                                    EndpointRemediationRequired = Math.Round(Convert.ToDouble(percentage), MidpointRounding.AwayFromZero);
+                                    EndpointRemediationRequired = Math.Round(percentage, MidpointRounding.AwayFromZero);
                             }
                             else if (pivot_column == "status.reboot_required.status")
                             {
                                 EndpointRebootRequiredCount = count;
                                 if (percentage < 1)
-                                    EndpointRebootRequired = Math.Round(Convert.ToDouble(percentage), 1, MidpointRounding.AwayFromZero);
+                                    EndpointRebootRequired = Math.Round(percentage, 1, MidpointRounding.AwayFromZero);
                                 else
-                                    EndpointRebootRequired = Math.Round(Convert.ToDouble(percentage), MidpointRounding.AwayFromZero);
+                                    EndpointRebootRequired = Math.Round(percentage, MidpointRounding.AwayFromZero);
                             }
                             else if (pivot_column == "status.suspicious_activity.status")
                             {
                                 EndpointSuspiciousActivityCount = count;
                                 if (percentage < 1)
-                                    EndpointSuspiciousActivity = Math.Round(Convert.ToDouble(percentage), 1, MidpointRounding.AwayFromZero);
+                                    EndpointSuspiciousActivity = Math.Round(percentage, 1, MidpointRounding.AwayFromZero);
                                 else
-                                    EndpointSuspiciousActivity = Math.Round(Convert.ToDouble(percentage), MidpointRounding.AwayFromZero);
+                                    EndpointSuspiciousActivity = Math.Round(percentage, MidpointRounding.AwayFromZero);
                             }
                             else if (pivot_column == "status.isolation.status")
                             {
                                 EndpointIsolatedCount = count;
                                 if (percentage < 1)
-                                    EndpointIsolated = Math.Round(Convert.ToDouble(percentage), 1, MidpointRounding.AwayFromZero);
+                                    EndpointIsolated = Math.Round(percentage, 1, MidpointRounding.AwayFromZero);
                                 else
-                                    EndpointIsolated = Math.Round(Convert.ToDouble(percentage), MidpointRounding.AwayFromZero);
+                                    EndpointIsolated = Math.Round(percentage, MidpointRounding.AwayFromZero);
                             }
                         }
                         if (percentage > 99 || percentage < 1)
