@@ -216,12 +216,12 @@ namespace GarvoVex.Service
                 //stuff for the aggregated record
                 string dtType = "";
                 string dtPath = "";
-                string prevScanID = "";
-                string prevThreatName = "";
-                string prevScannedAt = "";
-                string prevPath = "";
-                string prevURL = "";
-                string prevMachineName = "";
+                string scanID = "";
+                string threatName = "";
+                string scannedAt = "";
+                string recordPath = "";
+                string url = "";
+                string machineName = "";
                 string prevScanIDAggregate = "";
                 string prevThreatNameAggregate = "";
                 string prevScannedAtAggregate = "";
@@ -229,9 +229,9 @@ namespace GarvoVex.Service
                 string prevURLAggregate = "";
                 string prevMachineNameAggregate = "";
 
+                int iType = -1;
                 int iPath = -1;
-                int iFilename = -1;
-                int iDetectionNumber = -1;
+                int iFileName = -1;
                 int iPort = -1;
 
                 int iId = -1;
@@ -246,12 +246,12 @@ namespace GarvoVex.Service
                     RecordDate = System.DateTime.Parse(SortedData[i2]["reported_at"].ToString());
                     dtType = SortedData[i2]["type"].ToString();
                     dtPath = SortedData[i2]["path"].ToString();
-                    prevScanID = SortedData[i2]["scan_id"].ToString();
-                    prevThreatName = SortedData[i2]["threat_name"].ToString();
-                    prevScannedAt = eHelper.ParseDateTimeWebDetection(SortedData[i2]["scanned_at"].ToString());
-                    prevPath = SortedData[i2]["path"].ToString();
-                    prevURL = SortedData[i2]["url"].ToString();
-                    prevMachineName = SortedData[i2]["machine_name"].ToString();
+                    scanID = SortedData[i2]["scan_id"].ToString();
+                    threatName = SortedData[i2]["threat_name"].ToString();
+                    scannedAt = eHelper.ParseDateTimeWebDetection(SortedData[i2]["scanned_at"].ToString());
+                    recordPath = SortedData[i2]["path"].ToString();
+                    url = SortedData[i2]["url"].ToString();
+                    machineName = SortedData[i2]["machine_name"].ToString();
 
                     // Exclude out of scope records, minor performance overhead
                     if (!NoLimit)
@@ -263,12 +263,12 @@ namespace GarvoVex.Service
                         if (!Machines.ContainsKey(SortedData[i2]["machine_id"].ToString())) { continue; }
                     }
                     // Combine records that are repeat detections
-                    if (prevScanID == prevScanIDAggregate && prevThreatName == prevThreatNameAggregate && prevScanID != "00000000-0000-0000-0000-000000000000" && !NoCombine)
+                    if (scanID == prevScanIDAggregate && threatName == prevThreatNameAggregate && scanID != "00000000-0000-0000-0000-000000000000" && !NoCombine)
                     {
                         aggregateCount = aggregateCount + 1;
+                        detData[IteratorCount, iType] = "Aggregated (" + aggregateCount.ToString() + ")";
                         detData[IteratorCount, iPath] = "Aggregated (" + aggregateCount.ToString() + ")";
-                        detData[IteratorCount, iFilename] = "Aggregated (" + aggregateCount.ToString() + ")";
-                        detData[IteratorCount, iDetectionNumber] = "Aggregated (" + aggregateCount.ToString() + ")";
+                        detData[IteratorCount, iFileName] = "Aggregated (" + aggregateCount.ToString() + ")";
                         if (Globals.ConfigIds)
                         {
                             detData[IteratorCount, iId] = "Aggregated (" + aggregateCount.ToString() + ")";
@@ -280,10 +280,10 @@ namespace GarvoVex.Service
                     else
                     {
                         aggregateCount = 1;
-                        if (prevScannedAt == prevScannedAtAggregate && prevThreatName == prevThreatNameAggregate && prevURL == prevURLAggregate && prevScanID == "00000000-0000-0000-0000-000000000000" && !NoCombine)
+                        if (scannedAt == prevScannedAtAggregate && threatName == prevThreatNameAggregate && url == prevURLAggregate && scanID == "00000000-0000-0000-0000-000000000000" && !NoCombine)
                         {
                             aggregateCount2 += 1;
-                            detData[IteratorCount, iFilename] = "Aggregated (" + aggregateCount2.ToString() + ")";
+                            detData[IteratorCount, iPath] = "Aggregated (" + aggregateCount2.ToString() + ")";
                             detData[IteratorCount, iPort] = "Aggregated (" + aggregateCount2.ToString() + ")";
                             if (Globals.ConfigIds)
                             {
@@ -348,10 +348,10 @@ namespace GarvoVex.Service
                                             val = myTI.ToTitleCase(JArray.Parse(val)[0].ToString());
                                         }
                                         else val = "";
-                                        iPath = f;
+                                        iType = f;
                                         break;
                                     case "path":
-                                        iFilename = f;
+                                        iPath = f;
                                         break;
                                     case "port":
                                         iPort = f;
@@ -368,7 +368,7 @@ namespace GarvoVex.Service
                                     case "file_name":
                                         try
                                         {
-                                            iDetectionNumber = f;
+                                            iFileName = f;
                                             if (dtType.ToLower().Contains("file"))
                                                 val = dtPath == "" ? " " : Path.GetFileName(dtPath);
                                             else
