@@ -627,32 +627,32 @@ namespace GarvoVex.Service
                 MacEndpoints = false;
                 WindowsEndpoints = false;
 
-                var custJsonString = JObject.Parse(ScheduleJson);
+                var schedule = JObject.Parse(ScheduleJson);
 
-                SendHTML = (bool)custJsonString["preferences"]["html"];
-                SendPDF = (bool)custJsonString["preferences"]["pdf"];
-                Globals.UTC = (bool)custJsonString["preferences"]["utc"];
-                TitleImage = custJsonString["preferences"]["logo"].ToString();
-                GroupNoChildren = (bool)custJsonString["preferences"]["group_children"];
-                GroupZero = (bool)custJsonString["preferences"]["group_zero"];
-                ShowUser = (bool)custJsonString["preferences"]["show_user"];
+                SendHTML = (bool)schedule["preferences"]["html"];
+                SendPDF = (bool)schedule["preferences"]["pdf"];
+                Globals.UTC = (bool)schedule["preferences"]["utc"];
+                TitleImage = schedule["preferences"]["logo"].ToString();
+                GroupNoChildren = (bool)schedule["preferences"]["group_children"];
+                GroupZero = (bool)schedule["preferences"]["group_zero"];
+                ShowUser = (bool)schedule["preferences"]["show_user"];
 
-                EmailFrom = custJsonString["email"]["email_mail_from"].ToString();
-                EmailTo = custJsonString["email"]["email_mail_to"].ToString();
-                EmailCC = custJsonString["email"]["email_cc"].ToString();
-                EmailBCC = custJsonString["email"]["email_bcc"].ToString();
-                EmailSMTPHost = custJsonString["email"]["email_smtp_host"].ToString();
-                EmailSMTPPort = custJsonString["email"]["email_smtp_port"].ToString();
-                EmailUsername = custJsonString["email"]["email_username"].ToString();
-                EmailPassword = crypto.Decrypt(custJsonString["email"]["email_password"].ToString());
-                EmailSSL = (bool)custJsonString["email"]["email_enable_ssl"];
+                EmailFrom = schedule["email"]["email_mail_from"].ToString();
+                EmailTo = schedule["email"]["email_mail_to"].ToString();
+                EmailCC = schedule["email"]["email_cc"].ToString();
+                EmailBCC = schedule["email"]["email_bcc"].ToString();
+                EmailSMTPHost = schedule["email"]["email_smtp_host"].ToString();
+                EmailSMTPPort = schedule["email"]["email_smtp_port"].ToString();
+                EmailUsername = schedule["email"]["email_username"].ToString();
+                EmailPassword = crypto.Decrypt(schedule["email"]["email_password"].ToString());
+                EmailSSL = (bool)schedule["email"]["email_enable_ssl"];
 
-                UserName = custJsonString["credentials"]["email"].ToString();
-                Password = crypto.Decrypt(custJsonString["credentials"]["password"].ToString());
-                OneViewAccount = (bool)custJsonString["credentials"]["oneview"];
-                OneViewSiteId = custJsonString["credentials"]["oneview_siteid"].ToString();
+                UserName = schedule["credentials"]["email"].ToString();
+                Password = crypto.Decrypt(schedule["credentials"]["password"].ToString());
+                OneViewAccount = (bool)schedule["credentials"]["oneview"];
+                OneViewSiteId = schedule["credentials"]["oneview_siteid"].ToString();
 
-                var tempAccountName = custJsonString["title"]["account"].ToString();
+                var tempAccountName = schedule["title"]["account"].ToString();
                 Regex r = new Regex("\\p{P}");
                 var str = r.Replace(tempAccountName, "");
                 str = str.Replace(' ', '_');
@@ -664,49 +664,49 @@ namespace GarvoVex.Service
                 str = str.Replace('*', '_');
                 AccountName = str;
 
-                GroupName = custJsonString["title"]["group"].ToString();
-                LicensedProduct = custJsonString["title"]["licensed_product"].ToString();
+                GroupName = schedule["title"]["group"].ToString();
+                LicensedProduct = schedule["title"]["licensed_product"].ToString();
                 MsgLicenseExpire = MsgLicenseExpire.Replace("$licensedProduct$", LicensedProduct);
 
-                DetectionQuery = custJsonString["detection"]["query"].ToString();
-                StartDate = DateTime.ParseExact(custJsonString["detection"]["start_date"].ToString(), "yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
-                EndDate = DateTime.ParseExact(custJsonString["detection"]["end_date"].ToString(), "yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
-                QuickSet = custJsonString["detection"]["quick_set"].ToString();
-                NoLimit = (bool)custJsonString["detection"]["no_limit"];
-                NoCombine = (bool)custJsonString["detection"]["no_combine"];
+                DetectionQuery = schedule["detection"]["query"].ToString();
+                StartDate = DateTime.ParseExact(schedule["detection"]["start_date"].ToString(), "yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
+                EndDate = DateTime.ParseExact(schedule["detection"]["end_date"].ToString(), "yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
+                QuickSet = schedule["detection"]["quick_set"].ToString();
+                NoLimit = (bool)schedule["detection"]["no_limit"];
+                NoCombine = (bool)schedule["detection"]["no_combine"];
 
-                EndpointQuery = custJsonString["endpoint"]["query"].ToString();
-                EnableAgentInfo = (custJsonString["endpoint"]["agent_info"] != null) && (bool)custJsonString["endpoint"]["agent_info"];
-                EnableSoftwareInstalled = (custJsonString["endpoint"]["software_installed"] != null) && (bool)custJsonString["endpoint"]["software_installed"];
-                string[] result = custJsonString["endpoint"]["groups"].ToObject<string[]>();
+                EndpointQuery = schedule["endpoint"]["query"].ToString();
+                EnableAgentInfo = (schedule["endpoint"]["agent_info"] != null) && (bool)schedule["endpoint"]["agent_info"];
+                EnableSoftwareInstalled = (schedule["endpoint"]["software_installed"] != null) && (bool)schedule["endpoint"]["software_installed"];
+                string[] result = schedule["endpoint"]["groups"].ToObject<string[]>();
                 GroupIds = new List<string>(result);
 
                 //custom active configuration
-                ConfigActiveText = custJsonString["active_config"]["active_text"].ToString();
-                ConfigOfflineText = custJsonString["active_config"]["offline_text"].ToString();
-                ConfigExpiredText = custJsonString["active_config"]["expired_text"].ToString();
-                ConfigActiveHours = Convert.ToInt32(custJsonString["active_config"]["active_hours"].ToString());
-                ConfigExpiredHours = Convert.ToInt32(custJsonString["active_config"]["expired_hours"].ToString());
+                ConfigActiveText = schedule["active_config"]["active_text"].ToString();
+                ConfigOfflineText = schedule["active_config"]["offline_text"].ToString();
+                ConfigExpiredText = schedule["active_config"]["expired_text"].ToString();
+                ConfigActiveHours = Convert.ToInt32(schedule["active_config"]["active_hours"].ToString());
+                ConfigExpiredHours = Convert.ToInt32(schedule["active_config"]["expired_hours"].ToString());
 
                 //custom kpis values
-                KPIAAYellow = Convert.ToInt32(custJsonString["kpis"]["KPIAAYellow"].ToString());
-                KPIAARed = Convert.ToInt32(custJsonString["kpis"]["KPIAARed"].ToString());
-                KPIPAYellow = Convert.ToInt32(custJsonString["kpis"]["KPIPAYellow"].ToString());
-                KPIPARed = Convert.ToInt32(custJsonString["kpis"]["KPIPARed"].ToString());
-                KPISNYellow = Convert.ToInt32(custJsonString["kpis"]["KPISNYellow"].ToString());
-                KPISNRed = Convert.ToInt32(custJsonString["kpis"]["KPISNRed"].ToString());
-                KPIRRYellow = Convert.ToInt32(custJsonString["kpis"]["KPIRRYellow"].ToString());
-                KPIRRRed = Convert.ToInt32(custJsonString["kpis"]["KPIRRRed"].ToString());
-                KPIBRYellow = Convert.ToInt32(custJsonString["kpis"]["KPIBRYellow"].ToString());
-                KPIBRRed = Convert.ToInt32(custJsonString["kpis"]["KPIBRRed"].ToString());
-                KPISAYellow = Convert.ToInt32(custJsonString["kpis"]["KPISAYellow"].ToString());
-                KPISARed = Convert.ToInt32(custJsonString["kpis"]["KPISARed"].ToString());
-                KPIIQYellow = Convert.ToInt32(custJsonString["kpis"]["KPIIQYellow"].ToString());
-                KPIIQRed = Convert.ToInt32(custJsonString["kpis"]["KPIIQRed"].ToString());
-                KPILUYellow = Convert.ToInt32(custJsonString["kpis"]["KPILUYellow"].ToString());
-                KPILURed = Convert.ToInt32(custJsonString["kpis"]["KPILURed"].ToString());
-                KPILEYellow = Convert.ToInt32(custJsonString["kpis"]["KPILEYellow"].ToString());
-                KPILERed = Convert.ToInt32(custJsonString["kpis"]["KPILERed"].ToString());
+                KPIAAYellow = Convert.ToInt32(schedule["kpis"]["KPIAAYellow"].ToString());
+                KPIAARed = Convert.ToInt32(schedule["kpis"]["KPIAARed"].ToString());
+                KPIPAYellow = Convert.ToInt32(schedule["kpis"]["KPIPAYellow"].ToString());
+                KPIPARed = Convert.ToInt32(schedule["kpis"]["KPIPARed"].ToString());
+                KPISNYellow = Convert.ToInt32(schedule["kpis"]["KPISNYellow"].ToString());
+                KPISNRed = Convert.ToInt32(schedule["kpis"]["KPISNRed"].ToString());
+                KPIRRYellow = Convert.ToInt32(schedule["kpis"]["KPIRRYellow"].ToString());
+                KPIRRRed = Convert.ToInt32(schedule["kpis"]["KPIRRRed"].ToString());
+                KPIBRYellow = Convert.ToInt32(schedule["kpis"]["KPIBRYellow"].ToString());
+                KPIBRRed = Convert.ToInt32(schedule["kpis"]["KPIBRRed"].ToString());
+                KPISAYellow = Convert.ToInt32(schedule["kpis"]["KPISAYellow"].ToString());
+                KPISARed = Convert.ToInt32(schedule["kpis"]["KPISARed"].ToString());
+                KPIIQYellow = Convert.ToInt32(schedule["kpis"]["KPIIQYellow"].ToString());
+                KPIIQRed = Convert.ToInt32(schedule["kpis"]["KPIIQRed"].ToString());
+                KPILUYellow = Convert.ToInt32(schedule["kpis"]["KPILUYellow"].ToString());
+                KPILURed = Convert.ToInt32(schedule["kpis"]["KPILURed"].ToString());
+                KPILEYellow = Convert.ToInt32(schedule["kpis"]["KPILEYellow"].ToString());
+                KPILERed = Convert.ToInt32(schedule["kpis"]["KPILERed"].ToString());
 
                 return true;
             }
