@@ -44,9 +44,6 @@ namespace ElriLin
             try
             {
                 oWorkSheet = (Excel.Worksheet)AddIn.ExcelApp.ActiveSheet;
-                Excel.Range userRange =
-                AddIn.ExcelApp.get_Range("A1", "AA20000");
-
                 oRange = IdentifyPivotRangesByName(pivotTableName);
 
                 shapes = oWorkSheet.Shapes;

@@ -23,7 +23,6 @@ namespace ElriLin
             dynamic groupsJson = "";
             dynamic response = "";
             int countArr = 0;
-            Newtonsoft.Json.Linq.JArray ourobjects = Newtonsoft.Json.Linq.JArray.Parse("[]");
             JsonSerializerSettings settings = new JsonSerializerSettings
             {
                 NullValueHandling = NullValueHandling.Include,
