@@ -72,9 +72,6 @@ namespace ElriLin
                             obdelixRibbonSplitButtonSuspiciousActivity.ScreenTip = "Endpoint Protection and Response (EPR)";
                             break;
                         }
-                        Globals.EPREnabled = false;
-                        obdelixRibbonSplitButtonSuspiciousActivity.Enabled = false;
-                        obdelixRibbonSplitButtonSuspiciousActivity.ScreenTip = "Endpoint Protection and Response (EPR) feature not enabled";
                     }
                 }
                 else
@@ -99,9 +96,6 @@ namespace ElriLin
                             obdelixRibbonSplitButtonSuspiciousActivity.ScreenTip = "Endpoint Protection and Response (EPR)";
                             break;
                         }
-                        Globals.EPREnabled = false;
-                        obdelixRibbonSplitButtonSuspiciousActivity.Enabled = false;
-                        obdelixRibbonSplitButtonSuspiciousActivity.ScreenTip = "Endpoint Protection and Response (EPR) feature not enabled";
                     }
                 }
                 Globals.LoginUser = username;

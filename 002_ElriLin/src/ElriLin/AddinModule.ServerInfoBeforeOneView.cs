@@ -68,12 +68,6 @@ namespace ElriLin
                             obdelixRibbonSplitButtonSuspiciousActivity.ScreenTip = "Endpoint Protection and Response (EPR)";
                             break;
                         }
-                        else
-                        {
-                            Globals.EPREnabled = false;
-                            obdelixRibbonSplitButtonSuspiciousActivity.Enabled = false;
-                            obdelixRibbonSplitButtonSuspiciousActivity.ScreenTip = "Endpoint Protection and Response (EPR) feature not enabled";
-                        }
 
                     }
 
@@ -101,12 +95,6 @@ namespace ElriLin
                             obdelixRibbonSplitButtonSuspiciousActivity.Enabled = true;
                             obdelixRibbonSplitButtonSuspiciousActivity.ScreenTip = "Endpoint Protection and Response (EPR)";
                             break;
-                        }
-                        else
-                        {
-                            Globals.EPREnabled = false;
-                            obdelixRibbonSplitButtonSuspiciousActivity.Enabled = false;
-                            obdelixRibbonSplitButtonSuspiciousActivity.ScreenTip = "Endpoint Protection and Response (EPR) feature not enabled";
                         }
                     }
                 }
