@@ -40,7 +40,6 @@ namespace GarvoVex.Service
                 string key = "";
                 string child = "";
                 string grandchild = "";
-                string great_grandchild = "";
 
                 string group_name = "";
                 string last_seen_text = "";
@@ -294,7 +293,6 @@ namespace GarvoVex.Service
                         key = subkeys[0];
                         child = count_subkeys > 1 ? subkeys[1] : "";
                         grandchild = count_subkeys > 2 ? subkeys[2] : "";
-                        great_grandchild = count_subkeys > 3 ? subkeys[3] : "";
 
                         if (subkeys.Length == 1) tmp = machine_records[j][key] == null ? "null" : machine_records[j][key].ToString();
                         else if (subkeys.Length <= 4) tmp = machine_records[j].SelectToken(pair[i].Key) == null ? "null" : machine_records[j].SelectToken(pair[i].Key).ToString();
