@@ -82,7 +82,6 @@ namespace ObroVik.XL {
                 Log.AddIndent();
                 if (!this.Visible) {
                     Log.AddWarning("form is hidden");
-                    Log.RemoveIndent();
                     return;
                 }
                 if (this.Item != null) {
@@ -102,12 +101,13 @@ namespace ObroVik.XL {
                         }
                     }
                 }
-
-                Log.RemoveIndent();
             }
             catch (Exception e) {
                 ExceptionManager.ProcessError(e, this, this.GetType().Name + "." +
                     System.Reflection.MethodBase.GetCurrentMethod().Name);
+            }
+            finally {
+                Log.RemoveIndent();
             }
         }
 
@@ -117,17 +117,14 @@ namespace ObroVik.XL {
                 Log.AddIndent();
                 if (this.ExcelTaskPanesManager == null) {
                     Log.AddWarning("ExcelTaskPanesManager == null");
-                    Log.RemoveIndent();
                     return;
                 }
                 if (this.manager.AutomationMode) {
                     Log.AddWarning("Excel in automation mode.");
-                    Log.RemoveIndent();
                     return;
                 }
                 if (this.Item == null) {
                     Log.AddWarning("Item == null");
-                    Log.RemoveIndent();
                     return;
                 }
                 this.UpdateObdelixLayoutKey((ObdelixItemType)appWindowProperty.ItemType);
@@ -163,12 +160,13 @@ namespace ObroVik.XL {
                 }
                 else
                     this.DisposeExcelObjects();
-
-                Log.RemoveIndent();
             }
             catch (Exception e) {
                 ExceptionManager.ProcessError(e, this, this.GetType().Name + "." +
                     System.Reflection.MethodBase.GetCurrentMethod().Name);
+            }
+            finally {
+                Log.RemoveIndent();
             }
         }
 
